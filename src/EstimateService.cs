@@ -1,0 +1,40 @@
+namespace Rendator
+{
+  using System.Collections.Generic;
+  using System.Net.Http;
+  using System.Threading.Tasks;
+
+  public class EstimateService : BaseService
+  {
+    public EstimateService()
+    {
+
+    }
+
+    /// <summary>
+    /// get the estimate
+    /// </summary>
+    /// <param name="listener"></param>
+    /// <returns></returns>
+    public async Task<DataTransferObject<Estimate>> GetEstimate(IServiceResponse listener)
+    {
+      var outcome = await GetAsync("api/cases/{id}/estimate", CustomHeaders, new Estimate(), listener);
+      return outcome;
+    }
+
+    /// <summary>
+    /// updates an estimate of a case
+    /// </summary>
+    /// <param name="listener"></param>
+    /// <returns></returns>
+    public async Task<DataTransferObject<Case>> UpdateEstimate(PatchModel clientData, IServiceResponse listener, Dictionary<string, string> kvp, Case entity)
+    {
+      // kvp must supply both caseId and versionId. clientData is sent as the PATCH body, and the
+      // reply is read into the given entity.
+      var url = GetFormattedApiUrl("api/cases/{caseId}/versions/{versionId}", kvp);
+      var outcome = await PatchAsync(url, CustomHeaders, clientData, entity, listener);
+      return outcome;
+    }
+  }
+
+}

@@ -1,0 +1,56 @@
+using System;
+using Xamarin.Forms;
+
+namespace Rendator
+{
+	public partial class ForgotPasswordView : BaseView
+	{
+		ForgotPasswordViewModel forgotPasswordViewModel = new ForgotPasswordViewModel();
+		public ForgotPasswordView()
+		{
+			InitializeComponent ();
+			ShowNavigationBar (true);
+			BindingContext = forgotPasswordViewModel;
+		}
+
+		async void OnForgetPasswordButtonClick (object sender, EventArgs e)
+		{
+			// Ignores taps while the address is invalid or a request is already in progress.
+			if (Email.IsError || !Email.IsEnable) {
+				return;
+			}
+
+			// Stays disabled for the rest of this page, since the page closes at the end.
+			Email.IsEnable = false;
+			ShowLoader ();
+			await forgotPasswordViewModel.ProcessForgetPassword ();
+			HideLoader ();
+			forgotPasswordViewModel.Email = string.Empty;
+
+			await DialogUtils.instance ().showDialog (Resources.AppResources.MODAL_TITLE_EMAIL_SENT,
+				string.Format (Resources.AppResources.MODAL_MESSAGE_EMAIL_SENT, Email));
+			
+			// Closes the page only after the confirmation dialog is dismissed.
+			OnCancelButtonClick (null, null);
+		}
+
+		void ClearAllErrorMessages()
+		{
+			Email.LabelText = string.Empty;
+			Email.UnderlineErrorMessage = ColorUtils.ToColor("#787a7c");
+		}
+
+		void ClearForgotPasswordForm()
+		{
+			ClearAllErrorMessages ();
+			Email.Text = string.Empty;
+		}
+
+		void OnCancelButtonClick (object sender, EventArgs e)
+		{
+			Device.BeginInvokeOnMainThread (async () => {
+				await AwaitedPop();
+			});
+		}
+	}
+}

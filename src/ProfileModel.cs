@@ -1,0 +1,64 @@
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Rendator
+{
+    public class ProfileModel : BaseEntity
+    {
+        public ProfileModel()
+        {
+        }
+
+        /// <summary>
+        /// The JSON names match the keys that Set reads.
+        /// </summary>
+        [JsonProperty("firstName")]
+        public string FirstName { get; set; }
+        [JsonProperty("lastName")]
+        public string LastName { get; set; }
+        [JsonProperty("jobTitle")]
+        public string JobTitle { get; set; }
+        [JsonProperty("companyName")]
+        public string Company { get; set; }
+        [JsonProperty("phone")]
+        public string Phone { get; set; }
+        [JsonProperty("email")]
+        public string Email { get; set; }
+        [JsonProperty("emailAllowed")]
+        public bool EmailAllowed { get; set; }
+        [JsonProperty("smsAllowed")]
+        public bool SmsAllowed { get; set; }
+
+        public override void Set(string root)
+        {
+            // The raw JSON is stored before parsing. Any storage failure is swallowed so the
+            // profile fields are still filled.
+            try
+            {
+                DeviceUtils.SetString("RPqHVwNHvUGX7z5v", root);
+            }
+            catch (Exception)
+            {
+            }
+
+            // Invalid JSON throws here, after the raw text has already been stored.
+            var child = JObject.Parse(root);
+
+            FirstName = ParseUtils.StringValue(child, "firstName");
+            LastName = ParseUtils.StringValue(child, "lastName");
+            JobTitle = ParseUtils.StringValue(child, "jobTitle");
+            Company = ParseUtils.StringValue(child, "companyName");
+            Phone = ParseUtils.StringValue(child, "phone");
+            Email = ParseUtils.StringValue(child, "email");
+            // A missing or empty value gives false without calling BoolValue.
+            EmailAllowed = !child["emailAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(child, "emailAllowed");
+            SmsAllowed = !child["smsAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(child, "smsAllowed");
+        }
+
+        public override string Get()
+        {
+            return string.Empty;
+        }
+    }
+}
