@@ -1,4 +1,3 @@
-using RendatorAPI.Models;
 using System;
 using Xamarin.Forms;
 using System.Threading.Tasks;

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using Rendator.Resources;
-using Rendator.Enum;
+using static Rendator.Enum;
 
 namespace Rendator
 {

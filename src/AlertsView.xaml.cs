@@ -1,4 +1,4 @@
-using Rendator.Enum;
+using static Rendator.Enum;
 using Xamarin.Forms;
 
 namespace Rendator

@@ -1,4 +1,4 @@
-using Rendator.Enum;
+using static Rendator.Enum;
 using Rendator.Resources;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;

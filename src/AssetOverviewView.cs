@@ -94,7 +94,7 @@ namespace Rendator
         }
         private void ShowDialog()
         {
-            DisplayAlert(Resources.AppResources.ASSET_OVERVIEW, Resources.AppResources.MESSAGE_NOT_AVAILABLE, Resources.AppResources.CLOSE);
+            DisplayAlert(Rendator.Resources.AppResources.ASSET_OVERVIEW, Rendator.Resources.AppResources.MESSAGE_NOT_AVAILABLE, Rendator.Resources.AppResources.CLOSE);
         }
 
 
@@ -108,7 +108,7 @@ namespace Rendator
                 Push(new ServiceHistoryView(_selectedAsset));
             }
             else {
-				ShowDialog(Resources.AppResources.SERVICE_HISTORY);
+				ShowDialog(Rendator.Resources.AppResources.SERVICE_HISTORY);
             }
 
         }
@@ -120,7 +120,7 @@ namespace Rendator
             }
             else
             {
-				ShowDialog(Resources.AppResources.TITLE_WARRANTY);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_WARRANTY);
             }
         }
         private void OnQRCodeItemClick(object sender, EventArgs e)
@@ -137,7 +137,7 @@ namespace Rendator
             if(!TotalAssetsView.shouldRefreshTotalAssetList){
                 if (entity.HasActiveCases)
                 {
-				ShowDialog(Resources.AppResources.TITLE_NEW_SERVICE_REQUEST);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_NEW_SERVICE_REQUEST);
                 }
                 else
                 {
@@ -155,7 +155,7 @@ namespace Rendator
             }
             else
             {
-				ShowDialog(Resources.AppResources.TITLE_ACTIVE_CASES);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_ACTIVE_CASES);
 			}
         }
         public async void OnDiagnosticClicked(Asset entity, object sender)
@@ -166,7 +166,7 @@ namespace Rendator
             }
             else
             {
-				ShowDialog(Resources.AppResources.TITLE_DIAGNOSTIC);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_DIAGNOSTIC);
 			}
         }
         public async void OnOperationTabClicked(object sender, EventArgs events)
@@ -196,7 +196,7 @@ namespace Rendator
         {
             TPBindableToolbarItem mToolbarItem = new TPBindableToolbarItem()
             {
-				Text = Resources.AppResources.UPDATE_UNIT_NUMBER,
+				Text = Rendator.Resources.AppResources.UPDATE_UNIT_NUMBER,
 				Order = ToolbarItemOrder.Secondary,
 				Icon = string.Empty,
 				Priority = 7,

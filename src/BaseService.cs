@@ -163,12 +163,12 @@ namespace Rendator
 
             // Callers may pass an absolute URL on the API host or a relative path. Both become a
             // path resolved against BaseAddress.
-            method = method.Replace("https://fleet-mobile-api.example/", string.Empty);
+            method = method.Replace(Constant.API_URL, string.Empty);
             // A request that exceeds 90 seconds ends in a TaskCanceledException, which the catch
             // below maps to a timed-out error.
             http.Timeout = TimeSpan.FromSeconds(90);
 
-            http.BaseAddress = new Uri("https://fleet-mobile-api.example/");
+            http.BaseAddress = new Uri(Constant.API_URL);
 
             // append dynamic content type
             var request = new HttpRequestMessage(verb, method);

@@ -308,7 +308,7 @@ namespace Rendator
             }
         }
 
-        public virtual void OnPropertyChanged(String propertyName)
+        public virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] String propertyName = null)
         {
             // The handler is copied locally, so a removal on another thread between the null check
             // and the call cannot leave a null delegate.

@@ -1,9 +1,4 @@
-using Rendator.ColorUtilities;
-using Rendator.CustomControls;
-using Rendator.Model;
 using Rendator.Resources;
-using Rendator.Utils;
-using Rendator.ViewModels;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

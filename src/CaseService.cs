@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using PCLCrypto;
 using System.Collections.Generic;
 
 

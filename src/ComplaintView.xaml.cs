@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using CarouselView.FormsPlugin.Abstractions;
 using Rendator.Resources;
 using Newtonsoft.Json;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Rendator;
 using Rendator.Resources;
-using Rendator.Views;
 using Xamarin.Forms;
 using Enum = Rendator.Enum;
 
@@ -158,7 +157,7 @@ namespace Rendator
 			// again.
 			App.selectedItem = selectedItem;
 			// Any type other than ASSET opens the case list.
-			if (type == Enum.FilterType.ASSET)
+			if (type == Enum.FilterType.Asset)
 				OnAssetItemSelection(selectedItem);
 			else
 				OnCaseItemSelection(selectedItem);
@@ -180,7 +179,7 @@ namespace Rendator
 			var searchItem = new Item();
 			// The search target follows the selected tab, either assets or cases.
 			searchItem.Title = viewModel.IsAssetSelected ? AppResources.TOTAL_ASSETS : AppResources.TOTAL_CASES;
-			searchItem.Type = viewModel.IsAssetSelected ? Enum.FilterType.ASSET : Enum.FilterType.CASE;
+			searchItem.Type = viewModel.IsAssetSelected ? Enum.FilterType.Asset : Enum.FilterType.Case;
 
 			var searchView = new SearchView(searchItem, searchBar.Text,viewModel.IsUnitSelected);
 			await AwaitedPush(searchView);

@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using Rendator.Utility;
 using Rendator.Interfaces;
 
 namespace Rendator

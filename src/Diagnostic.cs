@@ -4,7 +4,6 @@ using ModernHttpClient;
 using System.Net.NetworkInformation;
 using System.Net.Http;
 using Rendator.Resources;
-using Super.Text;
 using Newtonsoft.Json.Linq;
 using Rendator.Converter;
 

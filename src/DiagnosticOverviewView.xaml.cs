@@ -116,7 +116,7 @@ namespace Rendator
             // A null or empty URL shows an alert instead of building a Uri.
             if (string.IsNullOrEmpty(viewModel.Item.RepairInstructionsUrl))
             {
-                await DisplayAlert(Resources.AppResources.REPAIR_INSTRUCTION, Resources.AppResources.NO_REPAIR_INSTRUCTIONS_FOUND, Resources.AppResources.CLOSE);
+                await DisplayAlert(Rendator.Resources.AppResources.REPAIR_INSTRUCTION, Rendator.Resources.AppResources.NO_REPAIR_INSTRUCTIONS_FOUND, Rendator.Resources.AppResources.CLOSE);
                 return;
             }
             OpenUrl(viewModel.Item.RepairInstructionsUrl);
@@ -132,7 +132,7 @@ namespace Rendator
         {
             if (string.IsNullOrEmpty(viewModel.Item.AdditionalInfoUrl))
             {
-                await DisplayAlert(Resources.AppResources.ADDITIONAL_INFORMATION, Resources.AppResources.NO_ADDITIONAL_INFO_FOUND, Resources.AppResources.CLOSE);
+                await DisplayAlert(Rendator.Resources.AppResources.ADDITIONAL_INFORMATION, Rendator.Resources.AppResources.NO_ADDITIONAL_INFO_FOUND, Rendator.Resources.AppResources.CLOSE);
                 return;
             }
             OpenUrl(viewModel.Item.AdditionalInfoUrl);

@@ -33,7 +33,7 @@ namespace Rendator
             // page get the first page.
             url = UrlHelper.AddPageQueryParam(url, page);
 
-            var outcome = await GetAsync(GetFormattedApiUrl(url, kvp), CustomHeaders, new DiagnosticsModel(), listener);
+            var outcome = await GetAsync<DiagnosticsModel>(GetFormattedApiUrl(url, kvp), CustomHeaders, new DiagnosticsModel(), listener);
 
             return outcome;
         }

@@ -1,11 +1,8 @@
 using Rendator.Resources;
 using System;
 using System.Threading.Tasks;
-using Rendator.Core;
-using Rendator.Core.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Rendator.Core.AssetOverviewView;
 
 namespace Rendator
 {

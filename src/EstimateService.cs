@@ -18,7 +18,7 @@ namespace Rendator
     /// <returns></returns>
     public async Task<DataTransferObject<Estimate>> GetEstimate(IServiceResponse listener)
     {
-      var outcome = await GetAsync("api/cases/{id}/estimate", CustomHeaders, new Estimate(), listener);
+      var outcome = await GetAsync<Estimate>("api/cases/{id}/estimate", CustomHeaders, new Estimate(), listener);
       return outcome;
     }
 
@@ -32,7 +32,7 @@ namespace Rendator
       // kvp must supply both caseId and versionId. clientData is sent as the PATCH body, and the
       // reply is read into the given entity.
       var url = GetFormattedApiUrl("api/cases/{caseId}/versions/{versionId}", kvp);
-      var outcome = await PatchAsync(url, CustomHeaders, clientData, entity, listener);
+      var outcome = await PatchAsync<Case>(url, CustomHeaders, clientData, entity, listener);
       return outcome;
     }
   }

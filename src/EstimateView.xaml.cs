@@ -206,7 +206,7 @@ namespace Rendator
 
 			var result = base.OnBackButtonPressed();
 			// On iOS the page is popped explicitly after the base handling.
-			Device.OnPlatform(iPhone: () => Pop());
+			Device.OnPlatform(iOS: () => Pop());
 			return result;
 		}
 

@@ -27,8 +27,8 @@ namespace Rendator
 			HideLoader ();
 			forgotPasswordViewModel.Email = string.Empty;
 
-			await DialogUtils.instance ().showDialog (Resources.AppResources.MODAL_TITLE_EMAIL_SENT,
-				string.Format (Resources.AppResources.MODAL_MESSAGE_EMAIL_SENT, Email));
+			await DialogUtils.instance ().showDialog (Rendator.Resources.AppResources.MODAL_TITLE_EMAIL_SENT,
+				string.Format (Rendator.Resources.AppResources.MODAL_MESSAGE_EMAIL_SENT, Email));
 			
 			// Closes the page only after the confirmation dialog is dismissed.
 			OnCancelButtonClick (null, null);

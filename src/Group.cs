@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using Rendator.Converter;
-using Rendator.Entities;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 

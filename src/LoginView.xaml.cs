@@ -1,5 +1,4 @@
 using System;
-using Rendator.Constant;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -15,7 +14,7 @@ namespace Rendator
 		public LoginView()
 		{
 			InitializeComponent();
-			Title = Resources.AppResources.LOGIN;
+			Title = Rendator.Resources.AppResources.LOGIN;
 			BindingContext = loginViewModel;
 
 			SetupTapGestureRecogizer();
@@ -87,7 +86,7 @@ namespace Rendator
 					objectStatus.Error.Code != 500 &&
 					objectStatus.Error.Code != 599)
 				{
-					Password.LabelText = Resources.AppResources.ERROR_INVALID_USERNAME_AND_PASSWORD;
+					Password.LabelText = Rendator.Resources.AppResources.ERROR_INVALID_USERNAME_AND_PASSWORD;
 				}
 
 				App.CurrentApp.HideLoader();

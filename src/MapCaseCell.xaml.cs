@@ -1,4 +1,3 @@
-using TPProAppLib;
 using Xamarin.Forms;
 using Rendator.Resources;
 

@@ -1,6 +1,5 @@
 using Rendator.Resources;
 using Newtonsoft.Json.Linq;
-using Super.Text;
 
 namespace Rendator
 {

@@ -7,7 +7,6 @@ using ModernHttpClient;
 using System.Net.NetworkInformation;
 using System.Net.Http;
 using Rendator.Resources;
-using Super.Text;
 using Rendator.Converter;
 using Plugin.Connectivity;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ namespace Rendator
 {
     using System;
     using System.Threading.Tasks;
-    using CarouselView.FormsPlugin.Abstractions;
     using Rendator.Resources;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

@@ -24,7 +24,7 @@ namespace Rendator
 
       var apiUrl = "api/profile";
 
-      var outcome = await GetAsync(apiUrl, CustomHeaders, new ProfileModel(), listener);
+      var outcome = await GetAsync<ProfileModel>(apiUrl, CustomHeaders, new ProfileModel(), listener);
 
       return outcome;
 
@@ -41,7 +41,7 @@ namespace Rendator
 
       // Sent as a POST to the same route GetData reads from. The reply goes into a fresh
       // ProfileModel, not back into clientData.
-      var outcome = await PostAsync(apiUrl, CustomHeaders, clientData, new ProfileModel(), listener);
+      var outcome = await PostAsync<ProfileModel>(apiUrl, CustomHeaders, clientData, new ProfileModel(), listener);
 
       return outcome;
     }
@@ -58,7 +58,7 @@ namespace Rendator
       // PasswordModel goes into the body. The reply is read into a new PasswordModel.
       var struckData = new { currentPassword = clientData.OldPassword, newPassword = clientData.NewPassword, confirmPassword = clientData.NewPasswordConfirm };
       var apiUrl = "/api/password/reset";
-      var outcome = await PostAsync(apiUrl, CustomHeaders, struckData, new PasswordModel(), listener);
+      var outcome = await PostAsync<PasswordModel>(apiUrl, CustomHeaders, struckData, new PasswordModel(), listener);
       return outcome;
     }
 

@@ -112,7 +112,7 @@ namespace Rendator
 			}
 			else
 			{
-				ShowDialog(Resources.AppResources.SERVICE_HISTORY);
+				ShowDialog(Rendator.Resources.AppResources.SERVICE_HISTORY);
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace Rendator
 			// instead.
 			if (viewModel.selectedAsset.HasActiveCases)
 			{
-				ShowDialog(Resources.AppResources.TITLE_NEW_SERVICE_REQUEST);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_NEW_SERVICE_REQUEST);
 			}
 			else
 			{
@@ -145,7 +145,7 @@ namespace Rendator
 			}
 			else
 			{
-				ShowDialog(Resources.AppResources.TITLE_DIAGNOSTIC);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_DIAGNOSTIC);
 			}
 		}
 
@@ -158,7 +158,7 @@ namespace Rendator
 			}
 			else
 			{
-				ShowDialog(Resources.AppResources.TITLE_ACTIVE_CASES);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_ACTIVE_CASES);
 			}
 			
 		}
@@ -172,7 +172,7 @@ namespace Rendator
 			}
 			else
 			{
-				ShowDialog(Resources.AppResources.TITLE_WARRANTY);
+				ShowDialog(Rendator.Resources.AppResources.TITLE_WARRANTY);
 			}
 		}
 

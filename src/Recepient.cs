@@ -1,6 +1,4 @@
 using System;
-using Rendator.Entities;
-using Rendator.Managers;
 using Newtonsoft.Json.Linq;
 using System.ComponentModel;
 using Rendator.Converter;

@@ -1,4 +1,3 @@
-using Rendator.Constant;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -15,7 +14,7 @@ namespace Rendator
 		public RegistrationView()
 		{
 			InitializeComponent();
-			Title = Resources.AppResources.REGISTRATION;
+			Title = Rendator.Resources.AppResources.REGISTRATION;
 			BindingContext = registrationViewModel;
 		}
 

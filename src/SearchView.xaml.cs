@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using Rendator.Enum;
+using static Rendator.Enum;
 
   namespace Rendator
 {
@@ -171,7 +171,7 @@ using Rendator.Enum;
             }
             else
             {
-                DialogUtils.instance().show(Resources.AppResources.TITLE_SERVICE_PROVIDER, Resources.AppResources.NOT_AVAILABLE);
+                DialogUtils.instance().show(Rendator.Resources.AppResources.TITLE_SERVICE_PROVIDER, Rendator.Resources.AppResources.NOT_AVAILABLE);
             }
         }
 

@@ -74,7 +74,7 @@ namespace Rendator
         async private Task OpenServiceHistoryScreenAsync(Case selectedItem, object sender)
         {
             this.viewModel.IsBusy = true;
-            selectedItem.PageTitle = Resources.AppResources.HEADING_SERVICE_HISTORY_CASE;
+            selectedItem.PageTitle = Rendator.Resources.AppResources.HEADING_SERVICE_HISTORY_CASE;
             await AwaitedPush(new CaseDetailView(selectedItem, false), sender as View);
         }
 
@@ -176,7 +176,7 @@ namespace Rendator
             // An asset that already has active cases gets a dialog instead of a new request form.
             if (this.viewModel.selectedAsset.HasActiveCases)
             {
-                this.ShowDialog(Resources.AppResources.TITLE_NEW_SERVICE_REQUEST);
+                this.ShowDialog(Rendator.Resources.AppResources.TITLE_NEW_SERVICE_REQUEST);
             }
             else
             {
@@ -194,7 +194,7 @@ namespace Rendator
             }
             else
             {
-                this.ShowDialog(Resources.AppResources.TITLE_DIAGNOSTIC);
+                this.ShowDialog(Rendator.Resources.AppResources.TITLE_DIAGNOSTIC);
             }
         }
 
@@ -207,7 +207,7 @@ namespace Rendator
             }
             else
             {
-                this.ShowDialog(Resources.AppResources.TITLE_ACTIVE_CASES);
+                this.ShowDialog(Rendator.Resources.AppResources.TITLE_ACTIVE_CASES);
             }
         }
 
@@ -221,7 +221,7 @@ namespace Rendator
             }
             else
             {
-                this.ShowDialog(Resources.AppResources.TITLE_WARRANTY);
+                this.ShowDialog(Rendator.Resources.AppResources.TITLE_WARRANTY);
             }
         }
 

@@ -329,7 +329,7 @@ namespace Rendator
             OperatingHoursList = OperatingHours.ParseList(jsonObject);
             IsSelectable = false;
             var localTime = DateTime.Now.ToLocalTime();
-            Distance = Math.Round(RelativeDistance.Value, 2);
+            Distance = (double)Math.Round(RelativeDistance.Value, 2);
             Unit = RelativeDistance.Unit;
             if (OperatingHoursList != null)
             {

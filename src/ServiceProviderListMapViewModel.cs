@@ -141,9 +141,9 @@ namespace Rendator
             // A null or empty filter uses the unfiltered request; otherwise the filter is passed
             // along with the paging values.
             if (string.IsNullOrEmpty(searchFilter))
-                OTransferObject = await this.serviceProviderService.GetAllServiceProvider(pController: this, pageNumber: page, itemPerPage: itemPerPage);
+                OTransferObject = await this.serviceProviderService.GetAllServiceProvider(listener: this, page: page, count: itemPerPage);
             else
-                OTransferObject = await this.serviceProviderService.GetAllServiceProvider(pController: this, searchFilter: searchFilter, pageNumber: page, itemPerPage: itemPerPage);
+                OTransferObject = await this.serviceProviderService.GetAllServiceProvider(listener: this, searchFilter: searchFilter, page: page, count: itemPerPage);
             
             //IsBusy
             IsBusy = false;
@@ -158,7 +158,7 @@ namespace Rendator
                     {
                         // Providers without a valid latitude and longitude are dropped, so Count
                         // can be smaller than the page size.
-                        if(UtilityHelper.IsLatLngValid(latitude: oServiceProvider.Latitude,longitude: oServiceProvider.Longitude))
+                        if(UtilityHelper.IsLatLngValid(lat: oServiceProvider.Latitude,lon: oServiceProvider.Longitude))
                             this.ListItems.Add(item: oServiceProvider);
                     }
                     // ListItems is changed in place, which raises no notification. This command is

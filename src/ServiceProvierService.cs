@@ -104,7 +104,7 @@ namespace Rendator
         }
         public async Task<DataTransferObject<ServiceRequestModel>> PostNewServiceRequest(ServiceRequestModel model, IServiceResponse listener)
         {
-            DataTransferObject<ServiceRequestModel> model2 = await PostAsync("api/service_requests", CustomHeaders, model, new ServiceRequestModel(), listener);
+            DataTransferObject<ServiceRequestModel> model2 = await PostAsync<ServiceRequestModel>("api/service_requests", CustomHeaders, model, new ServiceRequestModel(), listener);
             return model2;
         }
 

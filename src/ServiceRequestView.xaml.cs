@@ -38,13 +38,13 @@ namespace Rendator
             // Other themes keep the label texts set in the XAML.
             if(App.Theme is TorronixTheme)
             {
-                LabelUptime.Text = Resources.AppResources.TORRONIX_ACTION_SERVICE;
-                LabelProvider.Text = Resources.AppResources.OTHER_PROVIDER;
+                LabelUptime.Text = Rendator.Resources.AppResources.TORRONIX_ACTION_SERVICE;
+                LabelProvider.Text = Rendator.Resources.AppResources.OTHER_PROVIDER;
             }
             else if(App.Theme is EllazoTheme)
             {
-                LabelUptime.Text = Resources.AppResources.ELLAZO_ONECALL;
-                LabelProvider.Text = Resources.AppResources.OTHER_PROVIDER;
+                LabelUptime.Text = Rendator.Resources.AppResources.ELLAZO_ONECALL;
+                LabelProvider.Text = Rendator.Resources.AppResources.OTHER_PROVIDER;
             }
         }
 
@@ -126,7 +126,7 @@ namespace Rendator
         }
 
         void onSuccess(object sender){
-            ShowToast(Resources.AppResources.SUBMIT_REQUEST_FORM_MESSAGE);
+            ShowToast(Rendator.Resources.AppResources.SUBMIT_REQUEST_FORM_MESSAGE);
             // Makes the total assets list reload when it is shown again.
             TotalAssetsView.shouldRefreshTotalAssetList = true;
             Device.BeginInvokeOnMainThread(() =>
@@ -245,7 +245,7 @@ namespace Rendator
 
         async void ShowCancelNote()
         {
-            var answer = await DisplayAlert(Resources.AppResources.CANCEL_SERVICE_REQUEST, Resources.AppResources.WARNING_CANCEL_SERVICE_REQUEST, Resources.AppResources.YES, Resources.AppResources.NO);
+            var answer = await DisplayAlert(Rendator.Resources.AppResources.CANCEL_SERVICE_REQUEST, Rendator.Resources.AppResources.WARNING_CANCEL_SERVICE_REQUEST, Rendator.Resources.AppResources.YES, Rendator.Resources.AppResources.NO);
 
             // The page closes only when the user confirms; answering no keeps all input.
             if (answer)
@@ -313,7 +313,7 @@ namespace Rendator
 
         public async override void ShowHomeNavigationNote()
         {
-            var answer = await DisplayAlert(Resources.AppResources.CANCEL_SERVICE_REQUEST, Resources.AppResources.WARNING_CANCEL_SERVICE_REQUEST, Resources.AppResources.YES, Resources.AppResources.NO);
+            var answer = await DisplayAlert(Rendator.Resources.AppResources.CANCEL_SERVICE_REQUEST, Rendator.Resources.AppResources.WARNING_CANCEL_SERVICE_REQUEST, Rendator.Resources.AppResources.YES, Rendator.Resources.AppResources.NO);
 
             if (answer)
             {
@@ -340,7 +340,7 @@ namespace Rendator
                 RemovePageAtOffset(1);
             }
             else
-                ShowDialog(Resources.AppResources.SERVICE_HISTORY);
+                ShowDialog(Rendator.Resources.AppResources.SERVICE_HISTORY);
         }
 
         public void OnNewServiceRequestClicked(object sender, EventArgs e)
@@ -356,7 +356,7 @@ namespace Rendator
                 RemovePageAtOffset(1);
             }
             else
-                ShowDialog(Resources.AppResources.TITLE_DIAGNOSTIC);
+                ShowDialog(Rendator.Resources.AppResources.TITLE_DIAGNOSTIC);
         }
 
         public async void OnActiveCaseClicked(object sender, EventArgs e)
@@ -367,7 +367,7 @@ namespace Rendator
                 RemovePageAtOffset(1);
             }
             else
-                ShowDialog(Resources.AppResources.TITLE_ACTIVE_CASES);
+                ShowDialog(Rendator.Resources.AppResources.TITLE_ACTIVE_CASES);
         }
         public void OnWarrantyItemClick(object sender, EventArgs e)
         {
@@ -379,7 +379,7 @@ namespace Rendator
             }
 
             else
-                ShowDialog(Resources.AppResources.TITLE_WARRANTY);
+                ShowDialog(Rendator.Resources.AppResources.TITLE_WARRANTY);
         }
 
 		public void OnQRCodeItemClick (object sender, EventArgs e)

@@ -35,7 +35,7 @@ namespace Rendator
             // the profile route carries only those values and not the whole SettingsModel.
             var struckData = new { emailAllowed = clientData.EmailAllowed, smsAllowed = clientData.SmsAllowed };
             var apiUrl = "api/profile";
-            var outcome = await PutAsync(apiUrl, CustomHeaders, struckData, new SettingsModel(), listener);
+            var outcome = await PutAsync<SettingsModel>(apiUrl, CustomHeaders, struckData, new SettingsModel(), listener);
             return outcome;
         }
 

@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Rendator.Resources;
-using Rendator.Services;
-using Rendator.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Rendator

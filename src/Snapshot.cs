@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using Rendator.Resources;
 using Newtonsoft.Json.Linq;
-using Super.Text;
 using System.Collections.ObjectModel;
 
 namespace Rendator

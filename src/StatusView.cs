@@ -1,5 +1,3 @@
-using Rendator.CustomControls;
-using Rendator.Presenters;
 using Xamarin.Forms;
 
 namespace Rendator
@@ -25,7 +23,7 @@ namespace Rendator
 			if (!this.viewModel.Case.IsCaseRequestPendingOrDeclined ())
 				return;
 			
-			RepairStatusLabel.Text = Resources.AppResources.REQUEST_STATUS;
+			RepairStatusLabel.Text = Rendator.Resources.AppResources.REQUEST_STATUS;
 			DownTimeLabel.IsVisible = false;
 			Downtime.IsVisible = false;
 			DownTimeUnderLine.IsVisible = false;
@@ -107,7 +105,7 @@ namespace Rendator
 				RemovePageAtOffset (1);
 			} 
 			else
-			    ShowDialog (Resources.AppResources.TITLE_DIAGNOSTIC);
+			    ShowDialog (Rendator.Resources.AppResources.TITLE_DIAGNOSTIC);
 					
 		}
 
@@ -127,7 +125,7 @@ namespace Rendator
 				await AwaitedPush(new ServiceProviderView(this.viewModel.Case, false), sender as View);
 				RemovePageAtOffset(1);
 			} else
-				ShowDialog (Resources.AppResources.TITLE_SERVICE_PROVIDER);
+				ShowDialog (Rendator.Resources.AppResources.TITLE_SERVICE_PROVIDER);
 		}
 
 		public async void OnComplaintClicked (object sender, System.EventArgs e)

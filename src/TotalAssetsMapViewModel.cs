@@ -61,7 +61,7 @@ namespace Rendator
         /// </summary>
         public Color GetFilterColor()
         {
-            if(App.selectedItem!=null && App.selectedItem.Type == filterTypes.STATUS)
+            if(App.selectedItem!=null && App.selectedItem.Type == Enum.FilterType.Asset)
             return App.selectedItem.Color;
             else
                 return ColorUtils.ToColor("#666666");

@@ -2,11 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Rendator.ViewModels;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Rendator.Resources;
-using Rendator.Services.Abstract;
 
 namespace Rendator
 {

@@ -421,7 +421,7 @@ namespace Rendator
 
         public async void onActiveCasesClicked(ServiceProvider provider, object sender)
         {
-            await AwaitedPush(new TotalCaseView(totalCaseViewModel.SelectedItem.list, totalCaseViewModel.selectedFilter), sender as Button);
+            await AwaitedPush(new TotalCaseView((List<Case>)totalCaseViewModel.SelectedItem.list, totalCaseViewModel.selectedFilter), sender as Button);
         }
 
         public void onPhoneNumberClicked(object sender)

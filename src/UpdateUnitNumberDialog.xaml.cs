@@ -80,11 +80,11 @@ namespace Rendator
 			Device.BeginInvokeOnMainThread(async () => {
 				await PopupNavigation.PopAsync(true);
 				if (response.IsSuccess) {
-					DialogUtils.instance().show(string.Empty, Resources.AppResources.ASSET_NUMBER_UPDATED);
+					DialogUtils.instance().show(string.Empty, Rendator.Resources.AppResources.ASSET_NUMBER_UPDATED);
 					TotalAssetsView.HasUnitIdUpdate = true;
 				} else {
 
-					DialogUtils.instance().show(Resources.AppResources.ERROR, Resources.AppResources.ERROR_UNIT_NUMBER_UPDATE);
+					DialogUtils.instance().show(Rendator.Resources.AppResources.ERROR, Rendator.Resources.AppResources.ERROR_UNIT_NUMBER_UPDATE);
 				}
 			});
 		}

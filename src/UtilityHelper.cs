@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using Rendator.Enum;
+using static Rendator.Enum;
 
 
 namespace Rendator

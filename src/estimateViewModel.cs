@@ -80,13 +80,13 @@ namespace Rendator
                     // targets the current case id and version.
                     kvpForApiUrl[key: "{versionId}"] = selectedCase.Version.ToString();
                     kvpForApiUrl[key: "{caseId}"] = selectedCase.Id;
-                    DataTransferObject<Case> OTransferObject = await estimateService.UpdateEstimate(ohObject: new PatchModel
+                    DataTransferObject<Case> OTransferObject = await estimateService.UpdateEstimate(clientData: new PatchModel
                     {
                         ApprovalStatus = "approved",
                         Comments = EstimateEntity.Comment,
                         POnumber = EstimateEntity.PO,
                         VersionNumber = selectedCase.Version
-                    }, pController: this, kvpForApiUrl: kvpForApiUrl, selectedCase: SelectedCase);
+                    }, listener: this, kvp: kvpForApiUrl, entity: SelectedCase);
 
                     if (OTransferObject.IsSuccess)
                     {
@@ -123,13 +123,13 @@ namespace Rendator
                     App.CurrentApp.ShowLoader();
                     kvpForApiUrl[key: "{versionId}"] = selectedCase.Version.ToString();
                     kvpForApiUrl[key: "{caseId}"] = selectedCase.Id;
-                    DataTransferObject<Case> OTransferObject = await estimateService.UpdateEstimate(ohObject: new PatchModel
+                    DataTransferObject<Case> OTransferObject = await estimateService.UpdateEstimate(clientData: new PatchModel
                     {
                         ApprovalStatus = "declined",
                         Comments = EstimateEntity.Comment,
                         POnumber = EstimateEntity.PO,
                         VersionNumber = selectedCase.Version
-                    }, pController: this, kvpForApiUrl: kvpForApiUrl, selectedCase: SelectedCase);
+                    }, listener: this, kvp: kvpForApiUrl, entity: SelectedCase);
 
                     if (OTransferObject.IsSuccess)
                     {
@@ -307,7 +307,7 @@ namespace Rendator
         /// </summary>
         private async void GetData()
         {
-            DataTransferObject<Estimate> OTransferObject = await this._estimateService.GetEstimate(pController: this);
+            DataTransferObject<Estimate> OTransferObject = await this._estimateService.GetEstimate(listener: this);
             if (OTransferObject.IsSuccess)
             {
                 EstimateEntity = OTransferObject.Data;

@@ -2366,6 +2366,15 @@ namespace Rendator.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to ELLAZO.
+        /// </summary>
+        public static string ELLAZO {
+            get {
+                return ResourceManager.GetString("ELLAZO", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Select your make.
         /// </summary>
         public static string MAKES {
@@ -2794,6 +2803,15 @@ namespace Rendator.Resources {
         public static string MACK_ONECALL {
             get {
                 return ResourceManager.GetString("MACK_ONECALL", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ELLAZO/ONECALL.
+        /// </summary>
+        public static string ELLAZO_ONECALL {
+            get {
+                return ResourceManager.GetString("ELLAZO_ONECALL", resourceCulture);
             }
         }
         

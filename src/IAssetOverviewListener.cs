@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IAssetOverviewListener
+    {
+        void ShouldUpdateOpearationHours();
+    }
+}

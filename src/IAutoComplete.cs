@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IAutoComplete
+    {
+        void OnSuggestionSelected(string suggestion);
+    }
+}

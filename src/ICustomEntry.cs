@@ -1,0 +1,9 @@
+namespace Rendator
+{
+    public interface ICustomEntry
+    {
+        void OnCustomEntryEditingFinish(TPEntry entry);
+
+        void OnCustomEntryTextChanged(TPEntry entry);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Rendator
+{
+    public interface ICustomMaskEntry
+    {
+        void OnCustomMaskEntryEditingFinish(TPMaskEntry entry);
+
+        void OnCustomMaskEntryTextChanged(TPMaskEntry entry);
+    }
+}

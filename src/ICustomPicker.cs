@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace Rendator
+{
+    public interface ICustomPicker
+    {
+        void OnCustomPickerItemChanged(Picker picker);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IFilterItem
+    {
+        void OnItemSelectionChange(FilterItem item);
+    }
+}

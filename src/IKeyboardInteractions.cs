@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IKeyboardInteractions
+    {
+        void HideKeyboard();
+    }
+}

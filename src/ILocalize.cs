@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface ILocalize
+    {
+        System.Globalization.CultureInfo GetCurrentCultureInfo();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IMarkerListener
+    {
+        void onMarkerClick(CustomPin pin);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IProviderRangePickerListener
+    {
+        void OnRangeChanged(string newRange);
+    }
+}

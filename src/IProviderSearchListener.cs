@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IProviderSearchListener
+    {
+        void OnProviderCellTapped(SearchFilter filter);
+    }
+}

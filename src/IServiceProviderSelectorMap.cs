@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface IServiceProviderSelectorMap
+    {
+        void onServiceProviderSelectedFromMap(ServiceProvider provider, object sender);
+    }
+}

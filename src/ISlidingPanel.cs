@@ -1,0 +1,9 @@
+namespace Rendator
+{
+    public interface ISlidingPanel
+    {
+        void onSlideDown();
+
+        void onSlideUp();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface ITotalAssetMapListener
+    {
+        void onMapListItemAdded(MapListItem item);
+    }
+}

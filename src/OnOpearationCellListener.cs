@@ -1,0 +1,7 @@
+namespace Rendator
+{
+    public interface OnOpearationCellListener
+    {
+        void OnOpeationEditClicked(Opeartion opeartion);
+    }
+}

@@ -1,0 +1,37 @@
+using Xamarin.Forms;
+
+namespace Rendator
+{
+    /// <summary>
+    /// A framed multi-line editor with a placeholder.
+    /// </summary>
+    public class TPCustomEditor : Frame
+    {
+        public TPCustomEditor()
+        {
+            Padding = 4;
+            HasShadow = false;
+            Editor = new TPEditor();
+            Editor.TextChanged += (sender, e) => Text = e.NewTextValue;
+            Content = Editor;
+        }
+
+        public TPEditor Editor { get; }
+
+        public TPEditor TpEditor => Editor;
+
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(
+            propertyName: nameof(Text),
+            returnType: typeof(string),
+            declaringType: typeof(TPCustomEditor),
+            defaultValue: null,
+            defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((TPCustomEditor)bindable).Editor.Text = (string)newValue);
+
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+    }
+}
