@@ -1,0 +1,16 @@
+// Stands in for the Android head's ILocalize: the phone's language is English (United States).
+using System.Globalization;
+
+namespace Rendator.Phone
+{
+    /// <summary>
+    /// The phone's culture, en-US, so that texts and dates come out the same on every machine.
+    /// </summary>
+    public class Localize : ILocalize
+    {
+        public CultureInfo GetCurrentCultureInfo()
+        {
+            return new CultureInfo("en-US");
+        }
+    }
+}

@@ -1,0 +1,137 @@
+// Stands in for Xamarin.Forms' Android platform services (what Forms.Init sets up on a phone):
+// the main thread, timers, opening links, sizes and colours, with nothing drawn.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Rendator.Phone
+{
+    /// <summary>
+    /// Xamarin.Forms' platform services on the main loop: RuntimePlatform is Android.
+    /// </summary>
+    public class PlatformServices : IPlatformServices
+    {
+        readonly MainLoop loop;
+        readonly Action<string> print;
+        readonly HashSet<Timer> timers = new HashSet<Timer>();
+
+        public PlatformServices(MainLoop loop, Action<string> print)
+        {
+            this.loop = loop;
+            this.print = print;
+        }
+
+        public bool IsInvokeRequired => !loop.IsMainThread;
+
+        public string RuntimePlatform => Device.Android;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public void BeginInvokeOnMainThread(Action action)
+        {
+            loop.Post(action);
+        }
+
+        public Ticker CreateTicker()
+        {
+            return new PhoneTicker(loop);
+        }
+
+        public Assembly[] GetAssemblies()
+        {
+            return AppDomain.CurrentDomain.GetAssemblies();
+        }
+
+        public string GetHash(string input)
+        {
+            return GetMD5Hash(input);
+        }
+
+        public string GetMD5Hash(string input)
+        {
+            var hash = MD5.HashData(Encoding.UTF8.GetBytes(input));
+            return BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant();
+        }
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: case NamedSize.Caption: return 12;
+                case NamedSize.Medium: case NamedSize.Subtitle: return 16;
+                case NamedSize.Large: case NamedSize.Header: return 20;
+                case NamedSize.Title: return 22;
+                default: return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name)
+        {
+            return Color.Default;
+        }
+
+        /// <summary>
+        /// Images are not drawn here, so nothing is downloaded for them.
+        /// </summary>
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            return Task.FromResult<Stream>(new MemoryStream());
+        }
+
+        /// <summary>
+        /// Only Application.Properties would use it, and the app keeps nothing there.
+        /// </summary>
+        public IIsolatedStorageFile GetUserStoreForApplication()
+        {
+            throw new NotSupportedException("The phone stand-in has no isolated storage.");
+        }
+
+        /// <summary>
+        /// The phone would open the browser; here the link is printed.
+        /// </summary>
+        public void OpenUriAction(Uri uri)
+        {
+            print("OPEN URL " + uri);
+        }
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Timer timer = null;
+            timer = new Timer(_ => loop.Post(() =>
+            {
+                if (callback())
+                {
+                    timer.Change(interval, Timeout.InfiniteTimeSpan);
+                }
+                else
+                {
+                    lock (timers) timers.Remove(timer);
+                    timer.Dispose();
+                }
+            }));
+            lock (timers) timers.Add(timer);
+            timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        public void QuitApplication()
+        {
+            print("APP CLOSED");
+        }
+
+        /// <summary>
+        /// Nothing is measured: every native view asks for the same small size.
+        /// </summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+        {
+            return new SizeRequest(new Size(100, 20));
+        }
+    }
+}
