@@ -22,6 +22,7 @@ namespace Rendator.Phone
         readonly Stopwatch clock = Stopwatch.StartNew();
         readonly ActivityListener httpListener;
         bool running;
+        bool stopped;
         int pendingOperations;
         int httpCalls;
         TimeSpan lastActivity;
@@ -111,6 +112,13 @@ namespace Rendator.Phone
             }
         }
 
+        /// <summary>Ends the loop after the work already posted.</summary>
+        public void Stop()
+        {
+            httpListener.Dispose();
+            Post(() => stopped = true);
+        }
+
         void Change(Action change)
         {
             lock (gate)
@@ -124,7 +132,7 @@ namespace Rendator.Phone
         void Run()
         {
             SynchronizationContext.SetSynchronizationContext(new MainLoopContext(this));
-            while (true)
+            while (!stopped)
             {
                 Action action;
                 lock (gate)

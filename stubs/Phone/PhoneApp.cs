@@ -87,6 +87,7 @@ namespace Rendator.Phone
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlowDirection(FlowDirection.LeftToRight);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
+            Ticker.SetDefault(null);
             Loop.Animating = () => (Ticker.Default as PhoneTicker)?.IsRunning == true;
 
             // The platform services the app gets through DependencyService.
@@ -206,10 +207,11 @@ namespace Rendator.Phone
             return screen;
         }
 
-        /// <summary>Stops the token refresh and the server stand-in.</summary>
+        /// <summary>Stops the token refresh, the main loop and the server stand-in.</summary>
         public void Stop()
         {
             refreshTokenTask.Stop();
+            Loop.Stop();
             Server?.Stop();
         }
     }

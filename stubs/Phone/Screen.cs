@@ -125,7 +125,8 @@ namespace Rendator.Phone
                 return "(no page)";
             text.AppendLine("== " + (top.Title ?? top.GetType().Name) + " ==");
             var pages = VisiblePages();
-            foreach (var page in pages.Take(pages.IndexOf(top) + 1))
+            var toolbarPages = NavigationPage.GetHasNavigationBar(top) ? pages.Take(pages.IndexOf(top) + 1) : new Page[0];
+            foreach (var page in toolbarPages)
             {
                 foreach (var item in page.ToolbarItems)
                     Add(item, item.Order == ToolbarItemOrder.Secondary ? "more" : "tool", item.Text, ((IMenuItemController)item).Activate);
@@ -153,8 +154,12 @@ namespace Rendator.Phone
         void Add(Element element, string kind, string value, Action tap)
         {
             targets.Add((element, tap));
-            var disabled = element is VisualElement v && !v.IsEnabled || element is MenuItem m && !m.IsEnabled || element is Cell c && !c.IsEnabled;
-            text.AppendLine($"{indent}[{targets.Count}] {kind} {Line(value)}{(disabled ? " (disabled)" : string.Empty)}");
+            text.AppendLine($"{indent}[{targets.Count}] {kind} {Line(value)}{(Disabled(element) ? " (disabled)" : string.Empty)}".TrimEnd());
+        }
+
+        static bool Disabled(Element element)
+        {
+            return element is VisualElement v && !v.IsEnabled || element is MenuItem m && !m.IsEnabled || element is Cell c && !c.IsEnabled;
         }
 
         static string Line(string value)
@@ -353,7 +358,7 @@ namespace Rendator.Phone
             }
             var target = targets[number - 1];
             var element = target.Element;
-            if (element is VisualElement visual && !visual.IsEnabled || element is MenuItem item && !item.IsEnabled || element is Cell cell && !cell.IsEnabled)
+            if (Disabled(element))
             {
                 print("? element " + number + " is disabled");
                 return;
