@@ -6,16 +6,10 @@ namespace Rendator.Phone
     /// </summary>
     public class AnalyticsManager : IAnalyticsManager
     {
-        public void TrackAppPage(string pageNameToTrack)
-        {
-        }
+        public void TrackAppPage(string pageNameToTrack) { }
 
-        public void TrackAppEvent(string category, string eventToTrack)
-        {
-        }
+        public void TrackAppEvent(string category, string eventToTrack) { }
 
-        public void TrackAppException(string exceptionMessageToTrack, bool isFatalException)
-        {
-        }
+        public void TrackAppException(string exceptionMessageToTrack, bool isFatalException) { }
     }
 }

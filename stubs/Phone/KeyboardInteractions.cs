@@ -6,8 +6,6 @@ namespace Rendator.Phone
     /// </summary>
     public class KeyboardInteractions : IKeyboardInteractions
     {
-        public void HideKeyboard()
-        {
-        }
+        public void HideKeyboard() { }
     }
 }

@@ -8,9 +8,6 @@ namespace Rendator.Phone
     /// </summary>
     public class Localize : ILocalize
     {
-        public CultureInfo GetCurrentCultureInfo()
-        {
-            return new CultureInfo("en-US");
-        }
+        public CultureInfo GetCurrentCultureInfo() => new CultureInfo("en-US");
     }
 }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace Rendator.Phone
 {
@@ -69,21 +70,13 @@ namespace Rendator.Phone
         {
             if (IsMainThread)
                 return function();
-            T result = default(T);
-            Exception error = null;
-            using (var done = new ManualResetEventSlim())
+            var result = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Post(() =>
             {
-                Post(() =>
-                {
-                    try { result = function(); }
-                    catch (Exception e) { error = e; }
-                    finally { done.Set(); }
-                });
-                done.Wait();
-            }
-            if (error != null)
-                throw new AggregateException(error);
-            return result;
+                try { result.SetResult(function()); }
+                catch (Exception e) { result.SetException(e); }
+            });
+            return result.Task.GetAwaiter().GetResult();
         }
 
         public void OperationStarted() => Change(() => pendingOperations++);

@@ -1,6 +1,5 @@
 // Stands in for the phone's main-thread synchronization context: `await` on the UI thread comes
 // back to the UI thread, as it does on Android.
-using System;
 using System.Threading;
 
 namespace Rendator.Phone
@@ -17,29 +16,14 @@ namespace Rendator.Phone
             this.loop = loop;
         }
 
-        public override void Post(SendOrPostCallback callback, object state)
-        {
-            loop.Post(() => callback(state));
-        }
+        public override void Post(SendOrPostCallback callback, object state) => loop.Post(() => callback(state));
 
-        public override void Send(SendOrPostCallback callback, object state)
-        {
-            loop.Invoke<object>(() => { callback(state); return null; });
-        }
+        public override void Send(SendOrPostCallback callback, object state) => loop.Invoke<object>(() => { callback(state); return null; });
 
-        public override void OperationStarted()
-        {
-            loop.OperationStarted();
-        }
+        public override void OperationStarted() => loop.OperationStarted();
 
-        public override void OperationCompleted()
-        {
-            loop.OperationCompleted();
-        }
+        public override void OperationCompleted() => loop.OperationCompleted();
 
-        public override SynchronizationContext CreateCopy()
-        {
-            return this;
-        }
+        public override SynchronizationContext CreateCopy() => this;
     }
 }

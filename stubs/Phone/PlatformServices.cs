@@ -1,7 +1,6 @@
 // Stands in for Xamarin.Forms' Android platform services (what Forms.Init sets up on a phone):
 // the main thread, timers, opening links, sizes and colours, with nothing drawn.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -20,7 +19,6 @@ namespace Rendator.Phone
     {
         readonly MainLoop loop;
         readonly Action<string> print;
-        readonly HashSet<Timer> timers = new HashSet<Timer>();
 
         public PlatformServices(MainLoop loop, Action<string> print)
         {
@@ -34,31 +32,15 @@ namespace Rendator.Phone
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        public void BeginInvokeOnMainThread(Action action)
-        {
-            loop.Post(action);
-        }
+        public void BeginInvokeOnMainThread(Action action) => loop.Post(action);
 
-        public Ticker CreateTicker()
-        {
-            return new PhoneTicker(loop);
-        }
+        public Ticker CreateTicker() => new PhoneTicker(loop);
 
-        public Assembly[] GetAssemblies()
-        {
-            return AppDomain.CurrentDomain.GetAssemblies();
-        }
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
-        public string GetHash(string input)
-        {
-            return GetMD5Hash(input);
-        }
+        public string GetHash(string input) => GetMD5Hash(input);
 
-        public string GetMD5Hash(string input)
-        {
-            var hash = MD5.HashData(Encoding.UTF8.GetBytes(input));
-            return BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant();
-        }
+        public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
 
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
         {
@@ -73,65 +55,34 @@ namespace Rendator.Phone
             }
         }
 
-        public Color GetNamedColor(string name)
-        {
-            return Color.Default;
-        }
+        public Color GetNamedColor(string name) => Color.Default;
 
-        /// <summary>
-        /// Images are not drawn here, so nothing is downloaded for them.
-        /// </summary>
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-        {
-            return Task.FromResult<Stream>(new MemoryStream());
-        }
+        /// <summary>Images are not drawn here, so nothing is downloaded for them.</summary>
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Task.FromResult<Stream>(new MemoryStream());
 
-        /// <summary>
-        /// Only Application.Properties would use it, and the app keeps nothing there.
-        /// </summary>
-        public IIsolatedStorageFile GetUserStoreForApplication()
-        {
-            throw new NotSupportedException("The phone stand-in has no isolated storage.");
-        }
+        /// <summary>Only Application.Properties would use it, and the app keeps nothing there.</summary>
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("The phone stand-in has no isolated storage.");
 
-        /// <summary>
-        /// The phone would open the browser; here the link is printed.
-        /// </summary>
-        public void OpenUriAction(Uri uri)
-        {
-            print("OPEN URL " + uri);
-        }
+        /// <summary>The phone would open the browser; here the link is printed.</summary>
+        public void OpenUriAction(Uri uri) => print("OPEN URL " + uri);
 
+        /// <summary>Calls back on the main thread after each interval while the callback returns true.</summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
             timer = new Timer(_ => loop.Post(() =>
             {
                 if (callback())
-                {
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
-                }
                 else
-                {
-                    lock (timers) timers.Remove(timer);
                     timer.Dispose();
-                }
             }));
-            lock (timers) timers.Add(timer);
             timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
-        public void QuitApplication()
-        {
-            print("APP CLOSED");
-        }
+        public void QuitApplication() => print("APP CLOSED");
 
-        /// <summary>
-        /// Nothing is measured: every native view asks for the same small size.
-        /// </summary>
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
-        {
-            return new SizeRequest(new Size(100, 20));
-        }
+        /// <summary>Nothing is measured: every native view asks for the same small size.</summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
     }
 }

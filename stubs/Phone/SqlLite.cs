@@ -17,9 +17,6 @@ namespace Rendator.Phone
             path = Path.Combine(dataFolder, "rendator.db3");
         }
 
-        public SQLiteConnection GetConnection()
-        {
-            return new SQLiteConnection(path);
-        }
+        public SQLiteConnection GetConnection() => new SQLiteConnection(path);
     }
 }

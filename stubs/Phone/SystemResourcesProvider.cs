@@ -9,9 +9,6 @@ namespace Rendator.Phone
     /// </summary>
     public class SystemResourcesProvider : ISystemResourcesProvider
     {
-        public IResourceDictionary GetSystemResources()
-        {
-            return new ResourceDictionary();
-        }
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
     }
 }
