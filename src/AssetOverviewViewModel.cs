@@ -208,7 +208,7 @@ namespace Rendator
         {
             get
             {
-                return Resources.AppResources.OPERATIONS + " (" + AssetDetail.ScheduledOperationsCount + ")";
+                return Resources.AppResources.OPERATIONS + " (" + AssetDetail?.ScheduledOperationsCount + ")";
             }
             set
             {
@@ -222,7 +222,7 @@ namespace Rendator
         {
             get
             {
-                return Resources.AppResources.CAMPAIGNS + " (" + AssetDetail.Campaigns.Count + ")";
+                return Resources.AppResources.CAMPAIGNS + " (" + AssetDetail?.Campaigns.Count + ")";
             }
             set
             {
