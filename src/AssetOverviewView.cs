@@ -17,9 +17,9 @@ namespace Rendator
             // BindingContext is set before InitializeComponent so the XAML bindings resolve
             // against this view model from the start.
             BindingContext = viewModel;
-            InitalizeListeners();
             InitializeComponent();
             _selectedAsset = selectedAsset;
+            InitalizeListeners();
             AddUpdateAssetButton();
 
         }

@@ -3,20 +3,52 @@ using System.Windows.Input;
 namespace Rendator
 {
     /// <summary>
-    /// Base of the asset pages' view models: the commands of the asset menu.
+    /// Base of the asset pages' view models: the commands of the asset menu. The page sets them after
+    /// the page sets them after its bindings are made, so each change is announced.
     /// </summary>
     public class BaseAssetViewModel : BaseViewModel
     {
-        public ICommand QRCodeItemCommand { get; set; }
+        ICommand qRCodeItemCommand;
+        ICommand serviceHistoryItemCommand;
+        ICommand warrantyItemCommand;
+        ICommand newServiceRequestCommand;
+        ICommand diagonsticsCommand;
+        ICommand activeCasesCommand;
 
-        public ICommand ServiceHistoryItemCommand { get; set; }
+        public ICommand QRCodeItemCommand
+        {
+            get { return qRCodeItemCommand; }
+            set { qRCodeItemCommand = value; OnPropertyChanged(); }
+        }
 
-        public ICommand WarrantyItemCommand { get; set; }
+        public ICommand ServiceHistoryItemCommand
+        {
+            get { return serviceHistoryItemCommand; }
+            set { serviceHistoryItemCommand = value; OnPropertyChanged(); }
+        }
 
-        public ICommand NewServiceRequestCommand { get; set; }
+        public ICommand WarrantyItemCommand
+        {
+            get { return warrantyItemCommand; }
+            set { warrantyItemCommand = value; OnPropertyChanged(); }
+        }
 
-        public ICommand DiagonsticsCommand { get; set; }
+        public ICommand NewServiceRequestCommand
+        {
+            get { return newServiceRequestCommand; }
+            set { newServiceRequestCommand = value; OnPropertyChanged(); }
+        }
 
-        public ICommand ActiveCasesCommand { get; set; }
+        public ICommand DiagonsticsCommand
+        {
+            get { return diagonsticsCommand; }
+            set { diagonsticsCommand = value; OnPropertyChanged(); }
+        }
+
+        public ICommand ActiveCasesCommand
+        {
+            get { return activeCasesCommand; }
+            set { activeCasesCommand = value; OnPropertyChanged(); }
+        }
     }
 }
