@@ -3,8 +3,8 @@ using System.Windows.Input;
 namespace Rendator
 {
     /// <summary>
-    /// Base of the asset pages' view models: the commands of the asset menu. The page sets them after
-    /// the page sets them after its bindings are made, so each change is announced.
+    /// Base of the asset pages' view models: the commands of the asset menu. A page may set
+    /// them after its bindings are made, so each change is announced.
     /// </summary>
     public class BaseAssetViewModel : BaseViewModel
     {

@@ -3,8 +3,8 @@ using System.Windows.Input;
 namespace Rendator
 {
     /// <summary>
-    /// Base of the case pages' view models: the commands of the case menu. The page sets them after
-    /// the page sets them after its bindings are made, so each change is announced.
+    /// Base of the case pages' view models: the commands of the case menu. A page may set
+    /// them after its bindings are made, so each change is announced.
     /// </summary>
     public class BaseCaseViewModel : BaseViewModel
     {
