@@ -125,7 +125,7 @@ namespace Rendator.Phone
                 return "(no page)";
             text.AppendLine("== " + (top.Title ?? top.GetType().Name) + " ==");
             var pages = VisiblePages();
-            var toolbarPages = NavigationPage.GetHasNavigationBar(top) ? pages.Take(pages.IndexOf(top) + 1) : new Page[0];
+            var toolbarPages = top is PopupPage || !NavigationPage.GetHasNavigationBar(top) ? new Page[0] : pages.Take(pages.IndexOf(top) + 1);
             foreach (var page in toolbarPages)
             {
                 foreach (var item in page.ToolbarItems)
@@ -159,7 +159,7 @@ namespace Rendator.Phone
 
         static bool Disabled(Element element)
         {
-            return element is VisualElement v && !v.IsEnabled || element is MenuItem m && !m.IsEnabled || element is Cell c && !c.IsEnabled;
+            return element is VisualElement v && (!v.IsEnabled || v.InputTransparent) || element is MenuItem m && !m.IsEnabled || element is Cell c && !c.IsEnabled;
         }
 
         static string Line(string value)
