@@ -174,7 +174,7 @@ namespace Rendator.Phone
 
         /// <summary>
         /// One line per visible element in tree order. Inside a tappable area or a list row the
-        /// labels are part of its line, so only the controls inside get lines of their own.
+        /// labels are part of its line, so only what can be touched inside gets a line of its own.
         /// </summary>
         void Walk(Element element, bool inTappable)
         {
@@ -218,7 +218,7 @@ namespace Rendator.Phone
                         text.AppendLine(indent + "(loading)");
                     return;
             }
-            if (!inTappable && element is View view && Taps(view).Any())
+            if (element is View view && Taps(view).Any())
             {
                 var texts = Texts(view).ToList();
                 if (texts.Count == 0 && view is Image image)
