@@ -54,7 +54,7 @@ namespace Rendator
             Entry.TextChanged += (sender, e) =>
             {
                 Text = e.NewTextValue;
-                isError = false;
+                HideErrorMessage();
                 OnEntryTextChanged();
             };
             Entry.Completed += (sender, e) => OnEntryCompleted();

@@ -90,7 +90,18 @@ namespace Rendator.Phone
             {
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
+                foreach (var map in Maps(page))
+                    map.MarkerSelector = map.MarkerSelector ?? new MapRenderer(map);
             }
+        }
+
+        static IEnumerable<TPMap> Maps(Element element)
+        {
+            if (element is TPMap map)
+                yield return map;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                foreach (var childMap in Maps(child))
+                    yield return childMap;
         }
 
         /// <summary>The page the user sees: the top popup, the open menu, or the current page.</summary>
@@ -212,6 +223,10 @@ namespace Rendator.Phone
                     return;
                 case ListView listView:
                     WalkList(listView);
+                    return;
+                case TPMap map:
+                    foreach (var pin in map.CustomPins ?? new List<CustomPin>())
+                        Add(map, "pin", pin.Pin?.Label ?? pin.Title, () => map.OnMarkerClick(pin));
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
