@@ -13,6 +13,14 @@ namespace Rendator
             HasShadow = false;
             Editor = new TPEditor();
             Editor.TextChanged += (sender, e) => Text = e.NewTextValue;
+            // The frame's enabled state is the editor's: a disabled frame does not stop typing.
+            PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(IsEnabled))
+                {
+                    Editor.IsEnabled = IsEnabled;
+                }
+            };
             Content = Editor;
         }
 
