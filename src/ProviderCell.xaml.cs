@@ -49,8 +49,16 @@ namespace Rendator
             Listener?.onActiveCasesClicked(BindingContext as ServiceProvider, sender);
         }
 
+        /// <summary>
+        /// Dials the provider's phone, then tells the listener.
+        /// </summary>
         void OnPhoneNumberClicked(object sender, EventArgs e)
         {
+            var provider = BindingContext as ServiceProvider;
+            if (!string.IsNullOrEmpty(provider?.Phone))
+            {
+                Device.OpenUri(new Uri("tel:" + provider.Phone));
+            }
             Listener?.onPhoneNumberClicked(sender);
         }
     }
