@@ -63,7 +63,7 @@ namespace Rendator
 
 		public void OnCustomEntryTextChanged(TPEntry entry){
 			// The type check is exact, so subclasses of SearchFilter are ignored.
-			if (BindingContext.GetType () == typeof(SearchFilter)) {
+			if (BindingContext?.GetType () == typeof(SearchFilter)) {
 				(BindingContext as SearchFilter).Address = entry.Text;
 			}
 		}

@@ -76,7 +76,7 @@ namespace Rendator
 				// A location filter without an address stops the apply. That filter is opened for
 				// input, "ProviderFilterSearch" subscribers are notified and the map is not
 				// opened. Filters earlier in the list have already been applied by then.
-				if (filter.IsLocationType && filter.Address.Equals(string.Empty))
+				if (filter.IsLocationType && string.IsNullOrEmpty(filter.Address))
 				{
                     if (!filter.IsOpened)
                     {
@@ -117,12 +117,14 @@ namespace Rendator
         async void OpenServiceProviderMapView(object sender, bool isApplied)
         {
 
-            // The snapshot is rebuilt for a plain list view or when none exists yet; an applied
-            // search reuses the earlier snapshot.
-            if (!isApplied || selectedItems == null)
+            // The snapshot is rebuilt for an applied search or when none exists yet; a plain list
+            // view reuses the last applied snapshot.
+            if (isApplied || selectedItems == null)
             {
                 selectedItems = viewModel.Items.Select(x=> new SearchFilter
                 {
+                    Filter = x.Filter,
+                    Items = x.Items,
                     Address = x.Address,
                     BackgroundColor = x.BackgroundColor,
                     Range = x.Range

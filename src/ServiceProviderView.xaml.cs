@@ -73,6 +73,7 @@ namespace Rendator {
 			{
 				caseHeader.IsVisible = false;
 				ToolbarItems.Clear();
+				shouldAddPageHeaderMenu = false;
 			}
 		}
 
@@ -137,7 +138,7 @@ namespace Rendator {
 		{
 			base.OnAppearing();
 			CaseCellHeader.Listener = this;
-			ProviderCell.Listener = iServiceProviderSelector;
+			ProviderCell.Listener = iServiceProviderSelector ?? this;
             setBlankIcon();
 		}
 		protected override void OnDisappearing() {
