@@ -286,7 +286,7 @@ namespace Rendator
         #region Session
 
         /// <summary>
-        /// Forgets the session (tokens, profile, pending push), stops the token refresh and shows
+        /// Forgets the session (tokens, stored profile, pending push), stops the token refresh and shows
         /// the login screen.
         /// </summary>
         public void OnLogOut()
@@ -297,7 +297,6 @@ namespace Rendator
             DeviceUtils.SetString("RPqHVwNHvUGX7z5v", string.Empty);
             DeviceUtils.SetString("push_object", string.Empty);
             MessagingCenter.Send(new RefreshTokenService.StopRefreshTokenTaskMessage(), "StopRefreshTokenTaskMessage");
-            App.LoggedInUser = new User();
             App.CurrentApp.ShowLoginScreen();
         }
 
