@@ -101,6 +101,16 @@ namespace Rendator.Stubs
 			}
 		}
 
+		/// <summary>The status ("enable" or "disable") of the device the user with that login name registered last; null when none.</summary>
+		public string PushStatus(string username)
+		{
+			lock (store.Sync)
+			{
+				var user = store.Data.Users.FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase));
+				return user != null && store.Devices.TryGetValue(user.Id, out var list) ? (string)list.LastOrDefault()?["status"] : null;
+			}
+		}
+
 		public void Stop()
 		{
 			app.StopAsync().GetAwaiter().GetResult();
