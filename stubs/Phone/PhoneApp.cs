@@ -102,6 +102,8 @@ namespace Rendator.Phone
 
             DeviceUtils.SetOS("ANDROID");
             DeviceUtils.SetDeviceId("phone-stand-in");
+            // The push service's token, as the head stores it when the service hands one out.
+            DeviceUtils.SetDeviceToken("phone-stand-in-push-token");
             DeviceUtils.SetScreenWidth(PhoneDeviceInfo.Width);
             DeviceUtils.SetScreenHeight(PhoneDeviceInfo.Height);
             App.InitializeTheme(theme);
