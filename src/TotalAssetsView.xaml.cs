@@ -27,7 +27,7 @@ namespace Rendator
 
             // The globe map icon is shown only for the high-severity filter, compared
             // case-insensitively.
-            PageHeader.ShouldShowContentRight = filter.Title.Equals(AppResources.HIGH_SEVERITY, StringComparison.OrdinalIgnoreCase);
+            PageHeader.ShouldShowContentRight = filter.Title.Trim().Equals(AppResources.HIGH_SEVERITY.Trim(), StringComparison.OrdinalIgnoreCase);
             globeIcon.IsVisible = PageHeader.ShouldShowContentRight;
             AddTapGestureToPageHeader(PageHeader, listView, viewModel.Assets);
             intializeListener();

@@ -60,8 +60,8 @@ namespace Rendator
 			}
 			
 			entryUnitNumber.Unfocus();
-			// Empty text sends nothing and the dialog stays open.
-			if (!string.IsNullOrEmpty(entryUnitNumber.Text)) {
+			// Empty text shows the required message, sends nothing and the dialog stays open.
+			if (!entryUnitNumber.IsError) {
 				OnUpdateUnitNumber();
 			}
 		}
