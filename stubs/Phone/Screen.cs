@@ -197,7 +197,7 @@ namespace Rendator.Phone
                     WalkLabel(label, inTappable);
                     return;
                 case Button button:
-                    Add(button, "button", button.Text, ((IButtonController)button).SendClicked);
+                    Add(button, "button", string.IsNullOrEmpty(button.Text) ? button.ImageSource?.ToString() : button.Text, ((IButtonController)button).SendClicked);
                     return;
                 case Entry entry:
                     Add(entry, "entry", Field(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text, entry.Placeholder), null);
