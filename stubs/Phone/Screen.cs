@@ -273,17 +273,33 @@ namespace Rendator.Phone
             var rows = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
             for (var i = 0; i < rows.Count; i++)
             {
-                var cell = rows[i];
                 var index = i;
-                Add(cell, "row", CellText(cell), () => controller.NotifyRowTapped(index, cell));
-                indent = "    ";
-                foreach (var action in cell.ContextActions)
-                    Add(action, "action", action.Text, ((IMenuItemController)action).Activate);
-                if (cell is ViewCell viewCell)
-                    Walk(viewCell.View, true);
-                indent = string.Empty;
+                if (!listView.IsGroupingEnabled)
+                {
+                    WalkRow(rows[i], () => controller.NotifyRowTapped(index, rows[index]));
+                    continue;
+                }
+                text.AppendLine("-- " + CellText(rows[i]));
+                var group = rows.GetGroup(i);
+                for (var j = 0; j < group.Count; j++)
+                {
+                    var inGroup = j;
+                    WalkRow(group[j], () => controller.NotifyRowTapped(index, inGroup, group[inGroup]));
+                }
             }
             Walk(controller.FooterElement, false);
+        }
+
+        /// <summary>A list row with its context actions and what can be touched inside it.</summary>
+        void WalkRow(Cell cell, Action tap)
+        {
+            Add(cell, "row", CellText(cell), tap);
+            indent = "    ";
+            foreach (var action in cell.ContextActions)
+                Add(action, "action", action.Text, ((IMenuItemController)action).Activate);
+            if (cell is ViewCell viewCell)
+                Walk(viewCell.View, true);
+            indent = string.Empty;
         }
 
         static string CellText(Cell cell)
