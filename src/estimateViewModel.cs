@@ -151,12 +151,12 @@ namespace Rendator
 
             RO_PDFClicked = new Command(execute: () =>
             {
-                openPDF();
+                openPDF(EstimateEntity.PDFName);
             });
 
             Invoice_PDFClicked = new Command(execute: () =>
             {
-                openPDF();
+                openPDF(EstimateEntity.InvoicePDFName);
             });
         }
         #endregion
@@ -284,13 +284,13 @@ namespace Rendator
         /// Description : Open the pdf viewer
         /// Date        : 15-May 2016
         /// </summary>
-        private void openPDF()
+        private void openPDF(string url)
         {
             // Only a well-formed URL is passed to the device; anything else, including null, shows
             // the PDF path error.
-            if (UtilityHelper.IsUrlWellFormatted(EstimateEntity.PDFName))
+            if (UtilityHelper.IsUrlWellFormatted(url))
             {
-                Device.OpenUri(uri: new Uri(EstimateEntity.PDFName));
+                Device.OpenUri(uri: new Uri(url));
             }
             else
             {
