@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
@@ -42,7 +43,7 @@ namespace Rendator.Tests
         /// <summary>Taps the first element whose line matches the pattern after its number.</summary>
         string TapLine(string pattern)
         {
-            var match = System.Text.RegularExpressions.Regex.Match(Screen, @"\[(\d+)\] " + pattern, System.Text.RegularExpressions.RegexOptions.Multiline);
+            var match = Regex.Match(Screen, @"\[(\d+)\] " + pattern, RegexOptions.Multiline);
             Assert.True(match.Success, "no " + pattern + " on the screen:\n" + Screen);
             return Do("tap " + match.Groups[1].Value);
         }
