@@ -509,6 +509,8 @@ namespace Rendator
 		// ETRDate keeps its previous or default value when "etr" is missing.
 		if (!string.IsNullOrEmpty(ParseUtils.StringValue (input, "etr")))
 			ETRDate = ParseUtils.StringValue (input, "etr").ToLocalDateTime ();
+		if (!string.IsNullOrEmpty(ParseUtils.StringValue (input, "requestedAt")))
+			RequestedAtDate = ParseUtils.StringValue (input, "requestedAt").ToLocalDateTime ();
 
 		var requestStatus = string.Empty;
 		if (!input ["requestStatus"].IsNullOrEmpty ()) {

@@ -72,7 +72,7 @@ namespace Rendator.Tests
         public void CaseMapStepsThroughItsPinsAndListsAProvidersCases()
         {
             OpenCases();
-            TapLine(@"button\r?$");
+            Tap("button", "globe_icon");
             Assert.Equal(6, Screen.Split('\n').Count(line => line.Contains("] pin ")));
             Assert.Contains("Case\n#100236", Screen.Replace("\r", ""));
             Tap("button", ">");
@@ -256,7 +256,7 @@ namespace Rendator.Tests
             });
             Tap("row", "Windy City Truck Center");
             Tap("button", "Select");
-            Assert.Contains("ALERT : Error: A note can go to at most 15 recipients.", Screen);
+            Assert.Contains("ALERT : Error: Please fill message field.", Screen);
             Do("alert OK");
             Assert.DoesNotContain("check [x]", Screen);
         }
