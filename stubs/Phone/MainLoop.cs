@@ -15,7 +15,7 @@ namespace Rendator.Phone
     /// </summary>
     public class MainLoop
     {
-        static readonly TimeSpan QuietPeriod = TimeSpan.FromMilliseconds(80);
+        static readonly TimeSpan QuietPeriod = TimeSpan.FromMilliseconds(100);
 
         readonly object gate = new object();
         readonly Queue<Action> queue = new Queue<Action>();
