@@ -154,7 +154,7 @@ namespace Rendator
             }
             // The first item is treated as the location filter; an empty address or range leaves
             // that key out.
-            if (selectedItems[0].Address != string.Empty)
+            if (!string.IsNullOrEmpty(selectedItems[0].Address))
             {
                 features["location"] = selectedItems[0].Address;
             }

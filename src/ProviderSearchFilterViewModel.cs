@@ -137,6 +137,7 @@ namespace Rendator
 		{
 			Address = SelectedRange = string.Empty;
 			ProviderSearchFilterCell.SelectedRange = string.Empty;
+			ProviderSearchFilterCell.selectedIndex = -1;
 			foreach (SearchFilter filter in Items) {
 				// Passing true clears default picks too, so the network brand is not selected
 				// again.
