@@ -473,7 +473,8 @@ namespace Rendator.Stubs
 		/// <summary>
 		/// Filters by each search-filter category sent (a provider matches when it offers any of
 		/// the comma-joined options), then by location and radius (miles) nearest first.
-		/// An unknown location answers 500, which the app shows as "no providers for location".
+		/// An unknown location, or a search (paged) that finds no provider, answers 500, which the
+		/// app shows as "no providers for location"; the unpaged lookup by position answers [].
 		/// </summary>
 		Reply Providers(Call c)
 		{
@@ -501,6 +502,8 @@ namespace Rendator.Stubs
 			}
 			else
 				list = list.OrderBy(p => p.CompanyName, StringComparer.OrdinalIgnoreCase);
+			if (c.Query("page") != null && !list.Any())
+				return Reply.Fail(500, "No service providers found");
 			return c.Page(list, p => views.Provider(p, origin));
 		}
 		#endregion
