@@ -1,0 +1,148 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Rendator.Tests
+{
+    /// <summary>
+    /// The jobs of a new service request and of the provider search, from the phone's screen:
+    /// the request form with its complaint and provider choice, the filter page, the provider
+    /// map, list and page, and the filters' query against the server stand-in.
+    /// </summary>
+    public class ProviderJobsTests : AppTest
+    {
+        /// <summary>Opens the new service request form of asset #6002, which has no active case.</summary>
+        void OpenRequestForm()
+        {
+            LogIn();
+            Tap("link", "Total Assets");
+            Do("tap " + (Number("row", "#6002") + 1));
+            Assert.Contains("== New Service Request ==", Screen);
+        }
+
+        void OpenProviderSearch()
+        {
+            LogIn();
+            Do("menu");
+            Tap("row", "Provider Search");
+        }
+
+        [Fact]
+        public void NewServiceRequestWithASearchedProviderShowsAmongTheAssetsActiveCases()
+        {
+            OpenRequestForm();
+            Tap("button", "Submit");
+            Assert.Contains("Error: Please describe your reason for repair", Screen);
+            Assert.DoesNotContain("LOADER", Screen);
+
+            Do("pick " + Number("picker", "(Reason for Repair)") + " 0");
+            Tap("button", "Select complaint");
+            Do("type " + Number("entry", "") + " brak");
+            Assert.Contains("row Brakes noisy", Screen);
+            Assert.DoesNotContain("row Air leak", Screen);
+            Tap("row", "Brakes noisy");
+            Assert.Contains("entry \"Brakes noisy\" (Complaint)", Screen);
+            Do("type " + Number("entry", "(Complaint Description)") + " Brakes squeal at low speed");
+            Do("type " + Number("entry", "(Notes)") + " Driver reports noise");
+
+            Tap("tap", "Other Service Provider");
+            Assert.Contains("✓ | Other Service Provider", Screen);
+            Tap("button", "Select provider");
+            Tap("button", "Apply");
+            Assert.Contains("tap Milwaukee Fleet Works", Screen);
+            Tap("button", "Service Providers");
+            Tap("row", "Milwaukee Fleet Works");
+            Assert.Contains("== SERVICE PROVIDER ==", Screen);
+            Tap("button", "Select provider");
+            Assert.Contains("entry \"MILWAUKEE FLEET WORKS\" (Provider)", Screen);
+
+            Tap("button", "Submit");
+            Assert.Contains("TOAST Thank you! Your service request has been sent.", Screen);
+            Do("tap " + (Number("row", "#6002") + 3));
+            Assert.Contains("== Service Request Overview ==", Screen);
+            Assert.Contains("Brakes squeal at low speed", Screen);
+            Assert.Contains("link Milwaukee Fleet Works", Screen);
+            Assert.Contains("Pending", Screen);
+        }
+
+        [Fact]
+        public void LeavingTheRequestFormWithUnsavedInputAsksFirst()
+        {
+            OpenRequestForm();
+            Do("type " + Number("entry", "(Complaint Description)") + " Oil leak");
+            Do("back");
+            Assert.Contains("ALERT Cancel Service Request", Screen);
+            Do("alert No");
+            Assert.Contains("entry \"Oil leak\" (Complaint Description)", Screen);
+
+            Do("menu");
+            Tap("row", "Dashboard");
+            Assert.Contains("ALERT Cancel Service Request", Screen);
+            Do("alert Yes");
+            Assert.Contains("== Dashboard ==", Screen);
+        }
+
+        [Fact]
+        public void ProviderSearchFromTheMenuShowsMapListAndProvider()
+        {
+            OpenProviderSearch();
+            Tap("button", "Clear All");
+            Assert.Contains("picker \"\" (Within mi)", Screen);
+            Do("type " + Number("entry", "(Address/Intersection)") + " Chicago");
+            Tap("button", "Apply");
+            Assert.Equal(22, Regex.Matches(Screen, @"\] pin ").Count);
+            Assert.Contains("tap Pilsen Fleet Service", Screen);
+
+            Tap("button", "Service Providers");
+            Assert.Contains("tap Service Providers | 22", Screen);
+            Assert.Equal(22, Regex.Matches(Screen, @"\] row ").Count);
+            Tap("row", "Rockford Diesel & Tire");
+            Assert.Contains("3600 N Main St , Rockford, IL 61103", Screen);
+            Assert.Contains("80.59", Screen);
+            Tap("button", "815-555-0250");
+            Assert.Contains("OPEN URL tel:815-555-0250", Screen);
+            Do("tap " + (Number("button", "815-555-0250") + 1));
+            Assert.Contains("SAT", Screen);
+
+            Do("back");
+            Tap("button", "Provider Search");
+            Do("type " + Number("entry", "(Address/Intersection)") + " Milwaukee");
+            Do("pick " + Number("picker", "(Within mi)") + " 0");
+            Tap("tap", "Network");
+            Tap("tap", "Rendator");
+            Tap("button", "Apply");
+            Assert.Contains("ALERT Provider Search: Error: Please select service provider.", Screen);
+        }
+
+        [Fact]
+        public async Task EachFilterReachesTheServerAndNarrowsTheResult()
+        {
+            OpenProviderSearch();
+            Do("type " + Number("entry", "(Address/Intersection)") + " Chicago");
+            Do("pick " + Number("picker", "(Within mi)") + " 0");
+            foreach (var (filter, option) in new[] { ("Network", "Rendator"), ("Services", "Brakes"), ("Payment Types", "Credit Card"), ("Tires", "Michelin") })
+            {
+                Tap("tap", filter);
+                Tap("tap", option);
+            }
+            Tap("button", "Apply");
+            Assert.Single(Regex.Matches(Screen, @"\] pin "));
+            Assert.Contains("tap Windy City Truck Center", Screen);
+
+            var query = OnMain(() => ((ServiceProviderListMapViewModel)((MasterDetailPage)Application.Current.MainPage)
+                .Detail.Navigation.NavigationStack.Last().BindingContext).QueryString);
+            var pairs = query.Split('&');
+            Assert.Equal(new[] { "Network=Rendator", "Services=Brakes", "Payment Types=Credit Card", "Tires=Michelin", "location=Chicago", "radius=10" }, pairs);
+            var service = new ServiceProvierService();
+            var listener = new RefreshTokenService();
+            Assert.Equal(1, (await service.GetAllServiceProvider(listener, query)).Data.Count);
+            foreach (var pair in pairs)
+            {
+                var wider = await service.GetAllServiceProvider(listener, string.Join("&", pairs.Where(p => p != pair)));
+                Assert.True(wider.Data.Count > 1, pair + " does not narrow the result");
+            }
+        }
+    }
+}
