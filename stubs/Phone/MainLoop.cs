@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -15,13 +16,13 @@ namespace Rendator.Phone
     /// </summary>
     public class MainLoop
     {
-        static readonly TimeSpan QuietPeriod = TimeSpan.FromMilliseconds(100);
+        static readonly TimeSpan QuietPeriod = TimeSpan.FromMilliseconds(80);
 
         readonly object gate = new object();
         readonly Queue<Action> queue = new Queue<Action>();
         readonly Thread thread;
         readonly Stopwatch clock = Stopwatch.StartNew();
-        readonly ActivityListener httpListener;
+        readonly HttpRequests httpListener;
         bool running;
         bool stopped;
         int pendingOperations;
@@ -30,15 +31,7 @@ namespace Rendator.Phone
 
         public MainLoop()
         {
-            // Every HttpClient call of the app is an activity of the "System.Net.Http" source.
-            httpListener = new ActivityListener
-            {
-                ShouldListenTo = source => source.Name == "System.Net.Http",
-                Sample = (ref ActivityCreationOptions<ActivityContext> options) => ActivitySamplingResult.PropagationData,
-                ActivityStarted = activity => Change(() => httpCalls++),
-                ActivityStopped = activity => Change(() => httpCalls--)
-            };
-            ActivitySource.AddActivityListener(httpListener);
+            httpListener = new HttpRequests(change => Change(() => httpCalls += change));
             thread = new Thread(Run) { IsBackground = true, Name = "main" };
             thread.Start();
         }
@@ -145,6 +138,34 @@ namespace Rendator.Phone
                     Crashed?.Invoke(e);
                 }
                 Change(() => { running = false; Processed++; });
+            }
+        }
+
+        /// <summary>
+        /// Counts the HttpClient requests of the process from their start until their reply's
+        /// body has been read (the "System.Net.Http" event source's RequestStart and RequestStop).
+        /// </summary>
+        class HttpRequests : EventListener
+        {
+            readonly Action<int> change;
+
+            public HttpRequests(Action<int> change)
+            {
+                this.change = change;
+            }
+
+            protected override void OnEventSourceCreated(EventSource source)
+            {
+                if (source.Name == "System.Net.Http")
+                    EnableEvents(source, EventLevel.Informational);
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                if (e.EventName == "RequestStart")
+                    change?.Invoke(1);
+                else if (e.EventName == "RequestStop")
+                    change?.Invoke(-1);
             }
         }
     }
