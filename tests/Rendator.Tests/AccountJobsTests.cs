@@ -127,7 +127,9 @@ namespace Rendator.Tests
             var profile = (await new ProfileService().GetData(listener)).Data;
             Assert.Equal(new[] { "Danielle", "Whitford", "Fleet Director", "GL Freight Co", "312-555-0199", "danielle@glfreight.example" },
                 new[] { profile.FirstName, profile.LastName, profile.JobTitle, profile.Company, profile.Phone, profile.Email });
-            OpenMenu("Settings");
+            Do("menu");
+            Assert.Contains("== Rendator ==\nDanielle Whitford", Screen.Replace("\r", ""));
+            Tap("row", "Settings");
             OpenMenu("Profile");
             Assert.Contains("Danielle Whitford", Screen);
         }
