@@ -1,3 +1,4 @@
+// Part of the backend server stand-in (see StubServer.cs): the OAuth tokens it issues and checks.
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;

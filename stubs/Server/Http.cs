@@ -1,3 +1,4 @@
+// Part of the backend server stand-in (see StubServer.cs): replies and reading requests.
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;

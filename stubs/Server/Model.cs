@@ -1,3 +1,4 @@
+// Part of the backend server stand-in (see StubServer.cs): the records of seed.json.
 using System.Text.Json.Serialization;
 
 // The fields are filled by the JSON deserializer.

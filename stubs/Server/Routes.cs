@@ -1,3 +1,4 @@
+// Part of the backend server stand-in (see StubServer.cs): every endpoint the app calls.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;

@@ -1,3 +1,4 @@
+// Part of the backend server stand-in (see StubServer.cs): its in-memory data.
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;

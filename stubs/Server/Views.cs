@@ -1,9 +1,10 @@
+// Part of the backend server stand-in (see StubServer.cs): store records as the JSON the app reads.
 using System.Text.Json.Nodes;
 
 namespace Rendator.Stubs
 {
 	/// <summary>
-	/// Turns store records into the JSON the app's parsers read (Asset.cs, Case.2.cs,
+	/// Turns store records into the JSON the app's parsers read (Asset.cs, Case.cs,
 	/// ServiceProvider.cs, Note.cs, Diagnostic.cs, Warranty.cs, Opeartion.cs, ProfileModel.cs, the
 	/// Message class): camelCase keys, ISO-8601 UTC dates, numbers as numbers.
 	/// </summary>
