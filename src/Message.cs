@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json.Linq;
 
 namespace Rendator
@@ -22,8 +21,6 @@ namespace Rendator
         /// The default, CASE, opens the case.
         /// </summary>
         public Enum.NavigateTo HandleNavigation { get; set; }
-
-        public bool IsUnread => "unread".Equals(Status, StringComparison.OrdinalIgnoreCase);
 
         public void Parse(JToken input)
         {

@@ -57,19 +57,13 @@ namespace Rendator
         }
 
         /// <summary>
-        /// Reads the stored profile JSON.
+        /// Reads the stored profile JSON, as ProfileModel reads the profile reply.
         /// </summary>
         public void Parse(string json)
         {
-            var profile = JObject.Parse(json);
-            FirstName = ParseUtils.StringValue(profile, "firstName");
-            LastName = ParseUtils.StringValue(profile, "lastName");
-            Title = ParseUtils.StringValue(profile, "jobTitle");
-            Company = ParseUtils.StringValue(profile, "companyName");
-            PhoneNumber = ParseUtils.StringValue(profile, "phone");
-            Email = ParseUtils.StringValue(profile, "email");
-            EmailAllowed = !profile["emailAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(profile, "emailAllowed");
-            SmsAllowed = !profile["smsAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(profile, "smsAllowed");
+            var profile = new ProfileModel();
+            profile.Set(json);
+            Set(profile);
         }
 
         public void Set(ProfileModel profile)

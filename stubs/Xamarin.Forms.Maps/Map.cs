@@ -32,8 +32,6 @@ namespace Xamarin.Forms.Maps
 
         public double Meters { get; }
 
-        public double Miles => Meters / MetersPerMile;
-
         public static Distance FromMiles(double miles)
         {
             return new Distance(miles * MetersPerMile);

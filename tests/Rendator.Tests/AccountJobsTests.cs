@@ -20,12 +20,6 @@ namespace Rendator.Tests
         Page CurrentPage() =>
             OnMain(() => ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage);
 
-        void OpenMenu(string entry)
-        {
-            Do("menu");
-            Tap("row", entry);
-        }
-
         /// <summary>Taps the switch on the line after the label.</summary>
         void Toggle(string label)
         {

@@ -65,6 +65,13 @@ namespace Rendator.Tests
             return Do("tap " + Number(kind, text));
         }
 
+        /// <summary>Opens the main menu and chooses the entry.</summary>
+        protected string OpenMenu(string entry)
+        {
+            Do("menu");
+            return Tap("row", entry);
+        }
+
         /// <summary>
         /// The number of the first element of the kind whose line contains the text.
         /// </summary>

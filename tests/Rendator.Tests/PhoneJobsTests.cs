@@ -67,8 +67,7 @@ namespace Rendator.Tests
             Tap("button", "SKIP");
             Assert.Contains("== Dashboard ==", Screen);
 
-            Do("menu");
-            Tap("row", "About");
+            OpenMenu("About");
             Tap("link", "App Tutorial");
             Assert.Contains("== App Tutorial ==", Screen);
             Tap("button", "SKIP");
@@ -82,8 +81,7 @@ namespace Rendator.Tests
             var pages = new[] { ("Messages", "== Messages =="), ("Alerts", "== Alerts =="), ("Events", "== Events =="), ("Provider Search", "Location"), ("Profile", "Dana Whitfield"), ("Settings", "== Settings =="), ("About", "== About =="), ("Dashboard", "== Dashboard ==") };
             foreach (var (entry, shown) in pages)
             {
-                Do("menu");
-                Tap("row", entry);
+                OpenMenu(entry);
                 Assert.Contains(shown, Screen);
             }
         }
@@ -92,8 +90,7 @@ namespace Rendator.Tests
         public void LogOutReturnsToLoginAndForgetsTheSession()
         {
             LogIn();
-            Do("menu");
-            Tap("row", "Logout");
+            OpenMenu("Logout");
             Assert.Contains("== Login ==", Screen);
             Assert.Contains("== Login ==", Start().Show());
         }

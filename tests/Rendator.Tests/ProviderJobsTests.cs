@@ -25,8 +25,7 @@ namespace Rendator.Tests
         void OpenProviderSearch()
         {
             LogIn();
-            Do("menu");
-            Tap("row", "Provider Search");
+            OpenMenu("Provider Search");
         }
 
         [Fact]
@@ -77,8 +76,7 @@ namespace Rendator.Tests
             Do("alert No");
             Assert.Contains("entry \"Oil leak\" (Complaint Description)", Screen);
 
-            Do("menu");
-            Tap("row", "Dashboard");
+            OpenMenu("Dashboard");
             Assert.Contains("ALERT Cancel Service Request", Screen);
             Do("alert Yes");
             Assert.Contains("== Dashboard ==", Screen);
