@@ -13,6 +13,7 @@ namespace Rendator
     {
         readonly ObservableCollection<MasterPageItem> menuItems;
         readonly MasterPageItem messagesItem;
+        TPNavigationPage dashboardPage;
 
         public MainPage()
         {
@@ -54,6 +55,12 @@ namespace Rendator
             };
             ShowPage(typeof(DashboardView));
 
+            // The one dashboard opens a tapped push, so it is brought on screen first.
+            MessagingCenter.Subscribe<App, Message>(this, "push_navigate", (sender, notification) =>
+            {
+                if (Detail != dashboardPage)
+                    ShowPage(typeof(DashboardView));
+            });
             MessagingCenter.Subscribe<DashboardViewModel, UnReadMessages>(this, "ShouldUpdateMessagesIcon", (sender, unread) =>
             {
                 messagesItem.Title = unread.TotalUnReadCount > 0
@@ -83,7 +90,8 @@ namespace Rendator
         }
 
         /// <summary>
-        /// Shows a new page of the type as the detail, and marks its menu entry.
+        /// Shows a new page of the type as the detail, and marks its menu entry. The dashboard is
+        /// made once; it comes back at its root and refreshes its counts.
         /// </summary>
         public void ShowPage(Type pageType)
         {
@@ -91,9 +99,19 @@ namespace Rendator
             {
                 menuItem.IsSelected = menuItem.TargetType == pageType;
             }
+            if (pageType == typeof(DashboardView) && dashboardPage != null)
+            {
+                dashboardPage.PopToRootAsync(false);
+                DashboardView.isDirty = true;
+                Detail = dashboardPage;
+                IsPresented = false;
+                return;
+            }
             var navigationPage = new TPNavigationPage();
             navigationPage.PushAsync((Page)Activator.CreateInstance(pageType));
             Detail = navigationPage;
+            if (pageType == typeof(DashboardView))
+                dashboardPage = navigationPage;
             IsPresented = false;
         }
     }

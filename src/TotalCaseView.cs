@@ -21,6 +21,8 @@ namespace Rendator
             InitializeComponent();
             viewModel = new TotalCasesViewModel(new CaseService(), filter);
             IsComingFromCasesMapList = false;
+            // This list loads itself, so its first appearance does not refresh it again.
+            ShouldRefreshCaseList = false;
             intialize(filter);
         }
 
@@ -167,8 +169,8 @@ namespace Rendator
             }
 
             // The refresh flag is static and shared by every instance. After this appearance it is
-            // armed only when the page was built from a map case list, so the next appearance
-            // refreshes only in that case.
+            // armed only when the last list built came from a map case list, so the list the user
+            // returns to refreshes only in that case.
             ShouldRefreshCaseList = IsComingFromCasesMapList;
         }
 

@@ -86,6 +86,14 @@ namespace Rendator.Tests
             Tap("button", "Active Cases");
             Assert.Contains("Total Cases | 4", Screen);
             Assert.All(new[] { "#100231", "#100233", "#100234", "#4022" }, id => Assert.Contains(id, Screen));
+
+            // A list opened afterwards for a filter shows each case once.
+            Do("back");
+            Do("back");
+            Do("back");
+            Tap("row", "Downtime > 2 days");
+            Assert.Contains("Downtime > 2 days | 3", Screen);
+            Assert.Equal(3, Screen.Split('\n').Count(line => line.Contains("] row ")));
         }
 
         [Fact]

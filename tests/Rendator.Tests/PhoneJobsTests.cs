@@ -99,12 +99,15 @@ namespace Rendator.Tests
         public void PushNotificationOpensWhatItPointsAt()
         {
             LogIn();
-            var screens = new[] { ("case", "== Case Overview =="), ("asset", "== Asset Overview =="), ("note", "== Note =="), ("estimate", "== Estimate ==") };
+            OpenMenu("Dashboard");
+            var screens = new[] { ("case", "== Case Overview =="), ("asset", "== Asset Overview =="), ("note", "== Note =="), ("estimate", "== Estimate =="), ("service_request", "== Case Overview ==") };
             foreach (var (navigateTo, page) in screens)
             {
+                OpenMenu("Messages");
                 Do("notify {\"id\":\"9001\",\"type\":\"message\",\"title\":\"Push\",\"caseId\":\"100231\",\"assetId\":\"1001\",\"navigateTo\":\"" + navigateTo + "\"}");
                 Assert.Contains(page, Screen);
                 Do("back");
+                Assert.Contains("== Dashboard ==", Screen);
             }
         }
 
