@@ -44,14 +44,11 @@ namespace Rendator
             };
             menu.ItemTapped += (sender, e) => OnMenuItemSelected((MasterPageItem)e.Item);
 
-            // The menu shows the signed-in user each time it opens, so an edited profile shows.
-            var userLabel = new Label();
-            IsPresentedChanged += (sender, e) => userLabel.Text = App.LoggedInUser?.FullName;
             Master = new ContentPage
             {
                 Title = Theme.ThemeTitle ?? AppResources.DASHBOARD,
                 Icon = "hamburger_icon.png",
-                Content = new StackLayout { Children = { userLabel, menu } }
+                Content = menu
             };
             ShowPage(typeof(DashboardView));
 

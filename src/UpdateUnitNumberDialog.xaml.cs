@@ -60,8 +60,8 @@ namespace Rendator
 			}
 			
 			entryUnitNumber.Unfocus();
-			// Empty text shows the required message, sends nothing and the dialog stays open.
-			if (!entryUnitNumber.IsError) {
+			// Empty text sends nothing and the dialog stays open.
+			if (!string.IsNullOrEmpty(entryUnitNumber.Text)) {
 				OnUpdateUnitNumber();
 			}
 		}

@@ -1,4 +1,4 @@
-// Stands in for the Android head's IAnalyticsManager (Google Analytics): nothing is tracked.
+// Stands in for the Android head's IAnalyticsManager: nothing is tracked.
 namespace Rendator.Phone
 {
     /// <summary>

@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Routing;
 namespace Rendator.Stubs
 {
 	/// <summary>
-	/// Every endpoint the app calls (gaps/api.md §2), each doing its work on the store. Paths may
+	/// Every endpoint the app's services call, each doing its work on the store. Paths may
 	/// come with or without a leading "/"; updates take PUT (what the app sends) and PATCH.
 	/// </summary>
 	class Routes

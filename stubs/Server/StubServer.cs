@@ -1,6 +1,6 @@
 // Stands in for the app's backend server, which can't be had here: a small ASP.NET Core
-// minimal-API server on a loopback address that serves every endpoint the app calls
-// (gaps/api.md §2) from an in-memory store loaded from seed.json.
+// minimal-API server on a loopback address that serves every endpoint the app's services call
+// from an in-memory store loaded from seed.json.
 using System.Net;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;

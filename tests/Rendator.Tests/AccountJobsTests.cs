@@ -121,9 +121,7 @@ namespace Rendator.Tests
             var profile = (await new ProfileService().GetData(listener)).Data;
             Assert.Equal(new[] { "Danielle", "Whitford", "Fleet Director", "GL Freight Co", "312-555-0199", "danielle@glfreight.example" },
                 new[] { profile.FirstName, profile.LastName, profile.JobTitle, profile.Company, profile.Phone, profile.Email });
-            Do("menu");
-            Assert.Contains("== Rendator ==\nDanielle Whitford", Screen.Replace("\r", ""));
-            Tap("row", "Settings");
+            OpenMenu("Settings");
             OpenMenu("Profile");
             Assert.Contains("Danielle Whitford", Screen);
         }

@@ -134,8 +134,8 @@ namespace Rendator.Tests
 
             Tap("button", "Update Asset Number");
             Tap("button", "Update");
-            Assert.Contains("Asset Number is required.", Screen);
             Assert.Contains("== UpdateUnitNumberDialog ==", Screen);
+            Assert.DoesNotContain("ALERT", Screen);
 
             Do("type " + Number("entry", "(Unit No)") + " 4021A");
             Tap("button", "Update");
