@@ -45,6 +45,7 @@ namespace Rendator
 			Title.Listener = this;
             Company.Listener = this;
 			PhoneNumber.Listener = this;
+            phone.Listener = this;
 			Email.Listener = this;
         }
 

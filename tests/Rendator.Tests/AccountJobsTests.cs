@@ -127,6 +127,17 @@ namespace Rendator.Tests
         }
 
         [Fact]
+        public void BackAfterEditingOnlyThePhoneAsksBeforeDroppingTheChange()
+        {
+            LogIn();
+            OpenMenu("Profile");
+            Tap("button", "Edit");
+            Do("type " + Number("entry", "(Phone number)") + " 312-555-0100");
+            Do("back");
+            Assert.Contains("ALERT Edit Profile: If you click cancel then the changes will not be saved.", Screen);
+        }
+
+        [Fact]
         public async Task InvalidEmailOrEmptyNameShowsItsErrorAndSendsNothing()
         {
             LogIn();
