@@ -20,11 +20,18 @@ namespace Rendator
 				return;
 			}
 
-			// Stays disabled for the rest of this page, since the page closes at the end.
+			// Stays disabled for the rest of this page once the request is sent, since the page
+			// closes at the end; a failed request enables it again.
 			Email.IsEnable = false;
 			ShowLoader ();
-			await forgotPasswordViewModel.ProcessForgetPassword ();
+			bool isSent = await forgotPasswordViewModel.ProcessForgetPassword ();
 			HideLoader ();
+			if (!isSent) {
+				Email.IsEnable = true;
+				await DialogUtils.instance ().showDialog (Rendator.Resources.AppResources.MODAL_TITLE_ERROR,
+					Rendator.Resources.AppResources.ERROR_DEFAULT);
+				return;
+			}
 			forgotPasswordViewModel.Email = string.Empty;
 
 			await DialogUtils.instance ().showDialog (Rendator.Resources.AppResources.MODAL_TITLE_EMAIL_SENT,

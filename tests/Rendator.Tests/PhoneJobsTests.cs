@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Rendator.Phone;
 using Xunit;
 
 namespace Rendator.Tests
@@ -53,6 +54,18 @@ namespace Rendator.Tests
             Assert.Equal(new[] { User }, Phone.Server.PasswordResetRequests);
             Do("alert OK");
             Assert.Contains("== Login ==", Screen);
+
+            // A request the server never gets is told as an error, and the page stays.
+            Phone.Stop();
+            Phone = PhoneApp.Start(apiUrl: "http://127.0.0.1:9/", dataFolder: DataFolder);
+            Screen = Phone.Show();
+            Tap("link", "Forgot password");
+            Do("type " + Number("entry", "(") + " " + User);
+            Tap("button", "Send");
+            Assert.Contains("ALERT Error: Something went wrong, please try again later.", Screen);
+            Assert.DoesNotContain("Email Sent", Screen);
+            Do("alert OK");
+            Assert.Contains("== Forgot password ==", Screen);
         }
 
         [Fact]
