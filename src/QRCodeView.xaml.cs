@@ -25,7 +25,7 @@ namespace Rendator
 				// Clearing first forces the Image to reload, even when the new source equals the
 				// current one.
 				QRImage.Source = null;
-				QRImage.Source = viewModel.QRCodeImageUrl;
+				QRImage.Source = ImageSource;
 			});
 		}
 

@@ -169,6 +169,12 @@ namespace Rendator.Tests
             Tap("button", "QR CODE");
             Assert.Contains("== Qr Code ==", Screen);
             Assert.True(OnMain(() => CurrentPage().FindByName<Image>("QRImage").Source is StreamImageSource));
+            // A resumed connection reloads the decoded code.
+            Assert.True(OnMain(() =>
+            {
+                ((QRCodeViewModel)CurrentPage().BindingContext).OnNetworkResume.Execute(null);
+                return CurrentPage().FindByName<Image>("QRImage").Source is StreamImageSource;
+            }));
             Do("back");
 
             Tap("button", "SERVICE HISTORY");
