@@ -29,6 +29,7 @@ namespace Rendator
                 if (Equals(complaintLabel, value))
                     return;
 
+                complaintLabel = value;
                    OnPropertyChanged();
             }
         }
@@ -45,6 +46,7 @@ namespace Rendator
             {
                 if (Equals(unitLabel, value))
                     return;
+                unitLabel = value;
                 OnPropertyChanged();
             }
         }

@@ -64,6 +64,7 @@ namespace Rendator
 			set
 			{
 				if (Equals(noteEditor, value)) return;
+				noteEditor = value;
 				OnPropertyChanged();
 			}
 		}
