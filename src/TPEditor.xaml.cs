@@ -18,7 +18,7 @@ namespace Rendator
 		/// </summary>
 		public static readonly BindableProperty FontStyleProperty = BindableProperty.Create(propertyName: nameof(FontStyle),
 		                                                                                   returnType: typeof(StyleType),
-		                                                                                   declaringType: typeof(TPEntry),
+		                                                                                   declaringType: typeof(TPEditor),
 		                                                                                   defaultValue: StyleType.Regular,
 		                                                                                   defaultBindingMode: BindingMode.OneWay);
 
@@ -38,7 +38,7 @@ namespace Rendator
 
 		public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(propertyName: nameof(Placeholder),
 		                                                                                      returnType: typeof(string),
-		                                                                                      declaringType: typeof(string),
+		                                                                                      declaringType: typeof(TPEditor),
 		                                                                                      defaultValue: string.Empty,
 		                                                                                   	  defaultBindingMode: BindingMode.OneWay);
 
