@@ -113,8 +113,8 @@ namespace Rendator
         {
             var postBody = this.JsonSerializeData(param);
 
-            var response = await Execute<T>(url, customHeaders, HttpMethod.Put, postBody, listener, entity);
-            var dto = await RefreshTokenAndSendReponse<T>(HttpMethod.Put, customHeaders, response, url, postBody, entity, listener);
+            var response = await Execute<T>(url, customHeaders, new HttpMethod("PATCH"), postBody, listener, entity);
+            var dto = await RefreshTokenAndSendReponse<T>(new HttpMethod("PATCH"), customHeaders, response, url, postBody, entity, listener);
             return dto;
         }
 
