@@ -567,13 +567,13 @@ namespace Rendator
 			// This overwrites the shared {caseId} entry used to build the notes URL.
 			kvpForApiUrl ["{caseId}"] = caseId;
 			var response = await new NoteService ().GetAllNotes (this, kvpForApiUrl);
-			if (response.IsSuccess) {
-				// The last note in the list is used. An empty list makes the index -1, and List
-				// throws ArgumentOutOfRangeException.
+			if (response.IsSuccess && response.Data.NoteList.Count > 0) {
+				// The last note in the list is used. A case without notes selects none and
+				// returns false.
 				selectedNote = response.Data.NoteList [response.Data.NoteList.Count - 1];
 
 			}
-			return response.IsSuccess;
+			return response.IsSuccess && response.Data.NoteList.Count > 0;
 		}
 
 		public async Task<bool> FetchUnReadMessages(){

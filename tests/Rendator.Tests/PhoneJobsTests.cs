@@ -109,6 +109,10 @@ namespace Rendator.Tests
                 Do("back");
                 Assert.Contains("== Dashboard ==", Screen);
             }
+            Do("notify {\"id\":\"9002\",\"type\":\"message\",\"title\":\"Push\",\"caseId\":\"100233\",\"navigateTo\":\"note\"}");
+            Assert.DoesNotContain("CRASH", Screen);
+            Assert.Contains("LOADER off", Screen);
+            Assert.Contains("== Dashboard ==", Screen);
         }
 
         [Fact]
