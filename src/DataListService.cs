@@ -87,9 +87,9 @@ namespace Rendator
 
             result = await GetAllDataList(listener);
 
-            _result = new DataTransferObject<ObservableCollection<SearchFilter>>(result.Data.SearchFilters);
-            _result.IsSuccess = true;
-            _result.Error = null;
+            _result = new DataTransferObject<ObservableCollection<SearchFilter>>(result.Data?.SearchFilters);
+            _result.IsSuccess = result.IsSuccess;
+            _result.Error = result.Error;
             return _result;
         }
 
@@ -100,9 +100,9 @@ namespace Rendator
 
             result = await GetAllDataList(listener);
 
-            _result = new DataTransferObject<List<ReasonsForRepairData>>(result.Data.ReasonsForRepair);
-            _result.IsSuccess = true;
-            _result.Error = null;
+            _result = new DataTransferObject<List<ReasonsForRepairData>>(result.Data?.ReasonsForRepair);
+            _result.IsSuccess = result.IsSuccess;
+            _result.Error = result.Error;
             return _result;
         }
 
@@ -113,9 +113,9 @@ namespace Rendator
 
             result = await GetAllDataList(listener);
 
-            _result = new DataTransferObject<List<ComplaintData>>(result.Data.Complaints);
-            _result.IsSuccess = true;
-            _result.Error = null;
+            _result = new DataTransferObject<List<ComplaintData>>(result.Data?.Complaints);
+            _result.IsSuccess = result.IsSuccess;
+            _result.Error = result.Error;
             return _result;
 
         }

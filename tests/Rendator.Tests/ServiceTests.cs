@@ -1,11 +1,13 @@
 using System;
+using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
 
 namespace Rendator.Tests
 {
     /// <summary>
-    /// The app's services against the server stand-in: the refresh after an expired token.
+    /// The app's services against the server stand-in: the refresh after an expired token, a failed
+    /// load of the data lists.
     /// </summary>
     public class ServiceTests : AppTest
     {
@@ -26,6 +28,20 @@ namespace Rendator.Tests
             Assert.True(assets.IsSuccess);
             Assert.NotEqual(login.Data.AccessToken, DeviceUtils.GetString("66MHRFEj65toVF0C"));
             Assert.NotEqual(login.Data.RefreshToken, DeviceUtils.GetString("Ysj2jHSenSXhSq6y"));
+        }
+
+        [Fact]
+        public async Task FailedDataListLoadIsReportedAsAFailure()
+        {
+            Start();
+            typeof(DataListService).GetField("_cacheDataList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var service = new DataListService();
+
+            var filters = await service.GetSearchFilterDataList(listener);
+            var reasons = await service.GetReasonsForRepairDataList(listener);
+            var complaints = await service.GetComplaintDataList(listener);
+            Assert.False(filters.IsSuccess || reasons.IsSuccess || complaints.IsSuccess);
+            Assert.Equal(new[] { 401, 401, 401 }, new[] { filters.Error.Code, reasons.Error.Code, complaints.Error.Code });
         }
     }
 }
