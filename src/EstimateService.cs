@@ -16,9 +16,9 @@ namespace Rendator
     /// </summary>
     /// <param name="listener"></param>
     /// <returns></returns>
-    public async Task<DataTransferObject<Estimate>> GetEstimate(IServiceResponse listener)
+    public async Task<DataTransferObject<Estimate>> GetEstimate(IServiceResponse listener, string caseId = null)
     {
-      var outcome = await GetAsync<Estimate>("api/cases/{id}/estimate", CustomHeaders, new Estimate(), listener);
+      var outcome = await GetAsync<Estimate>(string.Format("api/cases/{0}/estimate", caseId), CustomHeaders, new Estimate(), listener);
       return outcome;
     }
 
