@@ -97,6 +97,8 @@ namespace Rendator
             OrderNumber = ParseUtils.StringValue (value, "OrderNumber");
             PDFName = ParseUtils.StringValue (value, "PDFName");
             InvoicePDFName = ParseUtils.StringValue (value, "InvoicePDFName");
+            PO = ParseUtils.StringValue (value, "PO");
+            Comment = ParseUtils.StringValue (value, "Comment");
 
         }
 

@@ -5,7 +5,7 @@ using Xunit;
 namespace Rendator.Tests
 {
     /// <summary>
-    /// The app's own storage, collection and case parsing, as the running app uses them.
+    /// The app's own storage, collection, case and estimate parsing, as the running app uses them.
     /// </summary>
     public class CoreTests : AppTest
     {
@@ -59,6 +59,14 @@ namespace Rendator.Tests
             Assert.Equal(typeof(Case), OnMain(() => CaseFactory.GetCase(open)).GetType());
             Assert.Equal("CaseServiceRequest", OnMain(() => CaseFactory.GetCase(request)).GetType().Name);
             Assert.Equal("CaseUptimeCenter", OnMain(() => CaseFactory.GetCase(uptime)).GetType().Name);
+        }
+
+        [Fact]
+        public void EstimateReadsItsPOAndComment()
+        {
+            var estimate = new Estimate();
+            estimate.Set("{\"Amount\":\"2450.75\",\"PO\":\"PO-9001\",\"Comment\":\"Go ahead\"}");
+            Assert.Equal(new[] { "2450.75", "PO-9001", "Go ahead" }, new[] { estimate.Amount, estimate.PO, estimate.Comment });
         }
     }
 }
