@@ -35,9 +35,6 @@ namespace Rendator
             }
 
             url = UrlHelper.AddPageQueryParam(url, page, itemsPerPage); //let's add pagination parameters;
-            // Unescaping runs after the paging parameters are added, so escaped characters in a
-            // filter URL are sent decoded.
-            url = Uri.UnescapeDataString(url);
 
             DataTransferObject<AssetModel> response = await GetAsync<AssetModel>(url, CustomHeaders, new AssetModel(), listener);
             return response;
