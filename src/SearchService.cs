@@ -18,11 +18,11 @@ namespace Rendator
          string queryParam = string.Empty;
          if (isUnitSelected)
          {
-            queryParam = UrlHelper.AddQueryParameter(url, "unit_no=", searchQuery);
+            queryParam = UrlHelper.AddQueryParameter(url, "unit_no=", Uri.EscapeDataString(searchQuery));
          }
          else
          {
-				 queryParam = UrlHelper.AddQueryParameter(url, "vin=", searchQuery);
+				 queryParam = UrlHelper.AddQueryParameter(url, "vin=", Uri.EscapeDataString(searchQuery));
           }
 			 return queryParam;
 
@@ -39,9 +39,7 @@ namespace Rendator
 			var url = !string.IsNullOrEmpty(filter.Url) && filter.Url.IndexOf("?") >= 1 ? filter.Url : "api/cases";
 			url = UrlHelper.AddPageQueryParam(url, page, count);			
 			url = AddQueryParmenter(url, searchQuery, IsUnitSelected);
-			// The finished URL is unescaped before sending, so percent sequences anywhere in it,
-			// including the search text, are decoded.
-			return await base.GetAsync<CaseModel>(Uri.UnescapeDataString(url),CustomHeaders, new CaseModel(), listener);
+			return await base.GetAsync<CaseModel>(url,CustomHeaders, new CaseModel(), listener);
 		}
 
 		public async Task<DataTransferObject<AssetModel>> GetAssets(Item filter,bool IsUnitSelected, IServiceResponse listener,string searchQuery, int page, int itemsPerPage = 20)
@@ -49,7 +47,7 @@ namespace Rendator
 			var url = !string.IsNullOrEmpty(filter.Url) && filter.Url.IndexOf("?") >= 1 ? filter.Url : "api/assets";
 			url = UrlHelper.AddPageQueryParam(url, page, itemsPerPage);			
 			url = AddQueryParmenter(url, searchQuery, IsUnitSelected);
-			return await base.GetAsync<AssetModel>(Uri.UnescapeDataString(url),CustomHeaders, new AssetModel(), listener);
+			return await base.GetAsync<AssetModel>(url,CustomHeaders, new AssetModel(), listener);
 		}
 	}
 }
