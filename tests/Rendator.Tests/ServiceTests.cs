@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
@@ -6,8 +7,8 @@ using Xunit;
 namespace Rendator.Tests
 {
     /// <summary>
-    /// The app's services against the server stand-in: the refresh after an expired token, a failed
-    /// load of the data lists.
+    /// The app's services against the server stand-in: the refresh after an expired token, a case's
+    /// estimate, a filter URL with escapes, a failed load of the data lists.
     /// </summary>
     public class ServiceTests : AppTest
     {
@@ -28,6 +29,31 @@ namespace Rendator.Tests
             Assert.True(assets.IsSuccess);
             Assert.NotEqual(login.Data.AccessToken, DeviceUtils.GetString("66MHRFEj65toVF0C"));
             Assert.NotEqual(login.Data.RefreshToken, DeviceUtils.GetString("Ysj2jHSenSXhSq6y"));
+        }
+
+        [Fact]
+        public async Task EstimateIsFetchedForTheGivenCase()
+        {
+            Start();
+            var login = await new AuthService().login(User, Password, listener);
+            DeviceUtils.SetString("66MHRFEj65toVF0C", login.Data.AccessToken);
+
+            var estimate = await new EstimateService().GetEstimate(listener, "100231");
+            Assert.True(estimate.IsSuccess);
+            Assert.Equal("2450.75", estimate.Data.Amount);
+        }
+
+        [Fact]
+        public async Task FilterUrlIsSentWithItsEscapesKept()
+        {
+            Start();
+            var login = await new AuthService().login(User, Password, listener);
+            DeviceUtils.SetString("66MHRFEj65toVF0C", login.Data.AccessToken);
+            var service = new AssetService();
+            Assert.True((await service.UpdateUnitNumber(new PatchModel { unitNumber = "40&B" }, listener, 1001)).IsSuccess);
+
+            var assets = await service.GetAll(new Item { Url = "api/assets?unit_no=40%26B" }, listener, 1);
+            Assert.Equal(new[] { "40&B" }, assets.Data.Items.Select(a => a.UnitId));
         }
 
         [Fact]
