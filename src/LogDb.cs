@@ -104,7 +104,7 @@ namespace Rendator
             {
                 ClassName = FileName.FullName,
                 Method = method,
-                CreatedAtUtc = DateTime.UtcNow.ToString(),
+                CreatedAtUtc = DateTime.UtcNow.ToString("s"),
             }));
         }
 
@@ -116,12 +116,12 @@ namespace Rendator
         public bool DeleteLogsOlderThan(uint days)
         {
             // Cutoff is local midnight minus the given days. For example, days = 7 on the 10th
-            // gives the 3rd at 00:00.
+            // gives the 3rd at 00:00. It is compared in UTC, in the sortable format of CreatedAtUtc.
             DateTime currentDatetime = DateTime.Now;
             currentDatetime = new DateTime(currentDatetime.Year, DateTime.Now.Month, DateTime.Now.Day);
             DateTime previousDate = currentDatetime.AddDays(-1 * (int)days);
             previousDate = new DateTime(previousDate.Year, previousDate.Month, previousDate.Day);
-            int result = _connection.Execute("DELETE FROM [Log] WHERE [CreatedAtUtc] <= ?", previousDate);
+            int result = _connection.Execute("DELETE FROM [Log] WHERE [CreatedAtUtc] <= ?", previousDate.ToUniversalTime().ToString("s"));
             // True only when at least one row was deleted. Nothing to delete returns false.
             return (result != 0);
         }
@@ -145,7 +145,7 @@ namespace Rendator
                     Method = apiEndPoint,
                     ErrorMessage = data.Error.Message,
                     ErrorCode = data.Error.Code,
-                    CreatedAtUtc = DateTime.UtcNow.ToString(),
+                    CreatedAtUtc = DateTime.UtcNow.ToString("s"),
                 }));
                 
             }
