@@ -1,3 +1,4 @@
+using System.Linq;
 using SQLite;
 
 namespace Rendator
@@ -25,7 +26,8 @@ namespace Rendator
 
         /// <summary>
         /// Column order is Id, ClassName, Method, JsonResponse, ErrorMessage, ErrorCode,
-        /// CreatedAtUtc. Null fields come out as empty columns.
+        /// CreatedAtUtc. Each field is quoted, with its quotes doubled; null fields come out as empty
+        /// columns.
         /// </summary>
         public string GetCSVString()
         {
@@ -34,7 +36,7 @@ namespace Rendator
                 this.ErrorMessage, this.ErrorCode.ToString(), this.CreatedAtUtc,
             };
 
-            return string.Join(",", arr);
+            return string.Join(",", arr.Select(field => "\"" + (field ?? string.Empty).Replace("\"", "\"\"") + "\""));
         }
     }
 }
