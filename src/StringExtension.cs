@@ -192,7 +192,7 @@ namespace Rendator
         public static string ToTitleCase(this string thestring)
         {
             return String.Join(" ", thestring.Split(' ')
-                .Select(i => i.Substring(0, 1).ToUpper() + i.Substring(1).ToLower()).ToArray());
+                .Select(i => i.Length == 0 ? i : i.Substring(0, 1).ToUpper() + i.Substring(1).ToLower()).ToArray());
         }
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace Rendator
             if (!DateTime.TryParse(input, out localDatetime))
                 return string.Empty;
             localDatetime = input.ToLocalDateTime(); // This is because DateTime.TryParse overrides the value of localDateTime after compare is done
-            outputDate = DateTime.TryParse(input, out localDatetime) ? string.Format("{0:MM/dd/yyyy}", localDatetime) : string.Empty;
+            outputDate = DateTime.TryParse(input, out _) ? string.Format("{0:MM/dd/yyyy}", localDatetime) : string.Empty;
             outputTime = string.Format("{0:h:mm tt}", localDatetime);
             return string.Format(" {0}   -   {1} ", outputDate, outputTime.ToUpper());
         }
@@ -299,7 +299,7 @@ namespace Rendator
             {
                 return string.Format("{0:h:mm tt}", localDatetime);
             }
-            return DateTime.TryParse(input, out localDatetime) ? string.Format("{0:MM/dd/yyyy}", localDatetime) : string.Empty;
+            return DateTime.TryParse(input, out _) ? string.Format("{0:MM/dd/yyyy}", localDatetime) : string.Empty;
         }
     }
 }
