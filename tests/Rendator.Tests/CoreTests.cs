@@ -1,11 +1,14 @@
+using System;
 using System.Collections.Specialized;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Rendator.Tests
 {
     /// <summary>
-    /// The app's own storage, collection, case and estimate parsing, as the running app uses them.
+    /// The app's own storage, logs, collection, case and estimate parsing and text formats, as the
+    /// running app uses them.
     /// </summary>
     public class CoreTests : AppTest
     {
@@ -59,6 +62,57 @@ namespace Rendator.Tests
             Assert.Equal(typeof(Case), OnMain(() => CaseFactory.GetCase(open)).GetType());
             Assert.Equal("CaseServiceRequest", OnMain(() => CaseFactory.GetCase(request)).GetType().Name);
             Assert.Equal("CaseUptimeCenter", OnMain(() => CaseFactory.GetCase(uptime)).GetType().Name);
+        }
+
+        [Fact]
+        public void LogCleanupDeletesOnlyLogsOlderThanTheCutoff()
+        {
+            Start();
+            OnMain(() =>
+            {
+                var db = LogDb.Instance;
+                var failed = new DataTransferObject<Asset>(null) { Error = new Error { Message = "Not Found", Code = 404 } };
+                db.Insert(failed, "api/assets/1");
+                var recent = db.GetAll().Last().Id;
+                var old = new Log { Method = "api/assets/2", CreatedAtUtc = DateTime.UtcNow.AddDays(-10).ToString("s") };
+                db.Insert(old);
+
+                Assert.True(db.DeleteLogsOlderThan(5));
+                Assert.Null(db.Get(old.Id));
+                Assert.NotNull(db.Get(recent));
+                return true;
+            });
+        }
+
+        [Fact]
+        public void LogCsvRowKeepsCommasQuotesAndLineBreaksInTheirField()
+        {
+            var log = new Log { Id = 3, Method = "api/assets", ErrorMessage = "Bad \"unit\", try\nagain", ErrorCode = 422, CreatedAtUtc = "2026-12-13T20:00:00" };
+            Assert.Equal("\"3\",\"\",\"api/assets\",\"\",\"Bad \"\"unit\"\", try\nagain\",\"422\",\"2026-12-13T20:00:00\"", log.GetCSVString());
+        }
+
+        [Fact]
+        public void UtcTimestampsArePrintedWithTheirLocalDate()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/Chicago");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Equal(" 01/07/2026   -   9:15 PM ", "2026-01-08T03:15:00".ToHMMTTDashMMDDYYYYDateTimeFormat());
+                Assert.Equal("01/07/2026", "2026-01-08T03:15:00".ToTodayDateTimeFormat());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
+        public void TitleCaseKeepsEmptyWords()
+        {
+            Assert.Equal(new[] { "New  York ", "" }, new[] { "NEW  YORK ".ToTitleCase(), "".ToTitleCase() });
         }
 
         [Fact]
