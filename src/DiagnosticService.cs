@@ -48,7 +48,7 @@ namespace Rendator
 
              var apiUrl = "fault_codes";
 
-             var outcome = await GetAsync<DiagnosticsModel>(apiUrl, CustomHeaders, new Diagnostic(), listener);
+             var outcome = await GetAsync<DiagnosticsModel>(apiUrl, CustomHeaders, new DiagnosticsModel(), listener);
 
              return outcome;
 
