@@ -17,11 +17,11 @@ namespace Rendator
 		public async Task CallRefreshTokenService(CancellationToken token) {
 			await Task.Run(async () => {
 				while (true) {
-					// Cancellation is checked only here, so a stop request waits out the current
-					// delay and refresh, then throws OperationCanceledException.
+					// A stop request ends the wait at once and throws OperationCanceledException,
+					// so no refresh runs after it.
 					token.ThrowIfCancellationRequested();
 					// 90 minutes is 5,400,000 ms.
-					await Task.Delay ((int)TimeSpan.FromMinutes(90).TotalMilliseconds);
+					await Task.Delay ((int)TimeSpan.FromMinutes(90).TotalMilliseconds, token);
 					await refreshAccessToken ();
 				}
 			},token);
