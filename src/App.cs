@@ -206,7 +206,7 @@ public class App : Application
 		{
 			Method = methodName,
 			ClassName = this.GetType().FullName,
-			CreatedAtUtc = DateTime.UtcNow.ToString()
+			CreatedAtUtc = DateTime.UtcNow.ToString("s")
 		};
 		logger.Insert (log);
 	}

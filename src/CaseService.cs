@@ -53,10 +53,8 @@ namespace Rendator
 				? filter.Url : "api/cases";
 			url = UrlHelper.AddPageQueryParam(url, page, count);
 
-			// The URL is percent-decoded before the request, so encoded characters in a filter URL
-			// are sent decoded.
 			var result = await GetAsync<CaseModel>(
-				System.Uri.UnescapeDataString(url), CustomHeaders, new CaseModel(), listener);
+				url, CustomHeaders, new CaseModel(), listener);
 			return result;
 		}
 

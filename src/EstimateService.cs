@@ -16,7 +16,7 @@ namespace Rendator
     /// </summary>
     /// <param name="listener"></param>
     /// <returns></returns>
-    public async Task<DataTransferObject<Estimate>> GetEstimate(IServiceResponse listener, string caseId = null)
+    public async Task<DataTransferObject<Estimate>> GetEstimate(IServiceResponse listener, string caseId)
     {
       var outcome = await GetAsync<Estimate>(string.Format("api/cases/{0}/estimate", caseId), CustomHeaders, new Estimate(), listener);
       return outcome;

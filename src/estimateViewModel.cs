@@ -307,7 +307,7 @@ namespace Rendator
         /// </summary>
         private async void GetData()
         {
-            DataTransferObject<Estimate> OTransferObject = await this._estimateService.GetEstimate(listener: this);
+            DataTransferObject<Estimate> OTransferObject = await this._estimateService.GetEstimate(listener: this, caseId: SelectedCase.Id);
             if (OTransferObject.IsSuccess)
             {
                 EstimateEntity = OTransferObject.Data;

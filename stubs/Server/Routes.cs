@@ -9,7 +9,7 @@ namespace Rendator.Stubs
 {
 	/// <summary>
 	/// Every endpoint the app's services call, each doing its work on the store. Paths may
-	/// come with or without a leading "/"; updates take PUT (what the app sends) and PATCH.
+	/// come with or without a leading "/"; updates take PUT and PATCH (both of which the app sends).
 	/// </summary>
 	class Routes
 	{
