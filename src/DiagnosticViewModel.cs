@@ -133,12 +133,13 @@ namespace Rendator
             {
                 if (result.Data.DiagnosticsList.Count > 0)
                 {
-                    // This also fires on a later page holding a single item. The early return
-                    // skips the Count, CurrentPage and loader updates below.
-                    if (result.Data.DiagnosticsList.Count == 1)
+                    // Only a first page holding a single item opens it. The early return skips
+                    // the Count and CurrentPage updates below.
+                    if (page == 1 && result.Data.DiagnosticsList.Count == 1)
                     {
                         /* Last or Only one diagnostics available so navigate to detail page*/
                         SwitchToDignosticDetail.Execute(result.Data.DiagnosticsList[0]);
+                        hideLoader();
                         return;
                     }
                     foreach (Diagnostic item in result.Data.DiagnosticsList)

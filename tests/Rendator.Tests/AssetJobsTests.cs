@@ -25,6 +25,14 @@ namespace Rendator.Tests
             return Regex.Matches(Screen, @"\] row " + Regex.Escape(prefix)).Count;
         }
 
+        /// <summary>A list of the server stand-in's store, e.g. its Assets.</summary>
+        IList StoreList(string name)
+        {
+            var store = typeof(StubServer).GetField("store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Phone.Server);
+            var data = store.GetType().GetField("Data").GetValue(store);
+            return (IList)data.GetType().GetField(name).GetValue(data);
+        }
+
         /// <summary>Logs in and opens the asset overview of unit #4021 from the Total Assets list.</summary>
         void OpenOverviewOf4021()
         {
@@ -106,9 +114,7 @@ namespace Rendator.Tests
         public void SecondPageIsAppendedWithTheEchoedPage()
         {
             LogIn();
-            var store = typeof(StubServer).GetField("store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Phone.Server);
-            var data = store.GetType().GetField("Data").GetValue(store);
-            var assets = (IList)data.GetType().GetField("Assets").GetValue(data);
+            var assets = StoreList("Assets");
             var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance);
             for (var i = 1; i <= 15; i++)
             {
@@ -122,6 +128,28 @@ namespace Rendator.Tests
             Assert.Equal(25, Rows("#"));
             Assert.Contains("row #9015 ", Screen);
             Assert.Equal(2, OnMain(() => ((TotalAssetsViewModel)CurrentPage().BindingContext).CurrentPage));
+        }
+
+        [Fact]
+        public void DiagnosticsSecondPageOfOneFaultIsAppended()
+        {
+            LogIn();
+            var faults = StoreList("Faults");
+            var first = faults.Cast<object>().First(f => (int)f.GetType().GetField("AssetId").GetValue(f) == 1001);
+            var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (var i = 1; i <= 18; i++)
+            {
+                var fault = copy.Invoke(first, null);
+                fault.GetType().GetField("Id").SetValue(fault, "f-90" + i.ToString("00"));
+                faults.Add(fault);
+            }
+
+            Tap("link", "Total Assets");
+            Tap("row", "#4021 ");
+            Tap("button", "DIAGNOSTICS");
+            Assert.DoesNotContain("== Diagnostic Overview ==", Screen);
+            Assert.Equal(21, Rows(""));
+            Assert.Equal(2, OnMain(() => ((DiagnosticViewModel)CurrentPage().BindingContext).CurrentPage));
         }
 
         [Fact]
