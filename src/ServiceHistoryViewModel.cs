@@ -154,6 +154,7 @@ namespace Rendator
                 {
                     var tempCase = serviceHistoryData.Data.Items[0];
                     SwitchToCaseOverview.Execute(tempCase);
+                    hideLoader();
                     return;
                 }
 

@@ -156,6 +156,7 @@ namespace Rendator
                 if(result.Data.Count == 1){
                     result.Data.Items[0].FilterColor = assetColor;
                     SwitchToAssetDetail.Execute(result.Data.Items[0]);
+                    hideLoader();
                     return;
                 }
 				foreach (Asset item in result.Data.Items)
