@@ -123,10 +123,10 @@ namespace Rendator
 
         public async void OnSubHeaderTapped(object sender, EventArgs args)
         {
-            if (!await AwaitedPopToPage(typeof(ServiceProviderView)))
+            if (!await AwaitedPopToPage(typeof(ServiceProviderView)) && viewModel.ListItems.Count > 0)
             {
-                // The provider comes from the first listed case, so this needs at least one case
-                // in the list.
+                // The provider comes from the first listed case, so it opens only while the list
+                // holds a case.
                 await AwaitedPush(new ServiceProviderView(viewModel.ListItems[0].ServiceProvider, false), sender as View);
             }
         }

@@ -59,6 +59,7 @@ namespace Rendator
             Title = filter.Title;
             ListItems = new ObservableCollection<Case>(caseList);
             this.selectedFilter = filter;
+            this.caseService = new CaseService();
             this.SubHeaderTitle = caseList[0].ServiceProvider.Name;
             Count = ListItems.Count;
             HasActiveCases = true;
@@ -398,12 +399,19 @@ namespace Rendator
             {
                 // Flags the dashboard to reload, because a cancelled request changes its counts.
                 DashboardView.isDirty = true;
+                // A given set of cases is not reloaded, so the cancelled request leaves it here.
+                if (HasActiveCases)
+                {
+                    ListItems.Remove(selectedCase);
+                    Count = ListItems.Count;
+                    IsBusy = false;
+                }
                 OnPullToRefresh();
             }
             else
             {
                 // On failure busy is cleared here. On success it stays set until the refresh's
-                // fetch clears it.
+                // fetch clears it, or is cleared above for a given set of cases.
                 IsBusy = false;
                 ShowError(response.Error);
             }

@@ -113,6 +113,30 @@ namespace Rendator.Tests
         }
 
         [Fact]
+        public void CancelledRequestsLeaveAProvidersCaseList()
+        {
+            LogIn();
+            Api("api/service_requests", new { assetId = "1005", serviceProviderId = "sp-104", reasonForRepair = "INS" });
+            Tap("button", "Cases");
+            Tap("link", "Total Cases");
+            Tap("button", "globe_icon");
+            Tap("pin", "Naperville Truck & Trailer");
+            Tap("button", "Active Cases");
+            Assert.Contains("Total Cases | 2", Screen);
+            for (var left = 1; left >= 0; left--)
+            {
+                Tap("button", "Cancel Request");
+                Do("alert PROCEED");
+                Assert.Contains("Total Cases | " + left, Screen);
+                Assert.Equal(left, Screen.Split('\n').Count(line => line.Contains("] row ")));
+            }
+            Assert.False(OnMain(() => ((BaseViewModel)Top<TotalCaseView>().BindingContext).IsBusy));
+            Tap("tap", "Naperville Truck & Trailer");
+            Assert.DoesNotContain("CRASH", Screen);
+            Assert.Contains("== Total Cases ==", Screen);
+        }
+
+        [Fact]
         public void CaseDetailOpensEachPageOfTheCase()
         {
             OpenCases();
