@@ -83,12 +83,12 @@ namespace Rendator
                 }
                 else
                 {
-                    MessagingCenter.Unsubscribe<NoteViewModel>(this, "update_case_list_for_map");
+                    MessagingCenter.Unsubscribe<NoteViewModel, Case>(this, "update_case_list_for_map");
                     }
                 }
                 else
                 {
-                    MessagingCenter.Unsubscribe<NoteViewModel>(this, "update_case_list_for_map");
+                    MessagingCenter.Unsubscribe<NoteViewModel, Case>(this, "update_case_list_for_map");
                 }
             });
         }
