@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Rendator;
 using Rendator.Resources;
@@ -112,6 +113,8 @@ namespace Rendator
 
 
 		private void AddToolbarItem(){
+			if (ToolbarItems.Any(item => item.Text == "Search"))
+				return;
 			 var toolbarItem = new ToolbarItem { Text = "Search",Icon = "search_icon",Priority =0,Command = viewModel.Search };
 			ToolbarItems.Add(toolbarItem);
 		}

@@ -1,6 +1,7 @@
 namespace Rendator
 {
     using System;
+    using System.Linq;
     using System.Threading.Tasks;
     using Rendator.Resources;
     using Xamarin.Forms;
@@ -75,10 +76,15 @@ namespace Rendator
         }
 
         /// <summary>
-        /// Adds a new note ToolbarItem to the NavigationPage.
+        /// Adds a new note ToolbarItem to the NavigationPage, unless the page already has one.
         /// </summary>
         private void AddNewNoteToolbarItem()
         {
+            if (this.ToolbarItems.Any(item => item.Text == AppResources.ADD_NEW))
+            {
+                return;
+            }
+
             var addNewTextButton = new TPBindableToolbarItem
             {
                 Text = AppResources.ADD_NEW,

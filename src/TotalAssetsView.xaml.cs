@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -183,6 +184,8 @@ namespace Rendator
 
         void AddToolbarItem()
         {
+            if (ToolbarItems.Any(item => item.Text == "Search"))
+                return;
             var toolBarItem = new ToolbarItem();
             toolBarItem.Text = "Search";
             toolBarItem.Icon = "search_icon";

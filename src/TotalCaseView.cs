@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Rendator.Resources;
 using Xamarin.Forms;
@@ -189,6 +190,8 @@ namespace Rendator
 
         void AddToolbarItem()
         {
+            if (ToolbarItems.Any(item => item.Text == "Search"))
+                return;
             var search = new ToolbarItem();
             search.Text = "Search";
             search.Icon = "search_icon";
