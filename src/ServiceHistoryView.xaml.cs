@@ -47,7 +47,8 @@ namespace Rendator
             }
             catch (System.Exception ex)
             {
-
+                this.viewModel.IsBusy = false;
+                DialogUtils.instance().show(Rendator.Resources.AppResources.ERROR, ex.Message);
             }
         }
 
