@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Rendator.Resources;
 using Xamarin.Forms;
@@ -123,10 +124,10 @@ namespace Rendator
 
         public async void OnSubHeaderTapped(object sender, EventArgs args)
         {
-            if (!await AwaitedPopToPage(typeof(ServiceProviderView)))
+            if (!await AwaitedPopToPage(typeof(ServiceProviderView)) && viewModel.ListItems.Count > 0)
             {
-                // The provider comes from the first listed case, so this needs at least one case
-                // in the list.
+                // The provider comes from the first listed case, so it opens only while the list
+                // holds a case.
                 await AwaitedPush(new ServiceProviderView(viewModel.ListItems[0].ServiceProvider, false), sender as View);
             }
         }
@@ -189,6 +190,8 @@ namespace Rendator
 
         void AddToolbarItem()
         {
+            if (ToolbarItems.Any(item => item.Text == "Search"))
+                return;
             var search = new ToolbarItem();
             search.Text = "Search";
             search.Icon = "search_icon";
