@@ -274,8 +274,8 @@ namespace Rendator
         /// </summary>
         public async Task getScheduleOpeations()
         {
-            // Set before the await, so taps during the request do nothing. It is never reset here,
-            // so the fetch runs at most once per instance.
+            // Set before the await, so taps during the request do nothing. It is cleared again when
+            // the fetch fails or brings no items, so a later tap fetches again.
             if (!IsScheduleOperationCalled)
             {
                 ShowActivtyIndicator = true;
@@ -304,6 +304,7 @@ namespace Rendator
                 {
                     ShowError(assetOperationObject.Error);
                 }
+                IsScheduleOperationCalled = OperationList.Count > 0;
                 // The indicator is cleared and the arrow resynced on both success and failure.
                 ShowActivtyIndicator = false;
                 ShoudlUpdateOperationImageSource();

@@ -149,6 +149,15 @@ namespace Rendator.Tests
         public void OperationResetIsSavedAndListed()
         {
             OpenOverviewOf4021();
+            // A fetch that brings no operations is made again on the next tap.
+            var store = typeof(StubServer).GetField("store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Phone.Server);
+            var data = store.GetType().GetField("Data").GetValue(store);
+            var operations = (IList)data.GetType().GetField("Operations").GetValue(data);
+            var saved = operations.Cast<object>().ToList();
+            operations.Clear();
+            Tap("button", "Operations (3)");
+            Assert.Equal(0, Rows(""));
+            saved.ForEach(operation => operations.Add(operation));
             Tap("button", "Operations (3)");
             Assert.Equal(3, Rows(""));
             Assert.Contains("row PM A - Engine oil and filter change | Next PM", Screen);
