@@ -797,13 +797,16 @@ namespace Rendator
 
         /// <summary>
         /// Switching groups clears every recipient selection in the previously selected group
-        /// before marking the new one.
+        /// before marking the new one, unless that group is already added.
         /// </summary>
         public void SetSelectedGroup(Group group)
         {
             if (SelectedGroup != null)
             {
-                SelectedGroup.SelectAllRecepient(false);
+                if (!Groups.Contains(SelectedGroup))
+                {
+                    SelectedGroup.SelectAllRecepient(false);
+                }
                 SelectedGroup.IsSelected = false;
             }
             SelectedGroup = group;
