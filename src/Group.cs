@@ -190,12 +190,12 @@ namespace Rendator
 
         /// <summary>
         /// Only the members currently in Recepients are touched, so members hidden by a search keep
-        /// their pending tick. Recepients must not be null.
+        /// their pending tick. A group without a recipient list is left as it is.
         /// </summary>
         public void SelectAllRecepient(bool value)
         {
             // All is used as a loop; the lambda always returns true, so it visits every item.
-            Recepients.All(Recepient =>
+            Recepients?.All(Recepient =>
             {
                 Recepient.IsSoftSelected = value;
                 return true;
@@ -248,14 +248,14 @@ namespace Rendator
         }
 
         /// <summary>
-        /// Returns false for an empty list, so an empty group never counts as fully selected. The
-        /// count covers all members, but Recepients is only the list currently shown.
+        /// Returns false for an empty list, so an empty group never counts as fully selected. Only
+        /// the list currently shown is looked at.
         /// </summary>
         public bool HasAllItemsSelcted()
         {
             if (Recepients.Count == 0)
                 return false;
-            return SelectedRecepientsCount == Recepients.Count;
+            return Recepients.All(x => x.IsSoftSelected);
         }
 
         public System.Collections.ObjectModel.ObservableCollection<Recepient> SelectedRecepients
