@@ -204,15 +204,14 @@ namespace Rendator
 			if (IsLocationType)
 				IsOpened = true;
 			
-			// The lambda returns each item's new flag. With shouldClearAll true it always returns
-			// false, so Any visits and clears every item.
+			// The lambda always returns false, so Any visits and resets every item.
 			Items.Any (FilterItem => {
 				var isSelected = false;
 				if (!shouldClearAll)
 					isSelected = FilterItem.IsSelectedByDefault;
 				FilterItem.IsApplied = isSelected;
 				FilterItem.IsSelected = isSelected;
-				return isSelected;
+				return false;
 			});
 			if (selectedFilterItemsList != null) {
 				selectedFilterItemsList.Clear ();
@@ -309,7 +308,7 @@ namespace Rendator
 
 			if (!item.IsSelected && selectedFilterItemsList.Contains (item.Value)) {
 				selectedFilterItemsList.Remove (item.Value);
-			} else if (!selectedFilterItemsList.Contains (item.Value)) {
+			} else if (item.IsSelected && !selectedFilterItemsList.Contains (item.Value)) {
 				selectedFilterItemsList.Add (item.Value);
 			}
 			SelectedFilterItems = string.Join (", ", selectedFilterItemsList);
