@@ -84,6 +84,7 @@ namespace Rendator
                     }
                     
 				    MessagingCenter.Send<ProviderSearchFilterView>(this, "ProviderFilterSearch");
+					ProviderSearchFilterViewModel.isFilterApplied = false;
 					return;
 				}
 

@@ -118,11 +118,11 @@ namespace Rendator
 
 			get {
 				return new Command (() => {
-					// On iOS the reset runs off the main thread behind a loader; other platforms
+					// On iOS the reset is queued on the main thread behind a loader; other platforms
 					// reset inline.
-					Device.OnPlatform(async () => {    //To avoid ios crash
+					Device.OnPlatform(() => {    //To avoid ios crash
 						Device.BeginInvokeOnMainThread(() => App.CurrentApp.ShowLoader());
-						await Task.Run(()=>{
+						Device.BeginInvokeOnMainThread(()=>{
 							resetFilters();
 						});
 						Device.BeginInvokeOnMainThread(() => App.CurrentApp.HideLoader());
