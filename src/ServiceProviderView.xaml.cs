@@ -105,13 +105,12 @@ namespace Rendator {
             //1)Adding AwaitedPush inside iOS10 UIAlertController process sometimes FreezeApp so Handling using threading
             await Task.Delay(10);
 
-            // OpenAssetView is queued and not awaited, so the next line runs before the asset view
-            // is shown.
+            // OpenAssetView is queued and not awaited; it removes this page once the asset view
+            // is pushed.
             Device.BeginInvokeOnMainThread(() =>
             {
                 OpenAssetView();
             });
-            RemovePageAtOffset(1);
         }
 
         async Task OpenAssetView()
@@ -126,7 +125,10 @@ namespace Rendator {
             }
 
             if (viewModel.SelectedCase != null)
+            {
                 await AwaitedPush(new AssetOverviewView(viewModel.SelectedCase.Asset));
+                RemovePageAtOffset(1);
+            }
            }
 
 

@@ -108,8 +108,11 @@ namespace Rendator
 
         protected override void OnNetworkConnectionResume()
         {
-            // Fetches the provider again once connectivity returns.
-            GetServiceProvider();
+            // From a case, fetches the provider again once connectivity returns.
+            if (SelectedCase != null)
+            {
+                GetServiceProvider();
+            }
         }
 
         /// <summary>
