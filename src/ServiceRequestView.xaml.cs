@@ -49,7 +49,7 @@ namespace Rendator
         }
 
         async Task RemoveServiceProviderValidation() {
-            await Task.Run(()=> onRemoveValidation());
+            await Device.InvokeOnMainThreadAsync(()=> onRemoveValidation());
         }
 
         void onRemoveValidation() {
@@ -280,11 +280,10 @@ namespace Rendator
             else
             {
 				// The picker items were added in RepairReasonList order, so the selected index
-				// maps straight back to a code. Clearing the selection (-1) leaves
-				// Model.ReasonForRepair as it was.
+				// maps straight back to a code.
 				SelectedReasonForRepair = DataListService.RepairReasonList [picker.SelectedIndex].Code;
-				viewModel.Model.ReasonForRepair = SelectedReasonForRepair;
 			}
+			viewModel.Model.ReasonForRepair = SelectedReasonForRepair;
 		}
 
         public void onActiveCasesClicked (ServiceProvider provider, object sender)
