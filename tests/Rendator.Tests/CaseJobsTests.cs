@@ -246,6 +246,34 @@ namespace Rendator.Tests
         }
 
         [Fact]
+        public void NoteToSeveralPreselectedGroupsKeepsEachGroupsRecipients()
+        {
+            OpenCases();
+            Tap("row", "Case | #100231");
+            Tap("more", "NOTES");
+            Tap("button", "Add New");
+            OnMain(() =>
+            {
+                var viewModel = (ComposeNoteViewModel)Top<ComposeNoteView>().BindingContext;
+                viewModel.SetPreSelectedGroups(viewModel.AllGroups.Select(loaded =>
+                {
+                    var group = new Group { Title = loaded.Title, GroupId = loaded.GroupId };
+                    group.AddRecepient(new Recepient { RecepientGroupId = loaded.GroupId, RecepientId = loaded.Recepients[0].RecepientId });
+                    return group;
+                }).ToList());
+                return true;
+            });
+            Do("show");
+            Tap("button", "Great Lak");
+            Tap("button", "ADD");
+            Tap("button", "ADD");
+            Do("type " + Number("editor", "") + " Both groups, please.");
+            Tap("button", "Send");
+            Assert.Contains("TOAST Note Sent Successfully", Screen);
+            Assert.Equal(new[] { "Marco", "Tom" }, Api("api/cases/100231/notes").Last()["recipients"].Select(r => (string)r["user"]["firstName"]));
+        }
+
+        [Fact]
         public void SelectAllIsRefusedOverFifteenRecipients()
         {
             OpenCases();
