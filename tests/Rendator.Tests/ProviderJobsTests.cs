@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xamarin.Forms;
 using Xunit;
 
@@ -47,6 +50,22 @@ namespace Rendator.Tests
 
             Tap("tap", "Other Service Provider");
             Assert.Contains("✓ | Other Service Provider", Screen);
+            Tap("button", "Submit");
+            Assert.Contains("Error: Please select service provider.", Screen);
+            // Choosing the provider option again hides that error, on the main thread.
+            var threads = OnMain(() =>
+            {
+                var picker = ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage.FindByName<TPCustomEntry>("serviceProviderPicker");
+                var label = (Label)typeof(TPCustomEntry).GetField("label", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(picker);
+                var names = new List<string>();
+                label.PropertyChanged += (sender, e) => names.Add(Thread.CurrentThread.Name);
+                return names;
+            });
+            Tap("tap", "Uptime Center");
+            Tap("tap", "Other Service Provider");
+            Assert.DoesNotContain("Error: Please select service provider.", Screen);
+            Assert.NotEmpty(threads);
+            Assert.All(threads, name => Assert.Equal("main", name));
             Tap("button", "Select provider");
             Tap("button", "Apply");
             Assert.Contains("tap Milwaukee Fleet Works", Screen);
@@ -111,6 +130,20 @@ namespace Rendator.Tests
             Tap("tap", "Rendator");
             Tap("button", "Apply");
             Assert.Contains("ALERT Provider Search: Error: Please select service provider.", Screen);
+        }
+
+        [Fact]
+        public void ProviderPageOfACaseGivesWayToTheAssetOverview()
+        {
+            LogIn();
+            Tap("button", "Cases");
+            Tap("link", "Total Cases");
+            Tap("row", "Case | #100231");
+            Tap("more", "SERVICE PROVIDER");
+            Tap("more", "ASSET OVERVIEW");
+            Assert.Contains("== Asset Overview ==", Screen);
+            Do("back");
+            Assert.Contains("== Case Overview ==", Screen);
         }
 
         [Fact]
