@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using System.Net.Http;
 using System.Collections.ObjectModel;
+using System.Globalization;
 
 namespace Rendator
 {
@@ -99,9 +100,9 @@ namespace Rendator
         public void LoadMapData()
         {
             bool isList = false;
-            // Assets are grouped by latitude alone, so assets that share a latitude form one
-            // group, and the pin takes the first asset's longitude.
-            var countList = Assets.GroupBy(x => x.Latitude).ToList();
+            // Assets are grouped by latitude and longitude, so assets at the same place form one
+            // group.
+            var countList = Assets.GroupBy(x => new { x.Latitude, x.Longitude }).ToList();
             foreach ( var g in countList  ){
                 var count = g.ToList().Count;
                 // A group with more than one asset goes to a provider lookup instead of getting
@@ -147,13 +148,13 @@ namespace Rendator
         {
             IsBusy = false;
             // Example: latitude 12.5 and longitude -3.25 give "location=12.5,-3.25&radius=1".
-            string querry = string.Format("location={0},{1}&{2}", location.Latitude, location.Longitude, "radius=1");
+            string querry = string.Format(CultureInfo.InvariantCulture, "location={0},{1}&{2}", location.Latitude, location.Longitude, "radius=1");
             DataTransferObject<ServiceProviderModel> response = await providerService.GetServiceProviderByLatLng(querry, this);
         
             if (response.IsSuccess)
             {
                 // Only the first provider returned is used. If none comes back, or its coordinates
-                // are invalid, the group gets no pin and Count shows only single-asset pins.
+                // are invalid, the group gets no pin and adds nothing to Count.
                 ServiceProvider serviceProvider = response.Data.ServiceProviderList.ElementAtOrDefault(0);
                 if (serviceProvider != null  && UtilityHelper.IsLatLngValid(serviceProvider.Latitude, serviceProvider.Longitude))
                 {
@@ -162,7 +163,7 @@ namespace Rendator
                 }
                 else
                 {
-                    Count = assetsCount;
+                    DisplayTotalAssetCount(0);
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -81,6 +82,25 @@ namespace Rendator.Tests
             Tap("row", "#4108");
             Assert.Contains("== Asset Overview ==", Screen);
             Assert.Contains("3ELZE15T7PK208812", Screen);
+        }
+
+        [Fact]
+        public void AssetsAtOneProviderShareItsPinOnAPhoneWithDecimalCommas()
+        {
+            LogIn();
+            var store = typeof(StubServer).GetField("store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Phone.Server);
+            var data = store.GetType().GetField("Data").GetValue(store);
+            var assets = (IList)data.GetType().GetField("Assets").GetValue(data);
+            var location = assets[0].GetType().GetField("Location");
+            // The high severity #4021 and #4108 stand where #4107 does, at Windy City Truck Center.
+            location.SetValue(assets[0], location.GetValue(assets[2]));
+            location.SetValue(assets[3], location.GetValue(assets[2]));
+            OnMain(() => CultureInfo.CurrentCulture = new CultureInfo("sv-SE"));
+
+            Tap("row", "High Severity");
+            Tap("button", "globe_icon");
+            Assert.Single(Regex.Matches(Screen, @"\] pin "));
+            Assert.Contains("pin Windy City Truck Center", Screen);
         }
 
         [Fact]
