@@ -113,8 +113,8 @@ namespace Rendator
 
 
 				var asset = ServiceProviderViewModel.selectedAsset;
-				// The asset gets a pin only when its coordinates pass the validity check.
-				if (asset != null && UtilityHelper.IsLatLngValid(asset.Latitude, asset.Longitude)) {
+				// The asset gets a pin only once, and only when its coordinates pass the validity check.
+				if (selectedAssetPin == null && asset != null && UtilityHelper.IsLatLngValid(asset.Latitude, asset.Longitude)) {
 					selectedAssetPin = getCustomPin (String.Format ("UNIT #{0}", asset.UnitId), asset.FilterColor, new Position (asset.Latitude, asset.Longitude));
 					PinsList.Add (selectedAssetPin, new ServiceProvider ());
 				}
@@ -129,7 +129,7 @@ namespace Rendator
 				// path as a user tap.
 				ServiceProviderViewModel.SelectedServiceProvider = PinsList.Values.ElementAt (0);
 				PinsList.Keys.ElementAt (0).IsPinSelected = true;
-				MapView.CustomPins.AddRange (PinsList.Keys);
+				MapView.CustomPins.AddRange (PinsList.Keys.Except (MapView.CustomPins));
 				Device.BeginInvokeOnMainThread(()=>{
 					MapView.OnMarkerClick(PinsList.Keys.ElementAt (0));
 				});

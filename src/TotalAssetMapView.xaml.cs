@@ -84,6 +84,9 @@ namespace Rendator
             {
                 foreach (var mapItemList in viewModel.MapItemList)
                 {
+                    // Items that already have a pin are skipped, so a later run adds only new ones.
+                    if (PinsList.ContainsValue(mapItemList))
+                        continue;
                     CustomPin pin = getCustomPin(mapItemList);
                     // Dictionary.Add throws if this pin is already a key.
                     PinsList.Add(pin, mapItemList);
@@ -108,13 +111,17 @@ namespace Rendator
         {
             // With no pins, isMarkerSelected stays false, so addPinOnMap selects the first pin
             // that arrives later.
+            // Only pins not yet on the map are added, and the first pin is selected only once.
             if (PinsList.Count == 0)
                 return;
+            bool selectFirst = !isMarkerSelected;
             isMarkerSelected = true;
-            PinsList.Keys.ElementAt(0).IsPinSelected = true;
-            MapView.CustomPins.AddRange(PinsList.Keys);
+            if (selectFirst)
+                PinsList.Keys.ElementAt(0).IsPinSelected = true;
+            MapView.CustomPins.AddRange(PinsList.Keys.Except(MapView.CustomPins));
             hidePreviousNextArrows();
-            onMarkerClick(PinsList.Keys.ElementAt(0));
+            if (selectFirst)
+                onMarkerClick(PinsList.Keys.ElementAt(0));
         }
 
         void hidePreviousNextArrows()

@@ -148,6 +148,9 @@ namespace Rendator
             {
                 foreach (var item in totalCaseViewModel.MapItemList)
                 {
+                    // Items that already have a pin are skipped, so a later run adds only new ones.
+                    if (PinsList.ContainsValue(item))
+                        continue;
                     var customPin = getCustomPin(item);
                     PinsList.Add(customPin, item);
                 }
@@ -174,7 +177,7 @@ namespace Rendator
             // Expects at least one pin, since ElementAt(0) throws on an empty dictionary. The
             // first pin starts as the selected one and fills the card.
             PinsList.Keys.ElementAt(0).IsPinSelected = true;
-            MapView.CustomPins.AddRange(PinsList.Keys);
+            MapView.CustomPins.AddRange(PinsList.Keys.Except(MapView.CustomPins));
             hidePreviousNextArrows();
             onMarkerClick(PinsList.Keys.ElementAt(0));
         }

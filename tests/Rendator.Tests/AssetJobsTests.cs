@@ -73,6 +73,14 @@ namespace Rendator.Tests
             Assert.Contains("pin UNIT #4021", Screen);
             Assert.Contains("pin UNIT #4108", Screen);
             Assert.Contains("tap #4021 |", Screen);
+            // Another run of the pin loading adds no pin twice.
+            OnMain(() =>
+            {
+                ((TotalAssetsMapViewModel)CurrentPage().BindingContext).AddMorePinsCommand.Execute(null);
+                return true;
+            });
+            Do("show");
+            Assert.Equal(2, Regex.Matches(Screen, @"\] pin ").Count);
             Tap("button", ">");
             Assert.Contains("tap #4108 |", Screen);
             Tap("button", "<");

@@ -74,6 +74,10 @@ namespace Rendator.Tests
             OpenCases();
             Tap("button", "globe_icon");
             Assert.Equal(6, Screen.Split('\n').Count(line => line.Contains("] pin ")));
+            // Another run of the pin loading adds no pin twice.
+            OnMain(() => { ((TotalCasesMapViewModel)Top<TotalCaseMapView>().BindingContext).AddMorePinsCommand.Execute(null); return true; });
+            Do("show");
+            Assert.Equal(6, Screen.Split('\n').Count(line => line.Contains("] pin ")));
             Assert.Contains("Case\n#100236", Screen.Replace("\r", ""));
             Tap("button", ">");
             Assert.Contains("button Active Cases", Screen);

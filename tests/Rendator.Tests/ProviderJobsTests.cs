@@ -50,6 +50,16 @@ namespace Rendator.Tests
             Tap("button", "Select provider");
             Tap("button", "Apply");
             Assert.Contains("tap Milwaukee Fleet Works", Screen);
+            // Another run of the pin loading adds no pin twice, the asset's included.
+            OnMain(() =>
+            {
+                ((ServiceProviderListMapViewModel)((MasterDetailPage)Application.Current.MainPage)
+                    .Detail.Navigation.NavigationStack.Last().BindingContext).AddMorePinsCommand.Execute(null);
+                return true;
+            });
+            Do("show");
+            Assert.Equal(4, Regex.Matches(Screen, @"\] pin ").Count);
+            Assert.Single(Regex.Matches(Screen, @"\] pin UNIT #6002"));
             Tap("button", "Service Providers");
             Tap("row", "Milwaukee Fleet Works");
             Assert.Contains("== SERVICE PROVIDER ==", Screen);
