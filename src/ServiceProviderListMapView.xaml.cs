@@ -38,8 +38,8 @@ namespace Rendator
 		{
 			InitializeComponent();
 			this.ServiceProviderViewModel = new ServiceProviderListMapViewModel(asset, searchFilter);
-			// The view model runs this command to draw pins. Drawing runs on a worker thread, so
-			// screen updates inside it go through the main thread.
+			// The view model runs this command to draw pins. Drawing runs on the main thread, where
+			// PinsList is also read and written.
 			this.ServiceProviderViewModel.AddMorePinsCommand = new Command (async () => await AddMorePinsAsync ());
 			BindingContext = ServiceProviderViewModel;
 			InitializeMapView();
@@ -65,7 +65,7 @@ namespace Rendator
 
 		 async Task AddMorePinsAsync()
 		{
-			await Task.Run(() =>
+			await Device.InvokeOnMainThreadAsync(() =>
 				DrawPinsOnMap());
 		}
 

@@ -55,9 +55,8 @@ namespace Rendator
 
         async Task AddMorePinsAsync()
         {
-           // DrawPinsOnMap runs off the UI thread, so it sends its map and card changes to the
-           // main thread.
-           await Task.Run(() => { DrawPinsOnMap(); });
+           // DrawPinsOnMap runs on the main thread, where PinsList is also read and written.
+           await Device.InvokeOnMainThreadAsync(() => { DrawPinsOnMap(); });
         }
 
 		void InitializeMapView()

@@ -124,7 +124,7 @@ namespace Rendator
 
 		async Task AddMorePinsAsync()
 		{
-			await Task.Run(() => { DrawPinsOnMap(); });
+			await Device.InvokeOnMainThreadAsync(() => { DrawPinsOnMap(); });
 		}
 
         void OnSelectedCaseClicked(object sender, EventArgs args)
@@ -156,9 +156,9 @@ namespace Rendator
                 }
             }
 
-			// DrawPinsOnMap runs on a worker thread from Task.Run, so any map or view change is
-			// posted to the main thread. The two posts run in order, so DataLoaded comes after the
-			// pins are added and the first one is selected.
+			// DrawPinsOnMap runs on the main thread, where PinsList is also read and written. The
+			// two posts run in order, so DataLoaded comes after the pins are added and the first
+			// one is selected.
 			Device.BeginInvokeOnMainThread(() =>
 			{
 				setMapData();
