@@ -151,6 +151,7 @@ namespace Rendator
 		{
 			// In every handled case, the map zooms to a 40 mile radius around the pin.
 			if (PinsList.ContainsKey (pin)) {
+				counter = PinsList.Keys.ToList ().IndexOf (pin);
 				if (selectedOrgin != null && pin.Equals (selectedOrgin)) {
 					serviceProviderCell.IsVisible = false;
 					assetCell.IsVisible = false;

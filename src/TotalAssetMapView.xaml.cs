@@ -136,6 +136,7 @@ namespace Rendator
             // Pins not in PinsList are ignored.
             if (PinsList.ContainsKey(pin))
             {
+                counter = PinsList.Keys.ToList().IndexOf(pin);
                 MapListItem item = PinsList[pin];
                 viewModel.SelectedItem = item;
                 MapView.MoveToRegion(

@@ -193,6 +193,7 @@ namespace Rendator
             // Pins that are not in PinsList are ignored.
             if (PinsList.ContainsKey(pin))
             {
+                counter = PinsList.Keys.ToList().IndexOf(pin);
                 // Closes the previous provider's list and opening hours before the selection moves
                 // to another pin.
                 if (totalCaseViewModel.SelectedItem != null && totalCaseViewModel.SelectedItem.Data is ServiceProvider)
