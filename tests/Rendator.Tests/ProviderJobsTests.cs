@@ -51,6 +51,7 @@ namespace Rendator.Tests
             Tap("button", "Apply");
             Assert.Contains("tap Milwaukee Fleet Works", Screen);
             // Another run of the pin loading adds no pin twice, the asset's included.
+            var pins = Regex.Matches(Screen, @"\] pin ").Count;
             OnMain(() =>
             {
                 ((ServiceProviderListMapViewModel)((MasterDetailPage)Application.Current.MainPage)
@@ -58,7 +59,7 @@ namespace Rendator.Tests
                 return true;
             });
             Do("show");
-            Assert.Equal(4, Regex.Matches(Screen, @"\] pin ").Count);
+            Assert.Equal(pins, Regex.Matches(Screen, @"\] pin ").Count);
             Assert.Single(Regex.Matches(Screen, @"\] pin UNIT #6002"));
             Tap("button", "Service Providers");
             Tap("row", "Milwaukee Fleet Works");
