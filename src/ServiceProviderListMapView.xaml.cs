@@ -38,8 +38,8 @@ namespace Rendator
 		{
 			InitializeComponent();
 			this.ServiceProviderViewModel = new ServiceProviderListMapViewModel(asset, searchFilter);
-			// The view model runs this command to draw pins. Drawing runs on a worker thread, so
-			// screen updates inside it go through the main thread.
+			// The view model runs this command to draw pins. Drawing runs on the main thread, where
+			// PinsList is also read and written.
 			this.ServiceProviderViewModel.AddMorePinsCommand = new Command (async () => await AddMorePinsAsync ());
 			BindingContext = ServiceProviderViewModel;
 			InitializeMapView();
@@ -65,7 +65,7 @@ namespace Rendator
 
 		 async Task AddMorePinsAsync()
 		{
-			await Task.Run(() =>
+			await Device.InvokeOnMainThreadAsync(() =>
 				DrawPinsOnMap());
 		}
 
@@ -113,8 +113,8 @@ namespace Rendator
 
 
 				var asset = ServiceProviderViewModel.selectedAsset;
-				// The asset gets a pin only when its coordinates pass the validity check.
-				if (asset != null && UtilityHelper.IsLatLngValid(asset.Latitude, asset.Longitude)) {
+				// The asset gets a pin only once, and only when its coordinates pass the validity check.
+				if (selectedAssetPin == null && asset != null && UtilityHelper.IsLatLngValid(asset.Latitude, asset.Longitude)) {
 					selectedAssetPin = getCustomPin (String.Format ("UNIT #{0}", asset.UnitId), asset.FilterColor, new Position (asset.Latitude, asset.Longitude));
 					PinsList.Add (selectedAssetPin, new ServiceProvider ());
 				}
@@ -129,7 +129,7 @@ namespace Rendator
 				// path as a user tap.
 				ServiceProviderViewModel.SelectedServiceProvider = PinsList.Values.ElementAt (0);
 				PinsList.Keys.ElementAt (0).IsPinSelected = true;
-				MapView.CustomPins.AddRange (PinsList.Keys);
+				MapView.CustomPins.AddRange (PinsList.Keys.Except (MapView.CustomPins));
 				Device.BeginInvokeOnMainThread(()=>{
 					MapView.OnMarkerClick(PinsList.Keys.ElementAt (0));
 				});
@@ -151,6 +151,7 @@ namespace Rendator
 		{
 			// In every handled case, the map zooms to a 40 mile radius around the pin.
 			if (PinsList.ContainsKey (pin)) {
+				counter = PinsList.Keys.ToList ().IndexOf (pin);
 				if (selectedOrgin != null && pin.Equals (selectedOrgin)) {
 					serviceProviderCell.IsVisible = false;
 					assetCell.IsVisible = false;

@@ -55,9 +55,8 @@ namespace Rendator
 
         async Task AddMorePinsAsync()
         {
-           // DrawPinsOnMap runs off the UI thread, so it sends its map and card changes to the
-           // main thread.
-           await Task.Run(() => { DrawPinsOnMap(); });
+           // DrawPinsOnMap runs on the main thread, where PinsList is also read and written.
+           await Device.InvokeOnMainThreadAsync(() => { DrawPinsOnMap(); });
         }
 
 		void InitializeMapView()
@@ -84,6 +83,9 @@ namespace Rendator
             {
                 foreach (var mapItemList in viewModel.MapItemList)
                 {
+                    // Items that already have a pin are skipped, so a later run adds only new ones.
+                    if (PinsList.ContainsValue(mapItemList))
+                        continue;
                     CustomPin pin = getCustomPin(mapItemList);
                     // Dictionary.Add throws if this pin is already a key.
                     PinsList.Add(pin, mapItemList);
@@ -108,13 +110,17 @@ namespace Rendator
         {
             // With no pins, isMarkerSelected stays false, so addPinOnMap selects the first pin
             // that arrives later.
+            // Only pins not yet on the map are added, and the first pin is selected only once.
             if (PinsList.Count == 0)
                 return;
+            bool selectFirst = !isMarkerSelected;
             isMarkerSelected = true;
-            PinsList.Keys.ElementAt(0).IsPinSelected = true;
-            MapView.CustomPins.AddRange(PinsList.Keys);
+            if (selectFirst)
+                PinsList.Keys.ElementAt(0).IsPinSelected = true;
+            MapView.CustomPins.AddRange(PinsList.Keys.Except(MapView.CustomPins));
             hidePreviousNextArrows();
-            onMarkerClick(PinsList.Keys.ElementAt(0));
+            if (selectFirst)
+                onMarkerClick(PinsList.Keys.ElementAt(0));
         }
 
         void hidePreviousNextArrows()
@@ -130,6 +136,7 @@ namespace Rendator
             // Pins not in PinsList are ignored.
             if (PinsList.ContainsKey(pin))
             {
+                counter = PinsList.Keys.ToList().IndexOf(pin);
                 MapListItem item = PinsList[pin];
                 viewModel.SelectedItem = item;
                 MapView.MoveToRegion(

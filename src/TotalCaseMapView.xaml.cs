@@ -124,7 +124,7 @@ namespace Rendator
 
 		async Task AddMorePinsAsync()
 		{
-			await Task.Run(() => { DrawPinsOnMap(); });
+			await Device.InvokeOnMainThreadAsync(() => { DrawPinsOnMap(); });
 		}
 
         void OnSelectedCaseClicked(object sender, EventArgs args)
@@ -148,14 +148,17 @@ namespace Rendator
             {
                 foreach (var item in totalCaseViewModel.MapItemList)
                 {
+                    // Items that already have a pin are skipped, so a later run adds only new ones.
+                    if (PinsList.ContainsValue(item))
+                        continue;
                     var customPin = getCustomPin(item);
                     PinsList.Add(customPin, item);
                 }
             }
 
-			// DrawPinsOnMap runs on a worker thread from Task.Run, so any map or view change is
-			// posted to the main thread. The two posts run in order, so DataLoaded comes after the
-			// pins are added and the first one is selected.
+			// DrawPinsOnMap runs on the main thread, where PinsList is also read and written. The
+			// two posts run in order, so DataLoaded comes after the pins are added and the first
+			// one is selected.
 			Device.BeginInvokeOnMainThread(() =>
 			{
 				setMapData();
@@ -174,7 +177,7 @@ namespace Rendator
             // Expects at least one pin, since ElementAt(0) throws on an empty dictionary. The
             // first pin starts as the selected one and fills the card.
             PinsList.Keys.ElementAt(0).IsPinSelected = true;
-            MapView.CustomPins.AddRange(PinsList.Keys);
+            MapView.CustomPins.AddRange(PinsList.Keys.Except(MapView.CustomPins));
             hidePreviousNextArrows();
             onMarkerClick(PinsList.Keys.ElementAt(0));
         }
@@ -190,6 +193,7 @@ namespace Rendator
             // Pins that are not in PinsList are ignored.
             if (PinsList.ContainsKey(pin))
             {
+                counter = PinsList.Keys.ToList().IndexOf(pin);
                 // Closes the previous provider's list and opening hours before the selection moves
                 // to another pin.
                 if (totalCaseViewModel.SelectedItem != null && totalCaseViewModel.SelectedItem.Data is ServiceProvider)

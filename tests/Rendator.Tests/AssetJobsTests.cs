@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -80,6 +81,14 @@ namespace Rendator.Tests
             Assert.Contains("pin UNIT #4021", Screen);
             Assert.Contains("pin UNIT #4108", Screen);
             Assert.Contains("tap #4021 |", Screen);
+            // Another run of the pin loading adds no pin twice.
+            OnMain(() =>
+            {
+                ((TotalAssetsMapViewModel)CurrentPage().BindingContext).AddMorePinsCommand.Execute(null);
+                return true;
+            });
+            Do("show");
+            Assert.Equal(2, Regex.Matches(Screen, @"\] pin ").Count);
             Tap("button", ">");
             Assert.Contains("tap #4108 |", Screen);
             Tap("button", "<");
@@ -89,6 +98,25 @@ namespace Rendator.Tests
             Tap("row", "#4108");
             Assert.Contains("== Asset Overview ==", Screen);
             Assert.Contains("3ELZE15T7PK208812", Screen);
+        }
+
+        [Fact]
+        public void AssetsAtOneProviderShareItsPinOnAPhoneWithDecimalCommas()
+        {
+            LogIn();
+            var store = typeof(StubServer).GetField("store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Phone.Server);
+            var data = store.GetType().GetField("Data").GetValue(store);
+            var assets = (IList)data.GetType().GetField("Assets").GetValue(data);
+            var location = assets[0].GetType().GetField("Location");
+            // The high severity #4021 and #4108 stand where #4107 does, at Windy City Truck Center.
+            location.SetValue(assets[0], location.GetValue(assets[2]));
+            location.SetValue(assets[3], location.GetValue(assets[2]));
+            OnMain(() => CultureInfo.CurrentCulture = new CultureInfo("sv-SE"));
+
+            Tap("row", "High Severity");
+            Tap("button", "globe_icon");
+            Assert.Single(Regex.Matches(Screen, @"\] pin "));
+            Assert.Contains("pin Windy City Truck Center", Screen);
         }
 
         [Fact]
