@@ -38,7 +38,7 @@ namespace Rendator
                 if (string.IsNullOrEmpty(locationFilter.Address))
                 {
                     // An asset without coordinates leaves the address as an empty string.
-                    locationFilter.Address = asset.HasLatLng() == false ? string.Empty : string.Format("{0},{1}", asset.Latitude, asset.Longitude);
+                    locationFilter.Address = asset.HasLatLng() == false ? string.Empty : string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", asset.Latitude, asset.Longitude);
                 }
             }
 

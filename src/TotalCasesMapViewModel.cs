@@ -289,11 +289,10 @@ namespace Rendator
 
         public void LoadMapData()
         {
-            // The grouping key reads ServiceProvider.Latitude, so every case in ListItems needs a
-            // ServiceProvider. Providers that share a latitude but differ in longitude land in the
-            // same group.
-            List<IGrouping<double, Case>> groupByList = ListItems.GroupBy(x => x.ServiceProvider.Latitude).ToList();
-            foreach (IGrouping<double, Case> groupBy in groupByList)
+            // The grouping key reads the ServiceProvider's latitude and longitude, so every case in
+            // ListItems needs a ServiceProvider. Cases at providers in one place form one group.
+            List<IGrouping<(double, double), Case>> groupByList = ListItems.GroupBy(x => (x.ServiceProvider.Latitude, x.ServiceProvider.Longitude)).ToList();
+            foreach (IGrouping<(double, double), Case> groupBy in groupByList)
             {
                 var listCount = groupBy.ToList().Count;
                 // A group of two or more cases becomes one provider pin at the provider's
