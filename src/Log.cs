@@ -26,8 +26,8 @@ namespace Rendator
 
         /// <summary>
         /// Column order is Id, ClassName, Method, JsonResponse, ErrorMessage, ErrorCode,
-        /// CreatedAtUtc. Each field is quoted, with its quotes doubled; null fields come out as empty
-        /// columns.
+        /// CreatedAtUtc. A field holding a comma, quote or line break is quoted, with its quotes
+        /// doubled; null fields come out as empty columns.
         /// </summary>
         public string GetCSVString()
         {
@@ -36,7 +36,7 @@ namespace Rendator
                 this.ErrorMessage, this.ErrorCode.ToString(), this.CreatedAtUtc,
             };
 
-            return string.Join(",", arr.Select(field => "\"" + (field ?? string.Empty).Replace("\"", "\"\"") + "\""));
+            return string.Join(",", arr.Select(field => field != null && field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + field.Replace("\"", "\"\"") + "\"" : field));
         }
     }
 }

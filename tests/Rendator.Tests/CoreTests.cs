@@ -88,7 +88,7 @@ namespace Rendator.Tests
         public void LogCsvRowKeepsCommasQuotesAndLineBreaksInTheirField()
         {
             var log = new Log { Id = 3, Method = "api/assets", ErrorMessage = "Bad \"unit\", try\nagain", ErrorCode = 422, CreatedAtUtc = "2026-12-13T20:00:00" };
-            Assert.Equal("\"3\",\"\",\"api/assets\",\"\",\"Bad \"\"unit\"\", try\nagain\",\"422\",\"2026-12-13T20:00:00\"", log.GetCSVString());
+            Assert.Equal("3,,api/assets,,\"Bad \"\"unit\"\", try\nagain\",422,2026-12-13T20:00:00", log.GetCSVString());
         }
 
         [Fact]
