@@ -37,6 +37,7 @@ namespace Rendator
                 {
                     return;
                 }
+                statusButton = value;
 
                 OnPropertyChanged();
             }
@@ -103,6 +104,7 @@ namespace Rendator
                 {
                     return;
                 }
+                serviceProviderLabel = value;
                 OnPropertyChanged();
             }
         }
@@ -119,6 +121,7 @@ namespace Rendator
                 {
                     return;
                 }
+                caseNumber = value;
                 OnPropertyChanged();
             }
         }
