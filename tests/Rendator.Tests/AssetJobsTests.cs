@@ -104,9 +104,7 @@ namespace Rendator.Tests
         public void AssetsAtOneProviderShareItsPinOnAPhoneWithDecimalCommas()
         {
             LogIn();
-            var store = typeof(StubServer).GetField("store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Phone.Server);
-            var data = store.GetType().GetField("Data").GetValue(store);
-            var assets = (IList)data.GetType().GetField("Assets").GetValue(data);
+            var assets = StoreList("Assets");
             var location = assets[0].GetType().GetField("Location");
             // The high severity #4021 and #4108 stand where #4107 does, at Windy City Truck Center.
             location.SetValue(assets[0], location.GetValue(assets[2]));
@@ -206,9 +204,7 @@ namespace Rendator.Tests
         {
             OpenOverviewOf4021();
             // A fetch that brings no operations is made again on the next tap.
-            var store = typeof(StubServer).GetField("store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Phone.Server);
-            var data = store.GetType().GetField("Data").GetValue(store);
-            var operations = (IList)data.GetType().GetField("Operations").GetValue(data);
+            var operations = StoreList("Operations");
             var saved = operations.Cast<object>().ToList();
             operations.Clear();
             Tap("button", "Operations (3)");
