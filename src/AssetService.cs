@@ -36,8 +36,7 @@ namespace Rendator
 
             url = UrlHelper.AddPageQueryParam(url, page, itemsPerPage); //let's add pagination parameters;
 
-            DataTransferObject<AssetModel> response = await GetAsync<AssetModel>(url, CustomHeaders, new AssetModel(), listener);
-            return response;
+            return await GetAsync<AssetModel>(url, CustomHeaders, new AssetModel(), listener);
         }
 
 
@@ -45,22 +44,19 @@ namespace Rendator
         {
 
             string url = String.Format("api/assets/{0}/scheduled_maintenances/", id);
-            DataTransferObject<OpeartionModel> response = await GetAsync<OpeartionModel>(url, CustomHeaders, new OpeartionModel(), listener);
-            return response;
+            return await GetAsync<OpeartionModel>(url, CustomHeaders, new OpeartionModel(), listener);
         }
 
 
         public async Task<DataTransferObject<AssetModel>> UpdateUnitNumber(PatchModel clientData, IServiceResponse listener, int assetId)
         {
 
-           DataTransferObject<AssetModel> response = await PatchAsync<AssetModel>(String.Format("api/assets/{0}", assetId), CustomHeaders, clientData, new AssetModel(), listener);
-            return response;
+           return await PatchAsync<AssetModel>(String.Format("api/assets/{0}", assetId), CustomHeaders, clientData, new AssetModel(), listener);
         }
 
         public async Task<DataTransferObject<OpeartionModel>> UpdateAssetOperation(OpeartionPactchModel clientData, IServiceResponse listener, int assetId, int opearationId)
         {
-            DataTransferObject<OpeartionModel> response = await PatchAsync<OpeartionModel>(String.Format("api/assets/{0}/scheduled_maintenances/{1}", assetId, opearationId), CustomHeaders,clientData, new OpeartionModel(), listener);
-            return response;
+            return await PatchAsync<OpeartionModel>(String.Format("api/assets/{0}/scheduled_maintenances/{1}", assetId, opearationId), CustomHeaders,clientData, new OpeartionModel(), listener);
         }
 
         /// <summary>
@@ -68,8 +64,7 @@ namespace Rendator
         /// </summary>
         public async Task<DataTransferObject<Asset>> GetAsset(IServiceResponse listener, string assetId)
         {
-            DataTransferObject<Asset> response = await GetAsync<Asset>(String.Format("api/assets/{0}", assetId), CustomHeaders, new Asset(), listener);
-            return response;
+            return await GetAsync<Asset>(String.Format("api/assets/{0}", assetId), CustomHeaders, new Asset(), listener);
         }
 
 

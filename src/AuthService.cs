@@ -24,9 +24,7 @@ namespace Rendator
                 grant_type = "password"
             };
 
-            var e = await PostAsync<User>("oauth/token", CustomHeaders, post_data, new User(),listener);
-
-            return e;
+            return await PostAsync<User>("oauth/token", CustomHeaders, post_data, new User(),listener);
         }
 
         public async Task<DataTransferObject<ProfileModel>> ResetPassword(string emailAddress, IServiceResponse listener)
@@ -37,9 +35,7 @@ namespace Rendator
 
             };
 
-            var e = await PostAsync<ProfileModel>("/api/password/reset", CustomHeaders, post_data, new ProfileModel(), listener);
-
-            return e;
+            return await PostAsync<ProfileModel>("/api/password/reset", CustomHeaders, post_data, new ProfileModel(), listener);
         }
 		// Calling push service to register device token with provided Device Type (Android or Ios)
 		public async Task<DataTransferObject<ProfileModel>> UpdateDeviceID(string deviceToken,string Dtype, IServiceResponse iServiceReponse)
@@ -56,8 +52,7 @@ namespace Rendator
                         status = status
 						
 			        };
-					var e = await PostAsync<ProfileModel>("/api/devices", CustomHeaders, post_data, new ProfileModel(), iServiceReponse);
-			        return e;
+					return await PostAsync<ProfileModel>("/api/devices", CustomHeaders, post_data, new ProfileModel(), iServiceReponse);
 		    	
 		}
     }

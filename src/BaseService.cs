@@ -75,8 +75,7 @@ namespace Rendator
 
             var response = await Execute<T>(url, customHeaders, HttpMethod.Put, postBody, listener, entity);
 
-            var dto = await RefreshTokenAndSendReponse<T>(HttpMethod.Put, customHeaders, response, url, postBody, entity, listener);
-            return dto;
+            return await RefreshTokenAndSendReponse<T>(HttpMethod.Put, customHeaders, response, url, postBody, entity, listener);
         }
 
         /// <summary>
@@ -86,8 +85,7 @@ namespace Rendator
         public async Task<DataTransferObject<T>> GetAsync<T>(string url, Dictionary<string, string> customHeaders, BaseEntity entity, IServiceResponse listener)
         {
             var response = await Execute<T>(url, customHeaders, HttpMethod.Get, string.Empty, listener, entity);
-            var dto = await RefreshTokenAndSendReponse<T>(HttpMethod.Get, customHeaders, response, url, string.Empty, entity, listener);
-            return dto;
+            return await RefreshTokenAndSendReponse<T>(HttpMethod.Get, customHeaders, response, url, string.Empty, entity, listener);
         }
 
         /// <summary>
@@ -100,8 +98,7 @@ namespace Rendator
             var postBody = this.JsonSerializeData(param);
 
             var response = await Execute<T>(url, customHeaders, HttpMethod.Post, postBody, listener, entity);
-            var dto = await RefreshTokenAndSendReponse<T>(HttpMethod.Post, customHeaders, response, url, postBody, entity, listener);
-            return dto;
+            return await RefreshTokenAndSendReponse<T>(HttpMethod.Post, customHeaders, response, url, postBody, entity, listener);
         }
 
         /// <summary>
@@ -114,8 +111,7 @@ namespace Rendator
             var postBody = this.JsonSerializeData(param);
 
             var response = await Execute<T>(url, customHeaders, new HttpMethod("PATCH"), postBody, listener, entity);
-            var dto = await RefreshTokenAndSendReponse<T>(new HttpMethod("PATCH"), customHeaders, response, url, postBody, entity, listener);
-            return dto;
+            return await RefreshTokenAndSendReponse<T>(new HttpMethod("PATCH"), customHeaders, response, url, postBody, entity, listener);
         }
 
         /// <summary>
@@ -125,8 +121,7 @@ namespace Rendator
         public async Task<DataTransferObject<T>> DeleteAsync<T>(string url, Dictionary<string, string> customHeaders, BaseEntity entity, IServiceResponse listener)
         {
             var response = await Execute<T>(url, customHeaders, HttpMethod.Delete, string.Empty, listener, entity);
-            var dto = await RefreshTokenAndSendReponse<T>(HttpMethod.Delete, customHeaders, response, url, string.Empty, entity, listener);
-            return dto;
+            return await RefreshTokenAndSendReponse<T>(HttpMethod.Delete, customHeaders, response, url, string.Empty, entity, listener);
         }
 
         /// <summary>
@@ -138,8 +133,7 @@ namespace Rendator
             string refreshToken = DeviceUtils.GetString("Ysj2jHSenSXhSq6y");
             var p = new AccessTokenRequest(refreshToken, "refresh_token");
 
-            var dto = await PostAsync<User>("oauth/token", customHeaders, p, new User(), listener);
-            return dto;
+            return await PostAsync<User>("oauth/token", customHeaders, p, new User(), listener);
         }
 
         /// <summary>
@@ -384,9 +378,7 @@ namespace Rendator
                     DeviceUtils.SetString("Ysj2jHSenSXhSq6y", newToken.Data.RefreshToken);
 
                     // retry with new access token.
-                    var responseDTO = await Execute<T>(url, CustomHeaders, verb, postBody, listener, entity);
-
-                    return responseDTO;
+                    return await Execute<T>(url, CustomHeaders, verb, postBody, listener, entity);
                 }
             }
 

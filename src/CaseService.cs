@@ -19,29 +19,24 @@ namespace Rendator
             // Pages always hold 20 items here.
             formattedUrl = UrlHelper.AddPageQueryParam(formattedUrl, page, 20);
 
-            var result = await GetAsync<ServiceHistoryModel>(formattedUrl, CustomHeaders, new ServiceHistoryModel(), listener);
-            return result;
+            return await GetAsync<ServiceHistoryModel>(formattedUrl, CustomHeaders, new ServiceHistoryModel(), listener);
         }
 
 
         public async Task<DataTransferObject<Case>> GetCaseStatus(IServiceResponse listener, string caseId, Dictionary<string, string> kvp)
         {
-			var result = await GetAsync<Case>(GetFormattedApiUrl("api/cases/{caseId}", kvp), CustomHeaders, new Case(), listener);
-			return result;
+			return await GetAsync<Case>(GetFormattedApiUrl("api/cases/{caseId}", kvp), CustomHeaders, new Case(), listener);
         }
 
 		public Complaint GetCaseComplaint()
 		{
 			var modelComplaint = GetComplaint(new CasesViewModel());
-			var complaint = Complaint.ModelToEntity(modelComplaint);
-
-			return complaint;
+			return Complaint.ModelToEntity(modelComplaint);
 		}
 
 		public ComplaintModel GetComplaint(IServiceResponse listener)
 		{
-			var complaintModel = new ComplaintModel();
-			return complaintModel;
+			return new ComplaintModel();
 		}
 
 		public async Task<DataTransferObject<CaseModel>> GetAll(Item filter, IServiceResponse listener, int page, int count = 20)
@@ -53,9 +48,8 @@ namespace Rendator
 				? filter.Url : "api/cases";
 			url = UrlHelper.AddPageQueryParam(url, page, count);
 
-			var result = await GetAsync<CaseModel>(
+			return await GetAsync<CaseModel>(
 				url, CustomHeaders, new CaseModel(), listener);
-			return result;
 		}
 
         public async Task<DataTransferObject<CaseModel>> GetAllActiveCases(IServiceResponse listener, Dictionary<string, string> kvp, int page)
@@ -64,8 +58,7 @@ namespace Rendator
             var formattedUrl = GetFormattedApiUrl("api/assets/{assetId}/cases?scope=open", kvp);
             formattedUrl = UrlHelper.AddPageQueryParam(formattedUrl, page, 20);
 
-            var result = await GetAsync<CaseModel>(formattedUrl, CustomHeaders, new CaseModel(), listener);
-            return result;
+            return await GetAsync<CaseModel>(formattedUrl, CustomHeaders, new CaseModel(), listener);
         }
 
         public Case GetDetail(Case selectedCase, IServiceResponse listener)
@@ -78,22 +71,19 @@ namespace Rendator
 
         public async Task<DataTransferObject<CaseDetailModel>> GetCase(IServiceResponse listener, string caseId)
         {
-            var result = await GetAsync<CaseDetailModel>(string.Format("api/cases/{0}", caseId), CustomHeaders, new CaseDetailModel(), listener);
-            return result;
+            return await GetAsync<CaseDetailModel>(string.Format("api/cases/{0}", caseId), CustomHeaders, new CaseDetailModel(), listener);
         }
 
         public async Task<DataTransferObject<CaseDetailModel>> DeleteCaseServiceRequest(IServiceResponse listener, string caseId)
         {
             // Cancels the service request with a PATCH that has no body. The caseId is used as the
             // service request id.
-            var result = await PatchAsync<CaseDetailModel>(string.Format("api/service_requests/{0}", caseId), CustomHeaders, null, new CaseDetailModel(), listener);
-            return result;
+            return await PatchAsync<CaseDetailModel>(string.Format("api/service_requests/{0}", caseId), CustomHeaders, null, new CaseDetailModel(), listener);
         }
 
         public async Task<DataTransferObject<CaseDetailModel>> GetServiceRequest(IServiceResponse listener, string caseId)
         {
-            var result = await GetAsync<CaseDetailModel>(string.Format("api/service_requests/{0}", caseId), CustomHeaders, new CaseDetailModel(), listener);
-            return result;
+            return await GetAsync<CaseDetailModel>(string.Format("api/service_requests/{0}", caseId), CustomHeaders, new CaseDetailModel(), listener);
         }
     }
 }

@@ -33,9 +33,7 @@ namespace Rendator
             // page get the first page.
             url = UrlHelper.AddPageQueryParam(url, page);
 
-            var outcome = await GetAsync<DiagnosticsModel>(GetFormattedApiUrl(url, kvp), CustomHeaders, new DiagnosticsModel(), listener);
-
-            return outcome;
+            return await GetAsync<DiagnosticsModel>(GetFormattedApiUrl(url, kvp), CustomHeaders, new DiagnosticsModel(), listener);
         }
 
         /// <summary>
@@ -48,9 +46,7 @@ namespace Rendator
 
              var apiUrl = "fault_codes";
 
-             var outcome = await GetAsync<DiagnosticsModel>(apiUrl, CustomHeaders, new DiagnosticsModel(), listener);
-
-             return outcome;
+             return await GetAsync<DiagnosticsModel>(apiUrl, CustomHeaders, new DiagnosticsModel(), listener);
 
           }
 

@@ -18,8 +18,7 @@ namespace Rendator
     /// <returns></returns>
     public async Task<DataTransferObject<Estimate>> GetEstimate(IServiceResponse listener, string caseId)
     {
-      var outcome = await GetAsync<Estimate>(string.Format("api/cases/{0}/estimate", caseId), CustomHeaders, new Estimate(), listener);
-      return outcome;
+      return await GetAsync<Estimate>(string.Format("api/cases/{0}/estimate", caseId), CustomHeaders, new Estimate(), listener);
     }
 
     /// <summary>
@@ -32,8 +31,7 @@ namespace Rendator
       // kvp must supply both caseId and versionId. clientData is sent as the PATCH body, and the
       // reply is read into the given entity.
       var url = GetFormattedApiUrl("api/cases/{caseId}/versions/{versionId}", kvp);
-      var outcome = await PatchAsync<Case>(url, CustomHeaders, clientData, entity, listener);
-      return outcome;
+      return await PatchAsync<Case>(url, CustomHeaders, clientData, entity, listener);
     }
   }
 

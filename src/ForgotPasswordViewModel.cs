@@ -31,8 +31,7 @@ namespace Rendator
         {
             AuthService authService = new AuthService();
             var response = await authService.ResetPassword(Email, this);
-            bool success = response.IsSuccess;
-            return success;
+            return response.IsSuccess;
         }
 
         public void Failure(Error error)

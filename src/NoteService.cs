@@ -22,26 +22,18 @@ namespace Rendator
         /// </summary>
         public async Task<DataTransferObject<GroupModel>> GetAllGroups(IServiceResponse listener, Dictionary<string, string> kvp)
         {
-            DataTransferObject<GroupModel> response;
-
             string API_URL = "api/cases/{caseId}/recipients";
             API_URL = GetFormattedApiUrl(API_URL, kvp);
 
-            response = await GetAsync<GroupModel>(API_URL, CustomHeaders, new GroupModel(), listener);
-
-            return response;
+            return await GetAsync<GroupModel>(API_URL, CustomHeaders, new GroupModel(), listener);
         }
 
         public async Task<DataTransferObject<NotesModel>> GetAllNotes(IServiceResponse listener, Dictionary<string, string> kvp)
         {
-            DataTransferObject<NotesModel> response;
-
             string API_URL = "api/cases/{caseId}/notes";
             API_URL = GetFormattedApiUrl(API_URL, kvp);
 
-            response = await GetAsync<NotesModel>(API_URL, CustomHeaders, new NotesModel(), listener);
-
-            return response;
+            return await GetAsync<NotesModel>(API_URL, CustomHeaders, new NotesModel(), listener);
         }
 
         /// <summary>
@@ -50,14 +42,10 @@ namespace Rendator
         /// </summary>
         public async Task<DataTransferObject<Note>> SendNote(object param, IServiceResponse listener, Dictionary<string, string> kvp)
         {
-            DataTransferObject<Note> response;
-
             string API_URL = "api/cases/{caseId}/notes";
             API_URL = GetFormattedApiUrl(API_URL, kvp);
 
-            response = await PostAsync<Note>(API_URL, CustomHeaders, param, new Note(), listener);
-
-            return response;
+            return await PostAsync<Note>(API_URL, CustomHeaders, param, new Note(), listener);
         }
 
         /// <summary>
@@ -66,11 +54,7 @@ namespace Rendator
         /// </summary>
         public async Task<DataTransferObject<NotesModel>> UpdateUnReadNotesCount(string caseId, int noteId, NotesReadPatchModel notesReadPatchModel, IServiceResponse listener)
         {
-            DataTransferObject<NotesModel> response;
-
-            response = await PutAsync<NotesModel>(string.Format("api/cases/{0}/notes/{1}", caseId, noteId), CustomHeaders, notesReadPatchModel, new NotesModel(), listener);
-
-            return response;
+            return await PutAsync<NotesModel>(string.Format("api/cases/{0}/notes/{1}", caseId, noteId), CustomHeaders, notesReadPatchModel, new NotesModel(), listener);
         }
 
         /// <summary>
@@ -79,11 +63,10 @@ namespace Rendator
         /// </summary>
         public async Task<DataTransferObject<NotesModel>> UpdateMessageStatusAsRead(string noteId, IServiceResponse listener)
         {
-            DataTransferObject<NotesModel> response;
             NotesReadPatchModel notesReadPatchModel = new NotesReadPatchModel();
             notesReadPatchModel.Status = "read";
 
-            response = await PutAsync<NotesModel>
+            return await PutAsync<NotesModel>
                 (
                     string.Format("{0}/{1}", "api/messages", noteId),
                     CustomHeaders,
@@ -91,8 +74,6 @@ namespace Rendator
                     new NotesModel(),
                     listener
                 );
-
-            return response;
         }
 
         /// <summary>
@@ -100,17 +81,13 @@ namespace Rendator
         /// </summary>
         public async Task<DataTransferObject<NotesModel>> DeleteMessage(string noteId, IServiceResponse listener)
         {
-            DataTransferObject<NotesModel> response;
-
-            response = await DeleteAsync<NotesModel>
+            return await DeleteAsync<NotesModel>
                 (
                     string.Format("{0}/{1}", "api/messages", noteId),
                     CustomHeaders,
                     new NotesModel(),
                     listener
                 );
-
-            return response;
         }
 
         /// <summary>
@@ -118,13 +95,9 @@ namespace Rendator
         /// </summary>
         public async Task<DataTransferObject<UnReadMessages>> GetMessagesStatus(IServiceResponse listener)
         {
-            DataTransferObject<UnReadMessages> response;
-
             string API_URL = "api/messages/status";
 
-            response = await GetAsync<UnReadMessages>(API_URL, CustomHeaders, new UnReadMessages(), listener);
-
-            return response;
+            return await GetAsync<UnReadMessages>(API_URL, CustomHeaders, new UnReadMessages(), listener);
         }
 
         #endregion

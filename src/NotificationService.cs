@@ -23,11 +23,9 @@ namespace Rendator
 
 			// The path is unescaped before sending, which undoes any escaping added with the page
 			// parameters.
-			var result = await GetAsync<MessageModel>(System.Uri.UnescapeDataString(getPath),
+			return await GetAsync<MessageModel>(System.Uri.UnescapeDataString(getPath),
                 CustomHeaders,
                 model, listener);
-            
-			return result;
 
 		}
     }

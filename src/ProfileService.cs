@@ -24,9 +24,7 @@ namespace Rendator
 
       var apiUrl = "api/profile";
 
-      var outcome = await GetAsync<ProfileModel>(apiUrl, CustomHeaders, new ProfileModel(), listener);
-
-      return outcome;
+      return await GetAsync<ProfileModel>(apiUrl, CustomHeaders, new ProfileModel(), listener);
 
     }
 
@@ -41,9 +39,7 @@ namespace Rendator
 
       // Sent as a POST to the same route GetData reads from. The reply goes into a fresh
       // ProfileModel, not back into clientData.
-      var outcome = await PostAsync<ProfileModel>(apiUrl, CustomHeaders, clientData, new ProfileModel(), listener);
-
-      return outcome;
+      return await PostAsync<ProfileModel>(apiUrl, CustomHeaders, clientData, new ProfileModel(), listener);
     }
 
     /// <summary>
@@ -58,8 +54,7 @@ namespace Rendator
       // PasswordModel goes into the body. The reply is read into a new PasswordModel.
       var struckData = new { currentPassword = clientData.OldPassword, newPassword = clientData.NewPassword, confirmPassword = clientData.NewPasswordConfirm };
       var apiUrl = "/api/password/reset";
-      var outcome = await PostAsync<PasswordModel>(apiUrl, CustomHeaders, struckData, new PasswordModel(), listener);
-      return outcome;
+      return await PostAsync<PasswordModel>(apiUrl, CustomHeaders, struckData, new PasswordModel(), listener);
     }
 
   }

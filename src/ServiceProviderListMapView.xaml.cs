@@ -183,7 +183,7 @@ namespace Rendator
 		 /// </summary>
 		 CustomPin getCustomPin(string title, Color piroityColor, Position position)
 		{
-			var customPin = new CustomPin
+			return new CustomPin
 			{
 				Pin = new Xamarin.Forms.Maps.Pin
 				{
@@ -195,8 +195,6 @@ namespace Rendator
 				Title = String.Format (" {0} ", title),
 				PiroityColor = piroityColor
 			};
-
-			return customPin;
 		}
 
 

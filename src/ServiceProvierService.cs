@@ -104,8 +104,7 @@ namespace Rendator
         }
         public async Task<DataTransferObject<ServiceRequestModel>> PostNewServiceRequest(ServiceRequestModel model, IServiceResponse listener)
         {
-            DataTransferObject<ServiceRequestModel> model2 = await PostAsync<ServiceRequestModel>("api/service_requests", CustomHeaders, model, new ServiceRequestModel(), listener);
-            return model2;
+            return await PostAsync<ServiceRequestModel>("api/service_requests", CustomHeaders, model, new ServiceRequestModel(), listener);
         }
 
         public async Task<DataTransferObject<ServiceProviderModel>> GetServiceProviderByLatLng(string searchFilter, IServiceResponse listener)

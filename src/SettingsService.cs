@@ -21,8 +21,7 @@ namespace Rendator
         /// <returns></returns>
         public SettingsModel GetData(IServiceResponse listener)
         {
-            var outcome = new SettingsModel();
-            return outcome;
+            return new SettingsModel();
         }
         /// <summary>
         ///  partial update of the user's setting data
@@ -35,8 +34,7 @@ namespace Rendator
             // the profile route carries only those values and not the whole SettingsModel.
             var struckData = new { emailAllowed = clientData.EmailAllowed, smsAllowed = clientData.SmsAllowed };
             var apiUrl = "api/profile";
-            var outcome = await PutAsync<SettingsModel>(apiUrl, CustomHeaders, struckData, new SettingsModel(), listener);
-            return outcome;
+            return await PutAsync<SettingsModel>(apiUrl, CustomHeaders, struckData, new SettingsModel(), listener);
         }
 
     }

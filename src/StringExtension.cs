@@ -103,8 +103,7 @@ namespace Rendator
             // whatever Parse produced.
             DateTime _input = System.DateTime.Parse(input);
             DateTime utcDateTime = DateTime.SpecifyKind(_input, DateTimeKind.Utc);
-            DateTime localDateTime = utcDateTime.ToLocalTime();
-            return localDateTime;
+            return utcDateTime.ToLocalTime();
         }
 
         /// <summary>

@@ -172,14 +172,13 @@ namespace Rendator
 				Label = string.Format(" {0} ", mapItemList.Title),
 				Position = new Position(mapItemList.Latitude, mapItemList.Longitude)
 			};
-			var result = new CustomPin
+			return new CustomPin
             {
                 Pin = pin,
                 Title = string.Format(" {0} ", mapItemList.Title),
                 PiroityColor = mapItemList.PinColor,
                 Count = mapItemList.Count
             };
-			return result;
 		}
 
         void OnTotalAssetListIconClicked(object sender, EventArgs args)

@@ -132,8 +132,7 @@ namespace Rendator
        /// type, falls back to grey #666666.
        /// </summary>
        public Color GetFilterColor() {
-            var color = App.selectedItem != null && App.selectedItem.Type== Enum.FilterType.Asset ? App.selectedItem.Color : ColorUtils.ToColor("#666666");
-            return color;
+            return App.selectedItem != null && App.selectedItem.Type== Enum.FilterType.Asset ? App.selectedItem.Color : ColorUtils.ToColor("#666666");
         }
 
         #endregion

@@ -235,8 +235,7 @@ namespace Rendator
         {
             // The title is padded with one space on each side, so "A1" is shown as " A1 ".
             var pin = new Pin { Type = PinType.Place, Label = string.Format(" {0} ", mapItemList.Title), Position = new Position(mapItemList.Latitude, mapItemList.Longitude) };
-            var customPin = new CustomPin { Pin = pin, Title = string.Format(" {0} ", mapItemList.Title), PiroityColor =mapItemList.PinColor,Count = mapItemList.Count};
-            return customPin;
+            return new CustomPin { Pin = pin, Title = string.Format(" {0} ", mapItemList.Title), PiroityColor =mapItemList.PinColor,Count = mapItemList.Count};
         }
 
         void OnTotalCaseListIconClicked(object sender, EventArgs args)

@@ -27,9 +27,7 @@ namespace Rendator
             // after kvp fills the assetId placeholder.
             url = UrlHelper.AddPageQueryParam(url, page);
 
-            var outcome = await GetAsync<WarrantyModel>(url, CustomHeaders, new WarrantyModel(), listener);
-
-            return outcome;
+            return await GetAsync<WarrantyModel>(url, CustomHeaders, new WarrantyModel(), listener);
         }
 
     }

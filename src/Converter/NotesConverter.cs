@@ -18,22 +18,19 @@ namespace Rendator.Converter
         public static DataData Convert(string json)
         {
             // Deserialize json to DataData
-            var dataSlots = JsonConvert.DeserializeObject<DataData>(json);
-            return dataSlots;
+            return JsonConvert.DeserializeObject<DataData>(json);
         }
 
         public static Recipient Recepient(string json)
         {
             // Deserialize json to Recipient
-            var recipient = JsonConvert.DeserializeObject<Recipient>(json);
-            return recipient;
+            return JsonConvert.DeserializeObject<Recipient>(json);
         }
 
         public static List<Recipient> AllRecepients(string json)
         {
             // Deserialize json to a list of Recipient
-            var recipient = JsonConvert.DeserializeObject<List<Recipient>>(json);
-            return recipient;
+            return JsonConvert.DeserializeObject<List<Recipient>>(json);
         }
     }
 
