@@ -844,8 +844,6 @@ namespace Rendator
         async void sendObjectOnServer()
         {
             App.CurrentApp.ShowLoader();
-            var currentGroups = Groups;
-            var msg = MessageBody;
             var recipients = new List<NoteRecipient>();
             foreach (var group in Groups)
             {
@@ -915,10 +913,9 @@ namespace Rendator
             {
                 return;
             }
-            var size = SelectedGroup.GetSearchFilterRecepients(text);
             // Select-all is offered only when the filter matches at least one recipient. The list
             // is opened either way.
-            ShouldShowAllOption = size > 0;
+            ShouldShowAllOption = SelectedGroup.GetSearchFilterRecepients(text) > 0;
             ShouldShowRecepients = true;
         }
         List<Group> preSelectedList;

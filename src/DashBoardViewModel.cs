@@ -300,7 +300,7 @@ namespace Rendator
 
 		private async Task FillListingData () {
 			DataListService dataListService = new DataListService ();
-			DataTransferObject<DataList> dataList = await dataListService.GetAllDataList (this);
+			await dataListService.GetAllDataList (this);
 		}
 
 

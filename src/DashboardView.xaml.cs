@@ -184,8 +184,7 @@ namespace Rendator
 			searchItem.Title = viewModel.IsAssetSelected ? AppResources.TOTAL_ASSETS : AppResources.TOTAL_CASES;
 			searchItem.Type = viewModel.IsAssetSelected ? Enum.FilterType.Asset : Enum.FilterType.Case;
 
-			var searchView = new SearchView(searchItem, searchBar.Text,viewModel.IsUnitSelected);
-			await AwaitedPush(searchView);
+			await AwaitedPush(new SearchView(searchItem, searchBar.Text,viewModel.IsUnitSelected));
 		}
 
 		public void OnSessionExpired()

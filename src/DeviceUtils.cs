@@ -114,9 +114,8 @@ namespace Rendator
         {
             get
             {
-                var appName = DependencyService.Get<IInfoService>().PackageName;
                 // Any package name containing ".stg" counts as staging.
-                return appName.Contains(".stg");
+                return DependencyService.Get<IInfoService>().PackageName.Contains(".stg");
             }
         }
 

@@ -62,10 +62,9 @@ namespace Rendator
 
         async void OnHeaderTapped(object sender, EventArgs e)
         {
-            var serviceRequestView = await AwaitedPopToPage(typeof(AssetOverviewView));
             // A new AssetOverviewView is pushed only when popping back to an existing one reports
             // false.
-            if (!serviceRequestView)
+            if (!await AwaitedPopToPage(typeof(AssetOverviewView)))
                 await AwaitedPush(new AssetOverviewView(viewModel.Asset), sender as View);
         }
 

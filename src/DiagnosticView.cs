@@ -97,8 +97,7 @@ namespace Rendator
         {
             // An existing AssetOverviewView is reused if it can be popped to. A new one is pushed
             // only when that pop reports false.
-            bool isActiveCaseDetail = await this.AwaitedPopToPage(typeof(AssetOverviewView));
-            if (!isActiveCaseDetail)
+            if (!await this.AwaitedPopToPage(typeof(AssetOverviewView)))
                 await AwaitedPush(new AssetOverviewView(viewModel.Asset), sender as View);
         }
 

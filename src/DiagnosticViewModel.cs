@@ -249,8 +249,7 @@ namespace Rendator
         {
             base.OnPageChange(nextPage);
             // Case is null only when the asset constructor was used.
-            Boolean ifCase = !(Case == null);
-            getDiagnostics(ifCase, nextPage); 
+            getDiagnostics(!(Case == null), nextPage); 
         }
     }
 }

@@ -145,8 +145,7 @@ namespace Rendator
 
 		void OnHeaderTapped(object sender, EventArgs e)
 		{
-			var shouldShowCancelEdit = ShouldShowCancelEdit();
-			if (shouldShowCancelEdit)
+			if (ShouldShowCancelEdit())
 			{
 				ShowCancelNote(sender);
 			}

@@ -41,21 +41,19 @@ namespace Rendator
 
             // The recursive search matches objects at any depth, and only the first match is
             // parsed.
-            var temp = (value).SelectTokens("$..[?(@.category == 'assets')]");
-            var temp2 = temp.FirstOrDefault();
+            var assetsToken = value.SelectTokens("$..[?(@.category == 'assets')]").FirstOrDefault();
 
-            if (temp2 != null)
+            if (assetsToken != null)
             {
-                Assets.Parse(temp2, Enum.FilterType.Asset);
+                Assets.Parse(assetsToken, Enum.FilterType.Asset);
                 Assets.Type = AppResources.TOTAL_ASSETS;
             }
 
-            var temp3 = (value).SelectTokens("$..[?(@.category == 'cases')]");
-            var temp4 = temp3.FirstOrDefault();
+            var casesToken = value.SelectTokens("$..[?(@.category == 'cases')]").FirstOrDefault();
 
-            if (temp4 != null)
+            if (casesToken != null)
             {
-                Cases.Parse(temp4, Enum.FilterType.Case);
+                Cases.Parse(casesToken, Enum.FilterType.Case);
                 Cases.Type = AppResources.TOTAL_CASES;
             }
         }

@@ -98,11 +98,9 @@ namespace Rendator
         {
             // Only the view's full type name and the method are stored. No error text or code is
             // recorded.
-            Type FileName = view.GetType();
-
             return (_connection.Insert(new Log
             {
-                ClassName = FileName.FullName,
+                ClassName = view.GetType().FullName,
                 Method = method,
                 CreatedAtUtc = DateTime.UtcNow.ToString("s"),
             }));

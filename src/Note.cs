@@ -423,9 +423,7 @@ namespace Rendator
             // Copying to a local first means an unsubscribe on another thread between the null
             // check and the call cannot leave a null delegate to invoke.
             var eh = this._propertyChanged;
-            bool canBeCalled = eh != null;
-
-            if (canBeCalled) {
+            if (eh != null) {
 
                 eh.Invoke (this, new PropertyChangedEventArgs (propertyName));
             }

@@ -21,7 +21,7 @@ namespace Rendator
 			base.OnBindingContextChanged();
 			var note = this.BindingContext as Note;
 			if (note != null) {
-				if ((note as Note).IsNewNote) {
+				if (note.IsNewNote) {
 					this.TitleLayout.Margin = new Thickness (-17.0, 0, 0, 0);
 					this.TitleLabel.FontAttributes = FontAttributes.Bold;
 				} else if (!note.IsNewNote) {

@@ -87,8 +87,7 @@ namespace Rendator
                 // the listener reports. The entry is refocused unless the listener asks for the
                 // keyboard to stay hidden.
                 bool shouldHideKeyboard = Listener.OnToggleRecepientsList();
-                bool value = Listener.OnCheckboxToggle();
-                SetCheckboxValueForAll(value);
+                SetCheckboxValueForAll(Listener.OnCheckboxToggle());
                 if (!shouldHideKeyboard)
                 {
                     receipientEntry.Focus();
@@ -137,8 +136,7 @@ namespace Rendator
         void OnCheckboxToggle(object sender, EventArgs e)
         {
             ((Recepient)((View)sender).BindingContext).CheckboxToggle();
-            bool value = Listener.OnCheckboxToggle();
-            SetCheckboxValueForAll(value);
+            SetCheckboxValueForAll(Listener.OnCheckboxToggle());
 
             if(selectedGroup == null) {
                 selectedGroup = (BindingContext as ComposeNoteViewModel).SelectedGroupForEdit;

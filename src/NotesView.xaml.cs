@@ -212,9 +212,7 @@ namespace Rendator
         public async void OnFollowupClicked(Case entity, object sender)
         {
             // If an existing StatusView was reached by popping, no new one is pushed.
-            var isDialog = await AwaitedPopToPage(typeof(StatusView));
-
-            if (!isDialog)
+            if (!await AwaitedPopToPage(typeof(StatusView)))
             {
                 await AwaitedPush(new StatusView(entity), sender as Xamarin.Forms.View);
 

@@ -104,8 +104,7 @@ namespace Rendator
 		public void OnRangeChanged(string newRange)
 		{
 			// If the range is not among the options, the index is -1 and the picker is cleared.
-			var selectedIndex = range.Picker.Items.IndexOf(string.Format("{0} {1}", newRange, AppResources.DISTANCE_UNIT));
-			range.Picker.SelectedIndex = selectedIndex;
+			range.Picker.SelectedIndex = range.Picker.Items.IndexOf(string.Format("{0} {1}", newRange, AppResources.DISTANCE_UNIT));
 		}
 
 		public static int selectedIndex = -1;

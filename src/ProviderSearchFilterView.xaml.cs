@@ -200,12 +200,10 @@ namespace Rendator
             if (viewModel.HasItems()) {
 				// Expects one location-type filter whenever items exist.
 				var locationFilter = viewModel.Items.Where(X => X.IsLocationType).FirstOrDefault();
-				var viewModelAddress = locationFilter.Address;
-				if (viewModelAddress.NotEquals(viewModel.Address)) {
+				if (locationFilter.Address.NotEquals(viewModel.Address)) {
 					locationFilter.Address = viewModel.Address;
 				}
-				var viewModelRange = locationFilter.Range;
-				if (viewModelRange.NotEquals(viewModel.SelectedRange)) {
+				if (locationFilter.Range.NotEquals(viewModel.SelectedRange)) {
 					locationFilter.Range = viewModel.SelectedRange;
                     // Keeps the cells' shared range in step with the restored range.
                     ProviderSearchFilterCell.SelectedRange = viewModel.SelectedRange;

@@ -152,8 +152,7 @@ namespace Rendator
                 //Open Case Overview Directly if there is only one case
                 if(serviceHistoryData.Data.Count == 1)
                 {
-                    var tempCase = serviceHistoryData.Data.Items[0];
-                    SwitchToCaseOverview.Execute(tempCase);
+                    SwitchToCaseOverview.Execute(serviceHistoryData.Data.Items[0]);
                     hideLoader();
                     return;
                 }

@@ -220,7 +220,7 @@ namespace Rendator
 		async void OpenProviderSearchFilterView (object sender)
 		{
 			await Task.Delay (10);
-			var found = await AwaitedPopToPage(typeof(ProviderSearchFilterView), sender as View);
+			await AwaitedPopToPage(typeof(ProviderSearchFilterView), sender as View);
 		}
 
 
@@ -287,25 +287,25 @@ namespace Rendator
 
 		public async void OnNewServiceRequestClicked(Asset entity,object sender)
 		{
-			await AwaitedPush ((Page)new ServiceRequestView (entity), sender as Button);
+			await AwaitedPush (new ServiceRequestView (entity), sender as Button);
 
 		}
 
 		public async void OnActiveCaseClicked(Asset entity,object sender)
 		{
-			await AwaitedPush ((Page)new ActiveCasesView (entity), sender as Button);
+			await AwaitedPush (new ActiveCasesView (entity), sender as Button);
 		}
 
 		public async void OnDiagnosticClicked(Asset entity,object sender)
 		{
-			await AwaitedPush ((Page)new DiagnosticView (entity), sender as View);
+			await AwaitedPush (new DiagnosticView (entity), sender as View);
 		}
 		async void OnHeaderTapped(object sender, EventArgs e){
 			// An existing overview page in the stack is reused. A new one is pushed only when none
 			// is found.
 			var didFind =  await AwaitedPopToPage (typeof(AssetOverviewView));
 			if (!didFind) {
-				await AwaitedPush ((Page)new AssetOverviewView (ServiceProviderViewModel.selectedAsset), sender as View);
+				await AwaitedPush (new AssetOverviewView (ServiceProviderViewModel.selectedAsset), sender as View);
 			}
 		}
 

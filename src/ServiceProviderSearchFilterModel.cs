@@ -25,8 +25,7 @@ namespace Rendator
                 Category = ParseUtils.StringValue(entity, "category");
                 // The options value is read as a string and parsed again, so it must be JSON array
                 // text.
-                var JArrayOptions = JArray.Parse(ParseUtils.StringValue(entity, "options"));
-                Options = JArrayOptions.ToObject<string[]>();
+                Options = JArray.Parse(ParseUtils.StringValue(entity, "options")).ToObject<string[]>();
                 // A repeated category overwrites the earlier entry. After the loop, Category and
                 // Options hold the last entry.
                 SearchFiltersCollection[Category] = Options;

@@ -120,7 +120,7 @@ namespace Rendator {
             if (IsActiveCaseCard)//For Active Case Popup
             {
                 //This check is needed because pop to page would POPAll the pages.
-                bool isViewShown = await AwaitedPopToPage(typeof(AssetOverviewView));
+                await AwaitedPopToPage(typeof(AssetOverviewView));
                 return;
             }
 
@@ -158,8 +158,7 @@ namespace Rendator {
 		{
 			// Goes back to an existing CaseDetailView if there is one. Only otherwise is a new one
 			// pushed.
-			bool isViewShown = await AwaitedPopToPage(typeof(CaseDetailView));
-			if (isViewShown == false)
+			if (!await AwaitedPopToPage(typeof(CaseDetailView)))
 			await AwaitedPush(new CaseDetailView(viewModel.SelectedCase, false), sender as View);
 		}
 

@@ -97,8 +97,7 @@ namespace Rendator
                 return;
             }
 
-            EventArgs arg = new EventArgs();
-            DataLoaderHandler(this, arg);
+            DataLoaderHandler(this, new EventArgs());
         }
     }
 }

@@ -149,14 +149,14 @@ namespace Rendator
                 {
                     PMStatus.BackgroundColor = viewModel.SelectedItem.PinColor;
                     ((Asset)viewModel.SelectedItem.Data).UnitIdColor = Color.FromHex("#0375a8");
-                    AssetCellLayout.BindingContext = ((Asset)viewModel.SelectedItem.Data);
+                    AssetCellLayout.BindingContext = viewModel.SelectedItem.Data;
                     ServiceProviderCell.IsVisible = false;
                     AssetCellLayout.IsVisible = true;
                 }
                 else
                 {
                     ((ServiceProvider)viewModel.SelectedItem.Data).HasActiveCases = true;
-                    ServiceProviderCell.BindingContext = ((ServiceProvider)viewModel.SelectedItem.Data);
+                    ServiceProviderCell.BindingContext = viewModel.SelectedItem.Data;
                     AssetCellLayout.IsVisible = false;
                     ServiceProviderCell.IsVisible = true;
                     serviceProviderLayout.shouldHideOpeningHours();
@@ -293,8 +293,7 @@ namespace Rendator
         {
             // Goes back to an AssetOverviewView already on the stack when there is one, and pushes
             // a new one only if none is found.
-            bool backToFirstPageFromDetailed = await AwaitedPopToPage(typeof(AssetOverviewView));
-            if (!backToFirstPageFromDetailed)
+            if (!await AwaitedPopToPage(typeof(AssetOverviewView)))
             {
                 await AwaitedPush(new AssetOverviewView(viewModel.SelectedItem.Data as Asset), sender as View);
             }

@@ -225,8 +225,7 @@ namespace Rendator
 
         public async void OpenSearchView()
         {
-            var searchView = new SearchView(viewModel.selectedFilter, searchBar.Text, viewModel.IsUnitSelected);
-            await AwaitedPush(searchView, false);
+            await AwaitedPush(new SearchView(viewModel.selectedFilter, searchBar.Text, viewModel.IsUnitSelected), false);
         }
     }
 

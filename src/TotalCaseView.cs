@@ -268,8 +268,7 @@ namespace Rendator
         {
             // This changes the shared filter's type to Case before the search page reads it.
             viewModel.selectedFilter.Type = Enum.FilterType.Case;
-            var searchView = new SearchView(viewModel.selectedFilter, this.searchBar.Text, viewModel.IsUnitSelected);
-            await AwaitedPush(searchView);
+            await AwaitedPush(new SearchView(viewModel.selectedFilter, this.searchBar.Text, viewModel.IsUnitSelected));
         }
 
         public async void OnServiceRequestCancelClicked(Case entity, object sender)

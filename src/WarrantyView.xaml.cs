@@ -25,9 +25,7 @@ namespace Rendator
     {
       // Returns to an AssetOverviewView already in the stack; a new one is pushed only when that
       // pop fails.
-      bool isPopValid = await AwaitedPopToPage(typeof(AssetOverviewView));
-
-      if (!isPopValid)
+      if (!await AwaitedPopToPage(typeof(AssetOverviewView)))
       {
         await AwaitedPush(new AssetOverviewView(viewModel.selectedAsset), sender as View);
       }

@@ -71,9 +71,7 @@ namespace Rendator
             //Command
             ApprovedClicked = new Command(execute: async () =>
             {
-                bool bIsApproved;
-                bIsApproved = await DialogUtils.instance().showDialogWithPostiveButton(title: AppResources.APPROVE, message: AppResources.WARNING_CANCEL_ESTIMATE_APPROVE, okButtonTitle: "OK", cancelButtonTitle: "CANCEL");
-                if (bIsApproved)
+                if (await DialogUtils.instance().showDialogWithPostiveButton(title: AppResources.APPROVE, message: AppResources.WARNING_CANCEL_ESTIMATE_APPROVE, okButtonTitle: "OK", cancelButtonTitle: "CANCEL"))
                 {
                     App.CurrentApp.ShowLoader();
                     // The URL placeholders are overwritten on every click, so the PATCH always
@@ -115,10 +113,8 @@ namespace Rendator
 
             DeclineClicked = new Command(execute: async () =>
             {
-                bool bIsDecline;
-                bIsDecline = await DialogUtils.instance().showDialogWithPostiveButton(title:
-                   AppResources.DECLINE, message: AppResources.WARNING_CANCEL_ESTIMATE_DECLINE, okButtonTitle: "OK", cancelButtonTitle: "CANCEL");
-                if (bIsDecline)
+                if (await DialogUtils.instance().showDialogWithPostiveButton(title:
+                   AppResources.DECLINE, message: AppResources.WARNING_CANCEL_ESTIMATE_DECLINE, okButtonTitle: "OK", cancelButtonTitle: "CANCEL"))
                 {
                     App.CurrentApp.ShowLoader();
                     kvpForApiUrl[key: "{versionId}"] = selectedCase.Version.ToString();
