@@ -29,8 +29,8 @@ namespace Rendator
         {
             if (Listener != null)
             {
-                Asset as_ = BindingContext as Asset;
-                Listener.OnNewServiceRequestClicked(as_, sender);
+                Asset asset = BindingContext as Asset;
+                Listener.OnNewServiceRequestClicked(asset, sender);
             }
         }
 
@@ -38,8 +38,8 @@ namespace Rendator
         {
             if (Listener != null)
             {
-                Asset as_ = BindingContext as Asset;
-                Listener.OnDiagnosticClicked(as_, sender);
+                Asset asset = BindingContext as Asset;
+                Listener.OnDiagnosticClicked(asset, sender);
             }
         }
 
@@ -47,8 +47,8 @@ namespace Rendator
         {
             if (Listener != null)
             {
-                Asset as_ = BindingContext as Asset;
-                Listener.OnActiveCaseClicked(as_, sender);
+                Asset asset = BindingContext as Asset;
+                Listener.OnActiveCaseClicked(asset, sender);
             }
         }
 
@@ -56,16 +56,16 @@ namespace Rendator
         {
             base.OnBindingContextChanged();
 
-            Asset as_ = BindingContext as Asset;
+            Asset asset = BindingContext as Asset;
             // If the context is not an Asset, the buttons keep whatever state they had before.
-            if (as_ != null)
+            if (asset != null)
             {
                 // Exactly one of these two buttons is enabled: a new service request only when the
                 // asset has no active cases.
-                activeCasesButton.IsEnabled = as_.HasActiveCases;
-                serviceRequestButton.IsEnabled = !as_.HasActiveCases;
+                activeCasesButton.IsEnabled = asset.HasActiveCases;
+                serviceRequestButton.IsEnabled = !asset.HasActiveCases;
                 // Taps pass through when the asset has no faults.
-                diagnosticButton.InputTransparent = !as_.HasFaults;
+                diagnosticButton.InputTransparent = !asset.HasFaults;
             }
         }
     }

@@ -54,7 +54,7 @@ namespace Rendator
         }
 	
 
-        async void PopCurrentView(object sender)
+        async void OpenServiceRequestView(object sender)
         {
             viewModel.IsBusy = true;
             await Task.Delay(100);

@@ -131,23 +131,23 @@ namespace Rendator
         public async Task<DataTransferObject<User>> RefreshToken(IServiceResponse listener, Dictionary<String, String> customHeaders)
         {
             string refreshToken = DeviceUtils.GetString("Ysj2jHSenSXhSq6y");
-            var p = new AccessTokenRequest(refreshToken, "refresh_token");
+            var tokenRequest = new AccessTokenRequest(refreshToken, "refresh_token");
 
-            return await PostAsync<User>("oauth/token", customHeaders, p, new User(), listener);
+            return await PostAsync<User>("oauth/token", customHeaders, tokenRequest, new User(), listener);
         }
 
         /// <summary>
         /// Executes HTTP request.
         /// </summary>
         /// <returns>The response.</returns>
-        /// <param name="method">Method.</param>
+        /// <param name="url">URL.</param>
         /// <param name="customHeaders">Custom headers.</param>
         /// <param name="verb">Verb.</param>
         /// <param name="postBody">Post body.</param>
         /// <param name="entity">Entity.</param>
         /// <param name="listener">Listener.</param>
         /// <typeparam name="T">The 1st type parameter.</typeparam>
-        async Task<DataTransferObject<T>> Execute<T>(string method, Dictionary<string, string> customHeaders, HttpMethod verb, string postBody, IServiceResponse listener, BaseEntity entity = null)
+        async Task<DataTransferObject<T>> Execute<T>(string url, Dictionary<string, string> customHeaders, HttpMethod verb, string postBody, IServiceResponse listener, BaseEntity entity = null)
         {
             Stopwatch requestTimer = Stopwatch.StartNew();
 
@@ -157,7 +157,7 @@ namespace Rendator
 
             // Callers may pass an absolute URL on the API host or a relative path. Both become a
             // path resolved against BaseAddress.
-            method = method.Replace(Constant.API_URL, string.Empty);
+            url = url.Replace(Constant.API_URL, string.Empty);
             // A request that exceeds 90 seconds ends in a TaskCanceledException, which the catch
             // below maps to a timed-out error.
             http.Timeout = TimeSpan.FromSeconds(90);
@@ -165,7 +165,7 @@ namespace Rendator
             http.BaseAddress = new Uri(Constant.API_URL);
 
             // append dynamic content type
-            var request = new HttpRequestMessage(verb, method);
+            var request = new HttpRequestMessage(verb, url);
             request.Headers.TryAddWithoutValidation("Content-Type", "application/json");
 
             // add the request headers.
@@ -187,7 +187,7 @@ namespace Rendator
                 if (App.testMode)
                 {
                     string json = string.Empty;
-                    string[] filter = method.Split('?');
+                    string[] filter = url.Split('?');
                     // The mock file name is the path before the query, with '/' turned into '-',
                     // '}' dropped, and the verb appended, all in lower case. For example,
                     // "users/5/vehicles?page=2" with GET gives "users-5-vehicles-get.json".
@@ -227,7 +227,7 @@ namespace Rendator
                     requestTimer.Stop();
                     // The elapsed time covers only SendAsync, not reading the body. Test mode
                     // records no timing.
-                    GASConnect.TrackAppEvent(method, string.Format("{0} ms", requestTimer.ElapsedMilliseconds));
+                    GASConnect.TrackAppEvent(url, string.Format("{0} ms", requestTimer.ElapsedMilliseconds));
 
                     var responseContent = await result.Content.ReadAsStringAsync();
 

@@ -18,14 +18,14 @@ public static class CollectionExtensions
         }
         var sb = new StringBuilder();
         int counter = 0;
-        bool shouldAppend = false;
+        bool isLastPair = false;
         foreach (var key in dict.Keys)
         {
             if (counter == dict.Count - 1)
             {
-                shouldAppend = true;
+                isLastPair = true;
             }
-            if (shouldAppend)
+            if (isLastPair)
             {
                 sb.AppendFormat("{0}={1}", key, dict[key]);
             }

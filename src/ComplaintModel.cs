@@ -24,15 +24,15 @@ namespace Rendator
         {
 
             // Input must be a single JSON object.
-            var child = JObject.Parse(input);
+            var json = JObject.Parse(input);
 
-            Priority = ParseUtils.IntValue(child, "Priority");
-            Name = ParseUtils.StringValue(child, "Name");
-            Reason = ParseUtils.StringValue(child, "Reason");
-            Title = ParseUtils.StringValue(child, "Title");
-            Description = ParseUtils.StringValue(child, "Description");
+            Priority = ParseUtils.IntValue(json, "Priority");
+            Name = ParseUtils.StringValue(json, "Name");
+            Reason = ParseUtils.StringValue(json, "Reason");
+            Title = ParseUtils.StringValue(json, "Title");
+            Description = ParseUtils.StringValue(json, "Description");
             // Keys are used exactly as written. "component" is lower-case, unlike the other keys.
-            Component = ParseUtils.StringValue(child, "component");
+            Component = ParseUtils.StringValue(json, "component");
         }
     }
 }

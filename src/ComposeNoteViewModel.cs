@@ -168,9 +168,9 @@ namespace Rendator
                 }
                 else if (SelectedGroupForEdit != null)
                 {
-                    foreach (var re in SelectedGroupForEdit.SelectedRecepients)
+                    foreach (var recepient in SelectedGroupForEdit.SelectedRecepients)
                     {
-                        list.Add(re.Name);
+                        list.Add(recepient.Name);
                     }
                 }
                 return list;

@@ -481,50 +481,50 @@ namespace Rendator
 			}
 		}
 
-		Case _scase;
+		Case _selectedCase;
 
 		public Case selectedCase {
 			get {
-				return _scase;
+				return _selectedCase;
 			}
 			set {
-				if (_scase == value) {
+				if (_selectedCase == value) {
 					return;
 				}
-				_scase = value;
+				_selectedCase = value;
 				OnPropertyChanged ("selectedCase");
 			}
 
 
 		}
-		Asset _sasset;
+		Asset _selectedAsset;
 
 		public Asset selectedAsset {
 			get {
-				return _sasset;
+				return _selectedAsset;
 			}
 			set {
-				if (_sasset == value) {
+				if (_selectedAsset == value) {
 					return;
 				}
-				_sasset = value;
+				_selectedAsset = value;
 				OnPropertyChanged ("selectedAsset");
 			}
 
 
 		}
 
-		Note _snote;
+		Note _selectedNote;
 
 		public Note selectedNote {
 			get {
-				return _snote;
+				return _selectedNote;
 			}
 			set {
-				if (_snote == value) {
+				if (_selectedNote == value) {
 					return;
 				}
-				_snote = value;
+				_selectedNote = value;
 				OnPropertyChanged ("selectedNote");
 			}
 

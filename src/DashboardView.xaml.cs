@@ -56,7 +56,7 @@ namespace Rendator
 					this.viewModel.CountiuneToNotificationFlowForIOS = true;
 				else {
                     await Task.Delay(500);
-					await shouldNavigatePushNotification(notification);
+					await navigateToPushNotificationTarget(notification);
 				}
 
 				// Clears the stored push and the launch flag after every branch, so the same
@@ -198,7 +198,7 @@ namespace Rendator
 		}
 
 
-		private async Task shouldNavigatePushNotification(Message notification){
+		private async Task navigateToPushNotificationTarget(Message notification){
 			Device.OnPlatform(()=> {
 				DependencyService.Get<IPageWrapper>().SwitchTabToDashboard();
 			}, null,null,null);
@@ -301,7 +301,7 @@ namespace Rendator
 			{
 				PushNotificationModel pushNotificationModel = new PushNotificationModel();
 				pushNotificationModel.Parse(DeviceUtils.GetString("push_object"));
-				await shouldNavigatePushNotification(pushNotificationModel.pushNotification);
+				await navigateToPushNotificationTarget(pushNotificationModel.pushNotification);
 				// Clears the saved push and App.notification after navigating, so it is followed
 				// only once.
 				DeviceUtils.SetString("push_object", string.Empty);
@@ -317,7 +317,7 @@ namespace Rendator
 
 				if (App.notification != null)
 				{
-					await shouldNavigatePushNotification(App.notification);
+					await navigateToPushNotificationTarget(App.notification);
 					App.notification = null;
 				}
 			});

@@ -42,9 +42,9 @@ namespace Rendator
 			var inputObject = JObject.Parse (input);
 			var searchFiltersObject = inputObject ["searchFilters"];
 			// Server filters follow the Location entry in server order.
-			foreach (var input_ in searchFiltersObject.Children()) {
+			foreach (var searchFilterObject in searchFiltersObject.Children()) {
 				var searchFilter = new SearchFilter ();
-				searchFilter.Parse (input_);
+				searchFilter.Parse (searchFilterObject);
 
 				// Some OEMs will not be using "specialty services nor tires nor paymenttype nor powersource"
 				if (UtilityHelper.IsTorronixOrEllazo () && CheckIfSearchFilterExist(searchFilter.Filter))

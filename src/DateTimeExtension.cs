@@ -12,14 +12,14 @@ namespace Rendator
         public static string ToHumanizedDateTimeFormat(this DateTime input)
         {
             DateTime inputDate = new DateTime(input.Year, input.Month, input.Day);
-            DateTime yesterdayDate = DateTime.Now.AddDays(-1);
-            DateTime yesterdayDateTime = new DateTime(yesterdayDate.Year, yesterdayDate.Month, yesterdayDate.Day);
+            DateTime yesterday = DateTime.Now.AddDays(-1);
+            DateTime yesterdayDate = new DateTime(yesterday.Year, yesterday.Month, yesterday.Day);
             var output = string.Empty;
             if (inputDate == DateTime.Today)
             {
                 output = string.Format("{0} {1}", AppResources.TODAY_AT, input.ToString().ToHMMTTTimeFormat());
             }
-            else if (inputDate == yesterdayDateTime)
+            else if (inputDate == yesterdayDate)
             {
                 output = string.Format("{0} {1}", AppResources.YESTERDAY_AT, input.ToString().ToHMMTTTimeFormat());
             }

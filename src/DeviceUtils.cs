@@ -20,7 +20,7 @@ namespace Rendator
 
         }
 
-        static IConfigTable ConfigSerializer {
+        static IConfigTable ConfigStore {
             get { return ConfigTable.Instance; }
         }
 		
@@ -45,12 +45,12 @@ namespace Rendator
         public static void SetString(string key, string value)
         {
             var valueEncrypted = Crypto.EncryptAES(value);
-            ConfigSerializer.Insert(new Config() { Key = key, Value = valueEncrypted});
+            ConfigStore.Insert(new Config() { Key = key, Value = valueEncrypted});
         }
 
         public static string GetString(string key)
         {
-            var config = ConfigSerializer.Get(key);
+            var config = ConfigStore.Get(key);
             // Stays null when the key was never stored.
             string decryptStr = null;
             if(config != null) {

@@ -39,7 +39,7 @@ namespace Rendator
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    PopCurrentView(sender);
+                    OpenServiceRequestView(sender);
                 });
             };
         }
@@ -68,7 +68,7 @@ namespace Rendator
                 await AwaitedPush(new AssetOverviewView(viewModel.Asset), sender as View);
         }
 
-        async void PopCurrentView(object sender)
+        async void OpenServiceRequestView(object sender)
         {
             // IsBusy stays true until OnDisappearing clears it. The 100 ms delay runs before the
             // push.

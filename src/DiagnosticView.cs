@@ -101,7 +101,7 @@ namespace Rendator
                 await AwaitedPush(new AssetOverviewView(viewModel.Asset), sender as View);
         }
 
-        async void PopCurrentView(object sender)
+        async void OpenServiceRequestView(object sender)
         {
             viewModel.IsBusy = true;
             // After setting IsBusy, this yields 100 ms so the busy state can reach the UI before

@@ -19,7 +19,7 @@ namespace Rendator
 
         private Case _case;
 
-        private String SubTitle;
+        private String title;
 
         private readonly DiagnosticService dignosticService;
 
@@ -42,7 +42,7 @@ namespace Rendator
             getDiagnostics();
             // Asset must be non-null here. In the case constructor that means the case must carry
             // an Asset.
-            SubTitle = Asset.Title != null ? AppResources.TITLE_DIAGNOSTIC_HISTORY : AppResources.TITLE_DIAGNOSTIC;
+            title = Asset.Title != null ? AppResources.TITLE_DIAGNOSTIC_HISTORY : AppResources.TITLE_DIAGNOSTIC;
         }
 
         public DiagnosticViewModel(DiagnosticService dignosticService, Case selectedCase)
@@ -54,7 +54,7 @@ namespace Rendator
             Diagnostics = new ObservableCollection<Diagnostic>();
             kvpForApiUrl["{caseId}"] = selectedCase.Id;
             getDiagnostics(true); // Pass param to get, call by caseId
-            SubTitle = Asset.Title != null ? AppResources.TITLE_DIAGNOSTIC_HISTORY : AppResources.TITLE_DIAGNOSTIC;
+            title = Asset.Title != null ? AppResources.TITLE_DIAGNOSTIC_HISTORY : AppResources.TITLE_DIAGNOSTIC;
         }
 
         public override int Count
@@ -224,7 +224,7 @@ namespace Rendator
 
         public override String Title
         {
-            get { return SubTitle; }
+            get { return title; }
         }
 
         public void Success(BaseEntity entity)

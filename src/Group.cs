@@ -353,12 +353,12 @@ namespace Rendator
             
                 foreach (Recepient recepient in selectedRecepients)
                 {  
-                    var names =  Recepients.Where(x => x.RecepientId == recepient.RecepientId).ToList();
-                    if((names == null) || (names.Count == 0)) {
+                    var matches =  Recepients.Where(x => x.RecepientId == recepient.RecepientId).ToList();
+                    if((matches == null) || (matches.Count == 0)) {
                         continue;
                     }
 
-                    var selectedRecepient = names.ToArray()[0];
+                    var selectedRecepient = matches.ToArray()[0];
                     selectedRecepient.IsSoftSelected = selectedRecepient.IsSelected = true;
                 }
                 UpdateRecepients();

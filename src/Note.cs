@@ -336,11 +336,11 @@ namespace Rendator
 
             // Recipients with a group are listed first, one block per company name. Recipients
             // without a group follow under AppResources.NO_GROUP.
-            var prefixRecipients = from recipient in note.recipients
+            var recipientsByCompany = from recipient in note.recipients
                               where recipient.@group != null
                               group recipient by recipient.@group.companyName;
 
-            foreach (var s in prefixRecipients) {
+            foreach (var s in recipientsByCompany) {
                 Recipients = Recipients + GetFormattedRecipients (s.ToList (), s.Key);
             }
 

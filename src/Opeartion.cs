@@ -44,17 +44,17 @@ namespace Rendator
             ConvertToObject(jsonObject);
         }
 
-        void ConvertToObject(JToken operations)
+        void ConvertToObject(JToken operation)
         {
-            Id = ParseUtils.IntValue(operations, "id");
-            Title = ParseUtils.StringValue(operations, "description");
-            var status = ParseUtils.StringValue(operations, "status");
+            Id = ParseUtils.IntValue(operation, "id");
+            Title = ParseUtils.StringValue(operation, "description");
+            var status = ParseUtils.StringValue(operation, "status");
             StatusColor = ColorUtils.GetColorForOperationStatus(status);
             // Every parsed operation shows a separator.
             ShouldShowSeparator = true;
-            if (!operations.IsNullOrEmpty())
+            if (!operation.IsNullOrEmpty())
             {
-                var nextService = operations["nextService"];
+                var nextService = operation["nextService"];
                 if (!nextService.IsNullOrEmpty())
                 {
                     // NextPM and NextMileage stay null when nextService is missing or empty.
@@ -67,7 +67,7 @@ namespace Rendator
                 // missing or empty.
                 NextHours = ParseUtils.StringValue(nextService, "engineHours").ToValueUnit(AppResources.HOURS.ToLower());
 
-                var lastService = operations["lastService"];
+                var lastService = operation["lastService"];
                 if (!lastService.IsNullOrEmpty())
                 {
                     // LastPM and PMMileage stay null when lastService is missing or empty.

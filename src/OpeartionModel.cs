@@ -45,9 +45,9 @@ namespace Rendator
             var jsonArray = JArray.Parse(input);
 			foreach (var item in jsonArray.Children())
 			{
-				var caseItem = new Opeartion();
-				caseItem.Parse(item.ToString());
-				Items.Add(caseItem);
+				var operation = new Opeartion();
+				operation.Parse(item.ToString());
+				Items.Add(operation);
 			}
         }
     }

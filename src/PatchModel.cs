@@ -51,12 +51,12 @@ namespace Rendator
     {
       // root must be a JSON object; JObject.Parse throws a JsonReaderException on malformed text
       // or a non-object root.
-      var itemMaster = JObject.Parse(root);
+      var json = JObject.Parse(root);
       // Only these three fields are read, so VersionNumber and unitNumber keep whatever values
       // they held. Comments comes from the estimateComments key.
-      ApprovalStatus = ParseUtils.StringValue(itemMaster, "approvalStatus");
-      Comments = ParseUtils.StringValue(itemMaster, "estimateComments");
-      POnumber = ParseUtils.StringValue(itemMaster, "poNumber");
+      ApprovalStatus = ParseUtils.StringValue(json, "approvalStatus");
+      Comments = ParseUtils.StringValue(json, "estimateComments");
+      POnumber = ParseUtils.StringValue(json, "poNumber");
     }
 
     /// <summary>

@@ -122,10 +122,10 @@ namespace Rendator
         /// </summary>
         bool ShouldShowCancelEdit()
         {
-            bool isValid = false;
+            bool hasInput = false;
 
             Device.OnPlatform(iOS: () => {
-                isValid = (
+                hasInput = (
                            !string.IsNullOrEmpty(FirstName.Text) ||
                            !string.IsNullOrEmpty(LastName.Text) ||
                            !string.IsNullOrEmpty(Title.Text) ||
@@ -135,7 +135,7 @@ namespace Rendator
                            );
 
             }, Android: () => {
-                isValid = (
+                hasInput = (
                     !string.IsNullOrEmpty(FirstName.Text) ||
                     !string.IsNullOrEmpty(LastName.Text) ||
                     !string.IsNullOrEmpty(Title.Text) ||
@@ -145,7 +145,7 @@ namespace Rendator
                 );
             });
 
-            return isValid;
+            return hasInput;
         }
 
         protected override bool OnBackButtonPressed()
@@ -159,10 +159,10 @@ namespace Rendator
                 // Always true here, so the back press is consumed while the prompt decides.
                 return ShouldShowCancelEdit();
             }
-            var base1 = base.OnBackButtonPressed();
+            var handled = base.OnBackButtonPressed();
             // iOS also needs an explicit pop.
             Device.OnPlatform(iOS: () => Pop());
-            return base1;
+            return handled;
         }
         async void ShowConfirmationAlert()
         {

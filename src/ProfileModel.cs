@@ -43,17 +43,17 @@ namespace Rendator
             }
 
             // Invalid JSON throws here, after the raw text has already been stored.
-            var child = JObject.Parse(root);
+            var json = JObject.Parse(root);
 
-            FirstName = ParseUtils.StringValue(child, "firstName");
-            LastName = ParseUtils.StringValue(child, "lastName");
-            JobTitle = ParseUtils.StringValue(child, "jobTitle");
-            Company = ParseUtils.StringValue(child, "companyName");
-            Phone = ParseUtils.StringValue(child, "phone");
-            Email = ParseUtils.StringValue(child, "email");
+            FirstName = ParseUtils.StringValue(json, "firstName");
+            LastName = ParseUtils.StringValue(json, "lastName");
+            JobTitle = ParseUtils.StringValue(json, "jobTitle");
+            Company = ParseUtils.StringValue(json, "companyName");
+            Phone = ParseUtils.StringValue(json, "phone");
+            Email = ParseUtils.StringValue(json, "email");
             // A missing or empty value gives false without calling BoolValue.
-            EmailAllowed = !child["emailAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(child, "emailAllowed");
-            SmsAllowed = !child["smsAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(child, "smsAllowed");
+            EmailAllowed = !json["emailAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(json, "emailAllowed");
+            SmsAllowed = !json["smsAllowed"].IsNullOrEmpty() && ParseUtils.BoolValue(json, "smsAllowed");
         }
 
         public override string Get()

@@ -52,9 +52,9 @@ namespace Rendator
     {
       // Only these three fields are sent, under the names the server expects; nothing else on
       // PasswordModel goes into the body. The reply is read into a new PasswordModel.
-      var struckData = new { currentPassword = clientData.OldPassword, newPassword = clientData.NewPassword, confirmPassword = clientData.NewPasswordConfirm };
+      var requestBody = new { currentPassword = clientData.OldPassword, newPassword = clientData.NewPassword, confirmPassword = clientData.NewPasswordConfirm };
       var apiUrl = "/api/password/reset";
-      return await PostAsync<PasswordModel>(apiUrl, CustomHeaders, struckData, new PasswordModel(), listener);
+      return await PostAsync<PasswordModel>(apiUrl, CustomHeaders, requestBody, new PasswordModel(), listener);
     }
 
   }

@@ -52,7 +52,7 @@ namespace Rendator
 			}
 		}
 
-		private async void PopCurrentView(object sender)
+		private async void OpenServiceRequestView(object sender)
 		{
 			viewModel.IsBusy = true;
 			await Task.Delay(100);

@@ -205,12 +205,12 @@ namespace Rendator
 				IsOpened = true;
 			
 			// The lambda always returns false, so Any visits and resets every item.
-			Items.Any (FilterItem => {
+			Items.Any (item => {
 				var isSelected = false;
 				if (!shouldClearAll)
-					isSelected = FilterItem.IsSelectedByDefault;
-				FilterItem.IsApplied = isSelected;
-				FilterItem.IsSelected = isSelected;
+					isSelected = item.IsSelectedByDefault;
+				item.IsApplied = isSelected;
+				item.IsSelected = isSelected;
 				return false;
 			});
 			if (selectedFilterItemsList != null) {

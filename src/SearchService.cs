@@ -15,16 +15,16 @@ namespace Rendator
 		/// </summary>
 		private string AddQueryParmenter(string url, string searchQuery, bool isUnitSelected)
 		{
-         string queryParam = string.Empty;
+         string urlWithQuery = string.Empty;
          if (isUnitSelected)
          {
-            queryParam = UrlHelper.AddQueryParameter(url, "unit_no=", Uri.EscapeDataString(searchQuery));
+            urlWithQuery = UrlHelper.AddQueryParameter(url, "unit_no=", Uri.EscapeDataString(searchQuery));
          }
          else
          {
-				 queryParam = UrlHelper.AddQueryParameter(url, "vin=", Uri.EscapeDataString(searchQuery));
+				 urlWithQuery = UrlHelper.AddQueryParameter(url, "vin=", Uri.EscapeDataString(searchQuery));
           }
-			 return queryParam;
+			 return urlWithQuery;
 
 
 		}

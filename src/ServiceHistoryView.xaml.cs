@@ -90,9 +90,9 @@ namespace Rendator
             CaseCell.Listener = this;
 
 
-            var currentListView = this.ListView.SelectedItem;
+            var selectedItem = this.ListView.SelectedItem;
             // Re-applies the card look to the case that was selected before leaving this page.
-            if(currentListView != null)
+            if(selectedItem != null)
                 (ListView.SelectedItem as Case).SetCaseCardUI();
 
             // Another screen can ask for a reload; the pull-to-refresh path is reused for it.

@@ -12,7 +12,7 @@ namespace Rendator
 {
 	public partial class ServiceProviderListMapView : BaseView , IMarkerListener,IServiceProviderSelector , IAssetListener , ISlidingPanel
 	{
-		private ServiceProviderListMapViewModel ServiceProviderViewModel;
+		private ServiceProviderListMapViewModel viewModel;
 		/// <summary>
 		/// Each pin maps to the provider it shows. The selected asset's pin maps to an empty
 		/// placeholder provider, so the key set holds every pin the previous and next buttons step
@@ -37,11 +37,11 @@ namespace Rendator
 		public ServiceProviderListMapView(Asset asset, string searchFilter)
 		{
 			InitializeComponent();
-			this.ServiceProviderViewModel = new ServiceProviderListMapViewModel(asset, searchFilter);
+			this.viewModel = new ServiceProviderListMapViewModel(asset, searchFilter);
 			// The view model runs this command to draw pins. Drawing runs on the main thread, where
 			// PinsList is also read and written.
-			this.ServiceProviderViewModel.AddMorePinsCommand = new Command (async () => await AddMorePinsAsync ());
-			BindingContext = ServiceProviderViewModel;
+			this.viewModel.AddMorePinsCommand = new Command (async () => await AddMorePinsAsync ());
+			BindingContext = viewModel;
 			InitializeMapView();
 			InitializeListeners();
 
@@ -55,7 +55,7 @@ namespace Rendator
 		  /// </summary>
 		  void InitializeListeners ()
 		{
-			ServiceProviderViewModel.IsBusy = true;
+			viewModel.IsBusy = true;
 			serviceProviderCell.IsVisible = false;
 			previousCard.IsVisible = false;
 			nextCard.IsVisible = false;
@@ -73,7 +73,7 @@ namespace Rendator
 		{
 			MapView.CustomPins = new List<CustomPin>();
 			MapView.MarkerListener = this;
-			ServiceProviderViewModel.IsBusy = true;
+			viewModel.IsBusy = true;
 			serviceProviderCell.IsVisible = false;
 			previousCard.IsVisible = false;
 			nextCard.IsVisible = false;
@@ -82,8 +82,8 @@ namespace Rendator
 		void OnSelectedServiceProviderClicked(object sender, EventArgs args){
 
 			MapView.MoveToRegion(MapSpan.FromCenterAndRadius(
-				new Position(ServiceProviderViewModel.SelectedServiceProvider.Latitude - offSet,
-					ServiceProviderViewModel.SelectedServiceProvider.Longitude),
+				new Position(viewModel.SelectedServiceProvider.Latitude - offSet,
+					viewModel.SelectedServiceProvider.Longitude),
 				Distance.FromMiles(25)));
 		}
 
@@ -93,9 +93,9 @@ namespace Rendator
 
 			 
 			// With no providers loaded, nothing is drawn, not even the asset pin.
-			if(ServiceProviderViewModel.ListItems.Count > 0)
+			if(viewModel.ListItems.Count > 0)
 			{
-				foreach (ServiceProvider provider in ServiceProviderViewModel.ListItems) {					
+				foreach (ServiceProvider provider in viewModel.ListItems) {					
 					// This skips providers that already have a pin, so repeated loads add only new
 					// ones.
 					if (!PinsList.Values.Contains (provider))
@@ -112,7 +112,7 @@ namespace Rendator
 				} 
 
 
-				var asset = ServiceProviderViewModel.selectedAsset;
+				var asset = viewModel.selectedAsset;
 				// The asset gets a pin only once, and only when its coordinates pass the validity check.
 				if (selectedAssetPin == null && asset != null && UtilityHelper.IsLatLngValid(asset.Latitude, asset.Longitude)) {
 					selectedAssetPin = getCustomPin (String.Format ("UNIT #{0}", asset.UnitId), asset.FilterColor, new Position (asset.Latitude, asset.Longitude));
@@ -121,13 +121,13 @@ namespace Rendator
 					// Previous and next buttons are shown only when there are at least two pins.
 					// This keeps the wrap-around stepping meaningful.
 					Device.BeginInvokeOnMainThread(()=>{
-					hideServiceProviderCard ();
+					hidePreviousNextArrows ();
 				});
 
 
 				// The first pin becomes the selected one, and its card is opened through the same
 				// path as a user tap.
-				ServiceProviderViewModel.SelectedServiceProvider = PinsList.Values.ElementAt (0);
+				viewModel.SelectedServiceProvider = PinsList.Values.ElementAt (0);
 				PinsList.Keys.ElementAt (0).IsPinSelected = true;
 				MapView.CustomPins.AddRange (PinsList.Keys.Except (MapView.CustomPins));
 				Device.BeginInvokeOnMainThread(()=>{
@@ -139,7 +139,7 @@ namespace Rendator
 				});
 			}
 		}
-		private void hideServiceProviderCard(){
+		private void hidePreviousNextArrows(){
 			nextCard.IsVisible = PinsList.Count > 1? true:false;
 			previousCard.IsVisible = PinsList.Count > 1? true:false;
 		}
@@ -164,8 +164,8 @@ namespace Rendator
 					serviceProviderCell.IsVisible = true;
 					assetCell.IsVisible = false;
 					var serviceProvider = PinsList [pin];
-					ServiceProviderViewModel.SelectedServiceProvider = serviceProvider;
-					serviceProviderCell.BindingContext = ServiceProviderViewModel.SelectedServiceProvider; 
+					viewModel.SelectedServiceProvider = serviceProvider;
+					serviceProviderCell.BindingContext = viewModel.SelectedServiceProvider; 
 				}
 				MapView.MoveToRegion (MapSpan.FromCenterAndRadius (
 					new Position (pin.Pin.Position.Latitude - offSet ,
@@ -207,7 +207,7 @@ namespace Rendator
 
 		async void OpenServiceProviderListView (object sender)
 		{
-			var view = new ServiceProviderListView (this, ServiceProviderViewModel.selectedAsset, ServiceProviderViewModel.QueryString);
+			var view = new ServiceProviderListView (this, viewModel.selectedAsset, viewModel.QueryString);
 			await AwaitedPush (view,sender as Button);
 		}
 			
@@ -231,8 +231,8 @@ namespace Rendator
 			AssetCellHeader.Listener = this;
 			// After the asset list is flagged for refresh, the asset counts as having active
 			// cases, and new service requests are blocked from this screen.
-			if (TotalAssetsView.shouldRefreshTotalAssetList && ServiceProviderViewModel.selectedAsset != null) {
-				ServiceProviderViewModel.selectedAsset.HasActiveCases = true;
+			if (TotalAssetsView.shouldRefreshTotalAssetList && viewModel.selectedAsset != null) {
+				viewModel.selectedAsset.HasActiveCases = true;
 				mapAssetHeader.ServiceRequestButton.IsEnabled = false;
 			}
 
@@ -280,8 +280,8 @@ namespace Rendator
 		void OnSelectedAssetClicked(object sender, EventArgs args){
 
 			MapView.MoveToRegion(MapSpan.FromCenterAndRadius(
-				new Position(ServiceProviderViewModel.selectedAsset.Latitude - offSet,
-					ServiceProviderViewModel.selectedAsset.Longitude),
+				new Position(viewModel.selectedAsset.Latitude - offSet,
+					viewModel.selectedAsset.Longitude),
 				Distance.FromMiles(25)));
 		}
 
@@ -305,7 +305,7 @@ namespace Rendator
 			// is found.
 			var didFind =  await AwaitedPopToPage (typeof(AssetOverviewView));
 			if (!didFind) {
-				await AwaitedPush (new AssetOverviewView (ServiceProviderViewModel.selectedAsset), sender as View);
+				await AwaitedPush (new AssetOverviewView (viewModel.selectedAsset), sender as View);
 			}
 		}
 
@@ -316,7 +316,7 @@ namespace Rendator
 		protected override bool OnBackButtonPressed ()
 		{
 			// Back is not handled while pins are still loading.
-			if (ServiceProviderViewModel.IsBusy)
+			if (viewModel.IsBusy)
 				return false;
 
 			if(MapView!=null)

@@ -32,9 +32,9 @@ namespace Rendator
         {
             // The anonymous object limits the body to the two notification flags, so this PUT to
             // the profile route carries only those values and not the whole SettingsModel.
-            var struckData = new { emailAllowed = clientData.EmailAllowed, smsAllowed = clientData.SmsAllowed };
+            var requestBody = new { emailAllowed = clientData.EmailAllowed, smsAllowed = clientData.SmsAllowed };
             var apiUrl = "api/profile";
-            return await PutAsync<SettingsModel>(apiUrl, CustomHeaders, struckData, new SettingsModel(), listener);
+            return await PutAsync<SettingsModel>(apiUrl, CustomHeaders, requestBody, new SettingsModel(), listener);
         }
 
     }

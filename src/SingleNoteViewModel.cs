@@ -101,23 +101,23 @@ namespace Rendator
 		{
 			get {
                 //Height is calculated on the number of rows visible
-                var noOfRows = NoteDetails.NoteRecipients.Keys.Count * 35;
+                var height = NoteDetails.NoteRecipients.Keys.Count * 35;
                 foreach (var key in NoteDetails.NoteRecipients.Keys)
                 {
                     var users = NoteDetails.NoteRecipients[key];
                     if(!users.Contains(","))
                     {
                         // A single name longer than 35 characters takes one extra 15-unit line.
-                        noOfRows += users.Length > 35 ? 15 : 0;
+                        height += users.Length > 35 ? 15 : 0;
                     }
                     else
                     {
                         // Integer division: every two comma-separated names add 15, so an odd last
                         // name adds nothing.
-                        noOfRows += (users.Split(',').Length/2) * 15;
+                        height += (users.Split(',').Length/2) * 15;
                     }
                 }
-                return noOfRows;
+                return height;
 			}
 		}
 

@@ -60,15 +60,15 @@ namespace Rendator
         public static string ToLocalTime(this string input)
         {
             TimeZoneInfo localZone = TimeZoneInfo.Local;
-            DateTime dt2;
+            DateTime parsedTime;
 
 
-            if (DateTime.TryParseExact(input.Substring(0, input.Length - 1), @"HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt2))
+            if (DateTime.TryParseExact(input.Substring(0, input.Length - 1), @"HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedTime))
             {
                 TimeSpan currentOffset = localZone.BaseUtcOffset;
-                dt2 = dt2.AddHours(currentOffset.Hours);
-                dt2 = dt2.AddMinutes(localZone.BaseUtcOffset.Minutes);
-                return (dt2.ToString(@"hh:mm tt") + " " + localZone.StandardName).ToUpper();
+                parsedTime = parsedTime.AddHours(currentOffset.Hours);
+                parsedTime = parsedTime.AddMinutes(localZone.BaseUtcOffset.Minutes);
+                return (parsedTime.ToString(@"hh:mm tt") + " " + localZone.StandardName).ToUpper();
             }
 
 
@@ -81,14 +81,14 @@ namespace Rendator
         public static string ToValdiatedLocalTime(this string input)
         {
             TimeZoneInfo localZone = TimeZoneInfo.Local;
-            DateTime dt2;
+            DateTime parsedTime;
 
-            if (DateTime.TryParseExact(input.Substring(0, input.Length - 1), @"HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt2))
+            if (DateTime.TryParseExact(input.Substring(0, input.Length - 1), @"HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedTime))
             {
                 TimeSpan currentOffset = localZone.BaseUtcOffset;
-                dt2 = dt2.AddHours(currentOffset.Hours);
-                dt2 = dt2.AddMinutes(localZone.BaseUtcOffset.Minutes);
-                return (dt2.ToString(@"hh:mm tt") + " " + localZone.StandardName).ToUpper();
+                parsedTime = parsedTime.AddHours(currentOffset.Hours);
+                parsedTime = parsedTime.AddMinutes(localZone.BaseUtcOffset.Minutes);
+                return (parsedTime.ToString(@"hh:mm tt") + " " + localZone.StandardName).ToUpper();
             }
 
             return input;

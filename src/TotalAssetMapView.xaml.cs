@@ -81,14 +81,14 @@ namespace Rendator
             viewModel.IsBusy = false;
             if(viewModel.MapItemList != null)
             {
-                foreach (var mapItemList in viewModel.MapItemList)
+                foreach (var mapListItem in viewModel.MapItemList)
                 {
                     // Items that already have a pin are skipped, so a later run adds only new ones.
-                    if (PinsList.ContainsValue(mapItemList))
+                    if (PinsList.ContainsValue(mapListItem))
                         continue;
-                    CustomPin pin = getCustomPin(mapItemList);
+                    CustomPin pin = getCustomPin(mapListItem);
                     // Dictionary.Add throws if this pin is already a key.
-                    PinsList.Add(pin, mapItemList);
+                    PinsList.Add(pin, mapListItem);
                 }
             }
 
@@ -164,20 +164,20 @@ namespace Rendator
             }
         }
 
-        CustomPin getCustomPin(MapListItem mapItemList)
+        CustomPin getCustomPin(MapListItem mapListItem)
         {
             var pin = new Pin
             {
 				Type = PinType.Place,
-				Label = string.Format(" {0} ", mapItemList.Title),
-				Position = new Position(mapItemList.Latitude, mapItemList.Longitude)
+				Label = string.Format(" {0} ", mapListItem.Title),
+				Position = new Position(mapListItem.Latitude, mapListItem.Longitude)
 			};
 			return new CustomPin
             {
                 Pin = pin,
-                Title = string.Format(" {0} ", mapItemList.Title),
-                PiroityColor = mapItemList.PinColor,
-                Count = mapItemList.Count
+                Title = string.Format(" {0} ", mapListItem.Title),
+                PiroityColor = mapListItem.PinColor,
+                Count = mapListItem.Count
             };
 		}
 

@@ -77,11 +77,11 @@ namespace Rendator
         /// Shows the given list without calling the service. Count is the size of that list, not a
         /// server total. provider must be non-null.
         /// </summary>
-        public TotalAssetsViewModel(AssetService service, List<Asset> asset, Item filter, ServiceProvider provider)
+        public TotalAssetsViewModel(AssetService service, List<Asset> assets, Item filter, ServiceProvider provider)
         {
-            Assets = new ObservableCollection<Asset>(asset);
+            Assets = new ObservableCollection<Asset>(assets);
             loadService(service: service, filter: filter);
-            Count = asset.Count;
+            Count = assets.Count;
             SubHeaderTitle = provider.Name;
             IsSubHeaderVisible = true;
             VinImage = "unchecked";

@@ -231,11 +231,11 @@ namespace Rendator
 
 
 
-        CustomPin getCustomPin(MapListItem mapItemList)
+        CustomPin getCustomPin(MapListItem mapListItem)
         {
             // The title is padded with one space on each side, so "A1" is shown as " A1 ".
-            var pin = new Pin { Type = PinType.Place, Label = string.Format(" {0} ", mapItemList.Title), Position = new Position(mapItemList.Latitude, mapItemList.Longitude) };
-            return new CustomPin { Pin = pin, Title = string.Format(" {0} ", mapItemList.Title), PiroityColor =mapItemList.PinColor,Count = mapItemList.Count};
+            var pin = new Pin { Type = PinType.Place, Label = string.Format(" {0} ", mapListItem.Title), Position = new Position(mapListItem.Latitude, mapListItem.Longitude) };
+            return new CustomPin { Pin = pin, Title = string.Format(" {0} ", mapListItem.Title), PiroityColor =mapListItem.PinColor,Count = mapListItem.Count};
         }
 
         void OnTotalCaseListIconClicked(object sender, EventArgs args)

@@ -291,22 +291,22 @@ namespace Rendator
         {
             // The grouping key reads the ServiceProvider's latitude and longitude, so every case in
             // ListItems needs a ServiceProvider. Cases at providers in one place form one group.
-            List<IGrouping<(double, double), Case>> groupByList = ListItems.GroupBy(x => (x.ServiceProvider.Latitude, x.ServiceProvider.Longitude)).ToList();
-            foreach (IGrouping<(double, double), Case> groupBy in groupByList)
+            List<IGrouping<(double, double), Case>> caseGroups = ListItems.GroupBy(x => (x.ServiceProvider.Latitude, x.ServiceProvider.Longitude)).ToList();
+            foreach (IGrouping<(double, double), Case> caseGroup in caseGroups)
             {
-                var listCount = groupBy.ToList().Count;
+                var listCount = caseGroup.ToList().Count;
                 // A group of two or more cases becomes one provider pin at the provider's
                 // location. A group with a single case becomes a unit pin at the case's own
                 // coordinates.
                 if (listCount > 1)
                 {
-                    var serviceProvider = groupBy.ElementAtOrDefault(0).ServiceProvider;
+                    var serviceProvider = caseGroup.ElementAtOrDefault(0).ServiceProvider;
 
                     // A multi-case group whose provider has no valid coordinates gets no pin at
                     // all.
                     if (serviceProvider != null&&UtilityHelper.IsLatLngValid(serviceProvider.Latitude,serviceProvider.Longitude))
                     {
-                        CreateServiceProviderPin(listCount, serviceProvider, groupBy.ToList());
+                        CreateServiceProviderPin(listCount, serviceProvider, caseGroup.ToList());
                     }
                 }
                 else
@@ -314,12 +314,12 @@ namespace Rendator
                     // Type 1 marks a single-case pin whose Data is the Case itself.
                     var mapItem = new MapListItem()
                     {
-                        Latitude = groupBy.ElementAtOrDefault(0).Latitude,
-                        Longitude = groupBy.ElementAtOrDefault(0).Longitude,
+                        Latitude = caseGroup.ElementAtOrDefault(0).Latitude,
+                        Longitude = caseGroup.ElementAtOrDefault(0).Longitude,
                         Type = 1,
-                        Title = $"UNIT #{groupBy.ElementAtOrDefault(0).Id}",
-                        Data = groupBy.ElementAtOrDefault(0),
-                        PinColor = groupBy.ElementAtOrDefault(0).FilterColor
+                        Title = $"UNIT #{caseGroup.ElementAtOrDefault(0).Id}",
+                        Data = caseGroup.ElementAtOrDefault(0),
+                        PinColor = caseGroup.ElementAtOrDefault(0).FilterColor
                     };
                     MapItemList.Add(mapItem);
                 }

@@ -68,17 +68,17 @@ namespace Rendator
             // When a note changes a case, the matching item is replaced and the list refreshed. If
             // the update comes outside the map list, or the case is not in this list, the handler
             // unsubscribes itself.
-            MessagingCenter.Subscribe<NoteViewModel, Case>(this, "update_case_list_for_map", (sender, notification) =>
+            MessagingCenter.Subscribe<NoteViewModel, Case>(this, "update_case_list_for_map", (sender, updatedCase) =>
             {
                 if (TotalCaseView.IsComingFromCasesMapList)
                 {
-                    Case myCase = ListItems.Where(i => i.Id == notification.Id).FirstOrDefault();
+                    Case myCase = ListItems.Where(i => i.Id == updatedCase.Id).FirstOrDefault();
                     // FirstOrDefault gives null when no id matches, and IndexOf(null) then returns
                     // -1.
                     int index = ListItems.IndexOf(myCase);
                     if (index != -1)
                     {
-                    ListItems[index] = notification;
+                    ListItems[index] = updatedCase;
                         OnPullToRefresh();
                 }
                 else

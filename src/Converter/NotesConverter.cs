@@ -15,10 +15,10 @@ namespace Rendator.Converter
         {
         }
 
-        public static DataData Convert(string json)
+        public static NoteData Convert(string json)
         {
-            // Deserialize json to DataData
-            return JsonConvert.DeserializeObject<DataData>(json);
+            // Deserialize json to NoteData
+            return JsonConvert.DeserializeObject<NoteData>(json);
         }
 
         public static Recipient Recepient(string json)
@@ -96,9 +96,9 @@ namespace Rendator.Converter
         public Group group { get; set; }
     }
 
-    public class DataData
+    public class NoteData
     {
-        public DataData()
+        public NoteData()
         {
 
         }
