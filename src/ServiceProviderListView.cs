@@ -67,7 +67,7 @@ namespace Rendator
         string getSelectedSearchQuery(List<SearchFilter> selectedItems) {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
 
-            var items = selectedItems.Select(m => new sv<string,List<string>>(m.Filter, m.Items.Where(u => u.IsSelected == true).Select(y => y.Value).ToList()))
+            var items = selectedItems.Select(m => new { group = m.Filter, items = m.Items.Where(u => u.IsSelected == true).Select(y => y.Value).ToList() })
                                      .Where(x => x.items.Count > 0);
 
 
