@@ -367,7 +367,7 @@ namespace Rendator
             // RefreshToken posts to it, so a 401 from the refresh itself cannot recurse. A call
             // made without a stored access token (Basic auth) is never retried.
             if (!url.Equals("oauth/token") && response.Error != null &&
-                response.Error.Code == 401 &&
+                response.Error.Code == (int)HttpStatusCode.Unauthorized &&
                 !string.IsNullOrEmpty(DeviceUtils.GetString("66MHRFEj65toVF0C")))
             {
                 var newToken = await RefreshToken(listener, customHeaders);

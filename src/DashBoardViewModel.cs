@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -247,7 +248,7 @@ namespace Rendator
 				HeaderBinding = this;
 			} else {
 				// The session-expired handler runs only after the user dismisses the dialog.
-				if(response.Error.Code == 401){
+				if(response.Error.Code == (int)HttpStatusCode.Unauthorized){
 					await DialogUtils.instance().showDialog(Resources.AppResources.MODAL_TITLE_ERROR, Resources.AppResources.SESSION_EXPIRED);
 					listener.OnSessionExpired();
 				} else {

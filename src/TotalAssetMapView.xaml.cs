@@ -143,9 +143,9 @@ namespace Rendator
                             MapSpan.FromCenterAndRadius(
                                 new Position(item.Latitude - offSet, item.Longitude), Distance.FromMiles(25)));   //miles
 
-				// Type 1 shows the asset card. Any other type is cast to ServiceProvider and shows
-				// the provider card.
-				if (item.Type == 1)
+				// An asset item shows the asset card. Any other type is cast to ServiceProvider and
+				// shows the provider card.
+				if (item.Type == ItemType.Asset)
                 {
                     PMStatus.BackgroundColor = viewModel.SelectedItem.PinColor;
                     ((Asset)viewModel.SelectedItem.Data).UnitIdColor = Color.FromHex("#0375a8");

@@ -122,7 +122,7 @@ namespace Rendator
                     {
                         Latitude = g.ElementAtOrDefault(0).Latitude,
                         Longitude = g.ElementAtOrDefault(0).Longitude,
-                        Type = 1,
+                        Type = ItemType.Asset,
                         Title = string.Format("UNIT #{0}", g.ElementAtOrDefault(0).UnitId),
                         Data = g.ElementAtOrDefault(0),
                         PinColor = g.ElementAtOrDefault(0).FilterColor
@@ -250,7 +250,7 @@ namespace Rendator
             MapListItem mapItem = new MapListItem
             {
                 Count = count,
-                Type =2,
+                Type = ItemType.ServiceProvider,
                 Latitude = serviceProvider.Latitude,
                 Longitude = serviceProvider.Longitude,
                 Title = serviceProvider.Name,

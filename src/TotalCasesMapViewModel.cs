@@ -311,12 +311,12 @@ namespace Rendator
                 }
                 else
                 {
-                    // Type 1 marks a single-case pin whose Data is the Case itself.
+                    // ItemType.Case marks a single-case pin whose Data is the Case itself.
                     var mapItem = new MapListItem()
                     {
                         Latitude = caseGroup.ElementAtOrDefault(0).Latitude,
                         Longitude = caseGroup.ElementAtOrDefault(0).Longitude,
-                        Type = 1,
+                        Type = ItemType.Case,
                         Title = $"UNIT #{caseGroup.ElementAtOrDefault(0).Id}",
                         Data = caseGroup.ElementAtOrDefault(0),
                         PinColor = caseGroup.ElementAtOrDefault(0).FilterColor
@@ -337,8 +337,8 @@ namespace Rendator
         }
         /// <summary>
         /// The provider is changed in place. For example, three cases at one provider give it
-        /// ActiveCaseCount 3 and make it non-selectable, and the Type 2 pin carries all three cases
-        /// in list.
+        /// ActiveCaseCount 3 and make it non-selectable, and the ItemType.ServiceProvider pin
+        /// carries all three cases in list.
         /// </summary>
         private void CreateServiceProviderPin(int count, ServiceProvider serviceProvider, List<Case> caseList)
         {
@@ -349,7 +349,7 @@ namespace Rendator
             var item = new MapListItem()
             {
                 Count = count,
-                Type = 2,
+                Type = ItemType.ServiceProvider,
                 Latitude = serviceProvider.Latitude,
                 Longitude = serviceProvider.Longitude,
                 Title = serviceProvider.Name,
