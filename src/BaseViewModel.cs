@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Rendator.Resources;
@@ -275,45 +274,15 @@ namespace Rendator
         }
 
         //---------------------------------------------------------------
-        [NonSerialized]
-        private PropertyChangedEventHandler propertyChanged;
-
-        /// <summary>
-        /// Add and remove retry the compare-exchange until the field was unchanged between read and
-        /// swap, so concurrent subscribers never lose a handler.
-        /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                var prev = propertyChanged;
-                PropertyChangedEventHandler initial;
-                do
-                {
-                    initial = prev;
-                    var sum = (PropertyChangedEventHandler)Delegate.Combine(initial, value);
-                    prev = Interlocked.CompareExchange(ref propertyChanged, sum, initial);
-                } while (!ReferenceEquals(prev, initial));
-            }
-            remove
-            {
-                var prev = propertyChanged;
-                PropertyChangedEventHandler initial;
-                do
-                {
-                    initial = prev;
-                    var sum = (PropertyChangedEventHandler)Delegate.Remove(initial, value);
-                    prev = Interlocked.CompareExchange(ref propertyChanged, sum, initial);
-                } while (!ReferenceEquals(prev, initial));
-            }
-        }
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] String propertyName = null)
         {
             // The handler is copied locally, so a removal on another thread between the null check
             // and the call cannot leave a null delegate.
-            var prop = propertyChanged;
-            if (prop != null) prop(this, new PropertyChangedEventArgs(propertyName));
+            var handler = PropertyChanged;
+            if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

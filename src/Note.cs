@@ -380,49 +380,14 @@ namespace Rendator
         /// <summary>
         /// Keeps subscribers out of serialization of the note.
         /// </summary>
-        [NonSerialized]
-        private PropertyChangedEventHandler
-        _propertyChanged;
-
-        /// <summary>
-        /// Lock-free add and remove. The loop retries whenever another thread replaced the handler
-        /// between the read and the CompareExchange, so no subscription is lost.
-        /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged {
-            add {
-                PropertyChangedEventHandler handler = this._propertyChanged;
-                PropertyChangedEventHandler newHandler;
-                PropertyChangedEventHandler compare;
-
-                do {
-
-                    compare = handler;
-                    newHandler = (PropertyChangedEventHandler)System.Delegate.Combine (compare, value);
-                    handler = System.Threading.Interlocked.CompareExchange <PropertyChangedEventHandler> (ref _propertyChanged, newHandler, compare);
-
-                } while (handler != compare);
-            }
-            remove {
-                PropertyChangedEventHandler handler = this._propertyChanged;
-                PropertyChangedEventHandler newHandler;
-                PropertyChangedEventHandler compare;
-
-
-                do {
-
-                    compare = handler;
-                    newHandler = (PropertyChangedEventHandler)System.Delegate.Remove (compare, value);
-                    handler = System.Threading.Interlocked.CompareExchange <PropertyChangedEventHandler> (ref _propertyChanged, newHandler, compare);
-
-                } while (handler != compare);
-            }
-        }
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public virtual void OnPropertyChanged (string propertyName) {
 
             // Copying to a local first means an unsubscribe on another thread between the null
             // check and the call cannot leave a null delegate to invoke.
-            var eh = this._propertyChanged;
+            var eh = this.PropertyChanged;
             if (eh != null) {
 
                 eh.Invoke (this, new PropertyChangedEventArgs (propertyName));
