@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 
 using Rendator.Resources;
 
@@ -10,10 +9,8 @@ namespace Rendator
 	/// </summary>
 	public class AssetsViewModel : BaseViewModel
 	{
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private List<Item> items;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int count;
 
 		public AssetsViewModel()

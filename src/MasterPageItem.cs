@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
 using Xamarin.Forms;
@@ -9,21 +8,16 @@ namespace Rendator
 {
 	public class MasterPageItem : INotifyPropertyChanged
 	{
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		string title;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		string iconSource;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		Type targetType;
 
 		bool isSelected;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		Color backgroundColor;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		double opacity;
 
 		public MasterPageItem()

@@ -8,7 +8,6 @@ namespace Rendator
 {
     public partial class NoteViewSelectionMode : Grid
     {
-        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         INoteViewSelectionMode listener;
         private Group selectedGroup;
         public NoteViewSelectionMode()

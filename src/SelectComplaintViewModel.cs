@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Net.Http;
 using Xamarin.Forms;
 using System.  Collections.ObjectModel;
@@ -18,7 +17,6 @@ namespace Rendator
             
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private ObservableCollection<ComplaintData> _complaintSuggestions;
         public ObservableCollection<ComplaintData> ComplaintSuggestions
         {
@@ -32,7 +30,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private ComplaintData _selectedComplaint;
 
         /// <summary>

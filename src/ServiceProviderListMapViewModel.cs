@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Input;
 using Rendator.Resources;
@@ -20,16 +19,11 @@ namespace Rendator
         #region Fields
 
         private ServiceProvierService serviceProviderService;
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private ICommand _addMorePinsCommand;
         public string QueryString;
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private int count;
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private List<ServiceProvider> listItems;
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private Asset assetModel;
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private ServiceProvider selectedServiceProvider;
         #endregion
 

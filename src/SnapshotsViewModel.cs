@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -22,7 +21,6 @@ namespace Rendator
             this.Diagnostic = selectedDiagnostic;
             
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private Diagnostic _diagnostic;
         public Diagnostic Diagnostic
         {
@@ -57,7 +55,6 @@ namespace Rendator
                 return AppResources.TITLE_SNAPSHOTS;
             }
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private Asset _assetDetails;
         public Asset AssetDetails
         {
@@ -75,7 +72,6 @@ namespace Rendator
 
             }
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private List<Snapshot> _snapshots;
         public List<Snapshot> Snapshots
         {
@@ -95,7 +91,6 @@ namespace Rendator
         public void Failure(Error error)
         {
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private ICommand _faultItemCommand;
         /// <summary>
         /// Commands are assigned after construction. The change notification lets bindings pick up
@@ -112,7 +107,6 @@ namespace Rendator
                 OnPropertyChanged();
             }
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private ICommand _repairItemCommand;
 
         public ICommand RepairItemCommand
@@ -126,7 +120,6 @@ namespace Rendator
                 OnPropertyChanged();
             }
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private ICommand _infoItemCommand;
         public ICommand InfoItemCommand
         {

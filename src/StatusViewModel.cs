@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Net.Http;
 using Xamarin.Forms;
 using Rendator.Resources;
@@ -61,7 +60,6 @@ namespace Rendator
         {
             get { return String.Format("#{0}", Case.Id); }
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private Case _case;
         public Case Case
         {

@@ -1,7 +1,6 @@
 using Plugin.Connectivity;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -41,7 +40,6 @@ namespace Rendator
         }
 
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private ICommand _addMorePinsCommand;
 
         public ICommand AddMorePinsCommand
@@ -180,7 +178,6 @@ namespace Rendator
                 Count = Count + newCount;
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private MapListItem _selectedItem;
 
         public MapListItem SelectedItem
@@ -195,7 +192,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private List<MapListItem> _mapItemList;
 
         public List<MapListItem> MapItemList
@@ -209,7 +205,6 @@ namespace Rendator
                 OnPropertyChanged();
             }
         }
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private string _title;
 
         public override String Title
@@ -226,7 +221,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private int assetCount;
         public override int Count
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Diagnostics;
 using System.Windows.Input;
 using Rendator.Resources;
 using Xamarin.Forms;
@@ -204,7 +203,6 @@ namespace Rendator
         /// Gets a value indicating whether the list view is loading.
         /// </summary>
         /// <value><c>true</c> if this instance is loading; otherwise, <c>false</c>.</value>
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         bool _listViewLoading;
         public bool ListViewLoading
         {
@@ -218,7 +216,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         Asset _selectedAsset;
         public ICommand SwitchToAssetDetail;
 
@@ -234,7 +231,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private ObservableCollection<Asset> _assets;
 
 
@@ -250,7 +246,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private string _title;
 
         /// <summary>
@@ -269,7 +264,6 @@ namespace Rendator
             }
         }
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int _count;
 		public override int Count
 		{
@@ -283,7 +277,6 @@ namespace Rendator
 			}
 		}
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int _currentPage;
 		public int CurrentPage
 		{
@@ -355,7 +348,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         ICommand _search;
         public ICommand Search
         {
@@ -369,7 +361,6 @@ namespace Rendator
             }
         }
 
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         ICommand _searchDashboard;
         public ICommand SearchDashboard
         {

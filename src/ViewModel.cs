@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 using Xamarin.Forms;
 
@@ -10,10 +9,8 @@ namespace Rendator
 {
 	public class CasesViewModel : BaseViewModel, IServiceResponse
 	{
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private List<Item> items;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int count;
 
 		public CasesViewModel()

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Windows.Input;
 using Rendator.Resources;
 using Xamarin.Forms;
@@ -14,27 +13,20 @@ namespace Rendator
     {
         #region Fields
 
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private Case _selectedCase;
 
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private ICommand _approvedClicked;
 
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private ICommand _declineClicked;
 
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private ICommand _RO_PDFClicked;
 
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private ICommand _Invoice_PDFClicked;
 
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private Estimate _estimateEntity;
 
         private readonly EstimateService _estimateService;
 
-        [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         private LayoutOptions _editTextUi;
 
         #endregion
