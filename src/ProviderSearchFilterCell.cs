@@ -36,7 +36,7 @@ namespace Rendator
 			Device.OnPlatform (() => {
 				labelGroupHeader.HeightRequest = 23;
 				labelGroupHeader.LineBreakMode = LineBreakMode.MiddleTruncation;
-            }, null, null, null);
+            });
 		}
 
 		void setProviderFilterListener(){

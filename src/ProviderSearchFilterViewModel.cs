@@ -90,8 +90,8 @@ namespace Rendator
 
 		public void SetLocationFilter(){
 			if (HasItems()) {
-				Address = Items.Where((SearchFilter X) => X.IsLocationType).FirstOrDefault().Address;
-				SelectedRange = Items.Where((SearchFilter X) => X.IsLocationType).FirstOrDefault().Range;
+				Address = Items.Where(X => X.IsLocationType).FirstOrDefault().Address;
+				SelectedRange = Items.Where(X => X.IsLocationType).FirstOrDefault().Range;
 				// The cell reads this static when it is bound, so a recreated cell shows the same
 				// range.
 				ProviderSearchFilterCell.SelectedRange = SelectedRange;
@@ -128,7 +128,7 @@ namespace Rendator
 						Device.BeginInvokeOnMainThread(() => App.CurrentApp.HideLoader());
 					}, () => {
 						resetFilters();
-					}, null, null);
+					});
 				});
 			}
 		}

@@ -59,11 +59,11 @@ namespace Rendator
             get { return this._addMorePinsCommand; }
             set
             {
-                if (object.Equals(objA: this._addMorePinsCommand, objB: value))
+                if (object.Equals(this._addMorePinsCommand, value))
                     return;
 
                 this._addMorePinsCommand = value;
-                OnPropertyChanged(propertyName: "AddMorePinsCommand");
+                OnPropertyChanged("AddMorePinsCommand");
             }
         }
 
@@ -82,7 +82,7 @@ namespace Rendator
                 if (this.count == value)
                     return;
                 this.count = value;
-                OnPropertyChanged(propertyName: "Count");
+                OnPropertyChanged("Count");
             }
         }
 
@@ -91,10 +91,10 @@ namespace Rendator
             get { return this.assetModel; }
             set
             {
-                if (object.Equals(objA: this.assetModel, objB: value))
+                if (object.Equals(this.assetModel, value))
                     return;
                 this.assetModel = value;
-                OnPropertyChanged(propertyName: "selectedAsset");
+                OnPropertyChanged("selectedAsset");
             }
         }
 
@@ -103,10 +103,10 @@ namespace Rendator
             get { return this.selectedServiceProvider; }
             set
             {
-                if (object.Equals(objA: this.selectedServiceProvider, objB: value))
+                if (object.Equals(this.selectedServiceProvider, value))
                     return;
                 this.selectedServiceProvider = value;
-                OnPropertyChanged(propertyName: "SelectedServiceProvider");
+                OnPropertyChanged("SelectedServiceProvider");
             }
         }
 
@@ -115,10 +115,10 @@ namespace Rendator
             get { return this.listItems; }
             private set
             {
-                if (object.Equals(objA: this.listItems, objB: value))
+                if (object.Equals(this.listItems, value))
                     return;
                 this.listItems = value;
-                OnPropertyChanged(propertyName: nameof(ListItems));
+                OnPropertyChanged(nameof(ListItems));
             }
         }
         #endregion
@@ -153,12 +153,12 @@ namespace Rendator
                         // Providers without a valid latitude and longitude are dropped, so Count
                         // can be smaller than the page size.
                         if(UtilityHelper.IsLatLngValid(lat: oServiceProvider.Latitude,lon: oServiceProvider.Longitude))
-                            this.ListItems.Add(item: oServiceProvider);
+                            this.ListItems.Add(oServiceProvider);
                     }
                     // ListItems is changed in place, which raises no notification. This command is
                     // what tells the map to add pins, so it must be assigned before the fetch
                     // completes or Execute throws.
-                    AddMorePinsCommand.Execute(parameter: null);
+                    AddMorePinsCommand.Execute(null);
                     //Count
                     this.Count = this.ListItems.Count;
                 }
@@ -170,7 +170,7 @@ namespace Rendator
                 if (OTransferObject.Error.Code == 500)
                     DialogUtils.instance().show(strTitle: AppResources.PROVIDER_SEARCH, strMessage: AppResources.ERROR_LOCATION_SERVICE_PROVIDER);
                 else
-                    ShowError(error: OTransferObject.Error);
+                    ShowError(OTransferObject.Error);
             }
         }
         #endregion

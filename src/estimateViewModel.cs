@@ -61,15 +61,15 @@ namespace Rendator
                 this.EstimateStatus.ToLowerInvariant() != AppResources.DECLINED.ToLowerInvariant();
 
             //Command
-            ApprovedClicked = new Command(execute: async () =>
+            ApprovedClicked = new Command(async () =>
             {
                 if (await DialogUtils.instance().showDialogWithPostiveButton(title: AppResources.APPROVE, message: AppResources.WARNING_CANCEL_ESTIMATE_APPROVE, okButtonTitle: "OK", cancelButtonTitle: "CANCEL"))
                 {
                     App.CurrentApp.ShowLoader();
                     // The URL placeholders are overwritten on every click, so the PATCH always
                     // targets the current case id and version.
-                    kvpForApiUrl[key: "{versionId}"] = selectedCase.Version.ToString();
-                    kvpForApiUrl[key: "{caseId}"] = selectedCase.Id;
+                    kvpForApiUrl["{versionId}"] = selectedCase.Version.ToString();
+                    kvpForApiUrl["{caseId}"] = selectedCase.Id;
                     DataTransferObject<Case> OTransferObject = await estimateService.UpdateEstimate(clientData: new PatchModel
                     {
                         ApprovalStatus = "approved",
@@ -96,21 +96,21 @@ namespace Rendator
                         FormatedComment = EstimateEntity.Comment;
                     }
                     else
-                        ShowError(error: OTransferObject.Error);
+                        ShowError(OTransferObject.Error);
 
                     // The loader is hidden on both the success and the error path.
                     App.CurrentApp.HideLoader();
                 }
             });
 
-            DeclineClicked = new Command(execute: async () =>
+            DeclineClicked = new Command(async () =>
             {
                 if (await DialogUtils.instance().showDialogWithPostiveButton(title:
                    AppResources.DECLINE, message: AppResources.WARNING_CANCEL_ESTIMATE_DECLINE, okButtonTitle: "OK", cancelButtonTitle: "CANCEL"))
                 {
                     App.CurrentApp.ShowLoader();
-                    kvpForApiUrl[key: "{versionId}"] = selectedCase.Version.ToString();
-                    kvpForApiUrl[key: "{caseId}"] = selectedCase.Id;
+                    kvpForApiUrl["{versionId}"] = selectedCase.Version.ToString();
+                    kvpForApiUrl["{caseId}"] = selectedCase.Id;
                     DataTransferObject<Case> OTransferObject = await estimateService.UpdateEstimate(clientData: new PatchModel
                     {
                         ApprovalStatus = "declined",
@@ -131,18 +131,18 @@ namespace Rendator
                         FormatedComment = EstimateEntity.Comment;
                     }
                     else
-                        ShowError(error: OTransferObject.Error);
+                        ShowError(OTransferObject.Error);
 
                     App.CurrentApp.HideLoader();
                 }
             });
 
-            RO_PDFClicked = new Command(execute: () =>
+            RO_PDFClicked = new Command(() =>
             {
                 openPDF(EstimateEntity.PDFName);
             });
 
-            Invoice_PDFClicked = new Command(execute: () =>
+            Invoice_PDFClicked = new Command(() =>
             {
                 openPDF(EstimateEntity.InvoicePDFName);
             });
@@ -161,7 +161,7 @@ namespace Rendator
                     return;
 
                 EstimateEntity.CanEdit = value;
-                OnPropertyChanged(propertyName: nameof(CanEdit));
+                OnPropertyChanged(nameof(CanEdit));
             }
         }
 
@@ -174,7 +174,7 @@ namespace Rendator
                     return;
 
                 EstimateEntity.ShowBottomButtons = value;
-                OnPropertyChanged(propertyName: nameof(ShowBottomButtons));
+                OnPropertyChanged(nameof(ShowBottomButtons));
             }
         }
 
@@ -183,13 +183,13 @@ namespace Rendator
             get { return this._selectedCase; }
             set
             {
-                if (object.Equals(objA: this._selectedCase, objB: value))
+                if (object.Equals(this._selectedCase, value))
                     return;
 
                 this._selectedCase = value;
                 // SubHeaderId is derived from SelectedCase, so it is re-announced with it.
                 OnPropertyChanged("SubHeaderId");
-                OnPropertyChanged(propertyName: "SelectedCase");
+                OnPropertyChanged("SelectedCase");
             }
         }
 
@@ -198,11 +198,11 @@ namespace Rendator
             get { return this._approvedClicked; }
             protected set
             {
-                if (object.Equals(objA: this._approvedClicked, objB: value))
+                if (object.Equals(this._approvedClicked, value))
                     return;
 
                 this._approvedClicked = value;
-                OnPropertyChanged(propertyName: nameof(ApprovedClicked));
+                OnPropertyChanged(nameof(ApprovedClicked));
             }
         }
 
@@ -211,11 +211,11 @@ namespace Rendator
             get { return this._declineClicked; }
             protected set
             {
-                if (object.Equals(objA: this._declineClicked, objB: value))
+                if (object.Equals(this._declineClicked, value))
                     return;
 
                 this._declineClicked = value;
-                OnPropertyChanged(propertyName: nameof(DeclineClicked));
+                OnPropertyChanged(nameof(DeclineClicked));
             }
         }
 
@@ -224,11 +224,11 @@ namespace Rendator
             get { return this._RO_PDFClicked; }
             protected set
             {
-                if (object.Equals(objA: this._RO_PDFClicked, objB: value))
+                if (object.Equals(this._RO_PDFClicked, value))
                     return;
 
                 this._RO_PDFClicked = value;
-                OnPropertyChanged(propertyName: nameof(RO_PDFClicked));
+                OnPropertyChanged(nameof(RO_PDFClicked));
             }
         }
 
@@ -237,11 +237,11 @@ namespace Rendator
             get { return this._Invoice_PDFClicked; }
             protected set
             {
-                if (object.Equals(objA: this._Invoice_PDFClicked, objB: value))
+                if (object.Equals(this._Invoice_PDFClicked, value))
                     return;
 
                 this._Invoice_PDFClicked = value;
-                OnPropertyChanged(propertyName: nameof(Invoice_PDFClicked));
+                OnPropertyChanged(nameof(Invoice_PDFClicked));
             }
         }
 
@@ -250,21 +250,21 @@ namespace Rendator
             get { return this._estimateEntity; }
             set
             {
-                if (object.Equals(objA: this._estimateEntity, objB: value))
+                if (object.Equals(this._estimateEntity, value))
                     return;
 
                 this._estimateEntity = value;
                 // Every property that reads through EstimateEntity is re-announced, because
                 // swapping the entity changes all of them at once.
-                OnPropertyChanged(propertyName: nameof(CanEdit));
-                OnPropertyChanged(propertyName: nameof(ShowBottomButtons));
-                OnPropertyChanged(propertyName: nameof(FormatedComment));
-                OnPropertyChanged(propertyName: nameof(FormatedPO));
-                OnPropertyChanged(propertyName: nameof(EstimateStatus));
-                OnPropertyChanged(propertyName: nameof(EstimateStatusColor));
-                OnPropertyChanged(propertyName: nameof(StatusTextColor));
-                OnPropertyChanged(propertyName: nameof(EstimateStatusPriority));
-                OnPropertyChanged(propertyName: nameof(EstimateEntity));
+                OnPropertyChanged(nameof(CanEdit));
+                OnPropertyChanged(nameof(ShowBottomButtons));
+                OnPropertyChanged(nameof(FormatedComment));
+                OnPropertyChanged(nameof(FormatedPO));
+                OnPropertyChanged(nameof(EstimateStatus));
+                OnPropertyChanged(nameof(EstimateStatusColor));
+                OnPropertyChanged(nameof(StatusTextColor));
+                OnPropertyChanged(nameof(EstimateStatusPriority));
+                OnPropertyChanged(nameof(EstimateEntity));
             }
         }
 
@@ -278,7 +278,7 @@ namespace Rendator
             // the PDF path error.
             if (UtilityHelper.IsUrlWellFormatted(url))
             {
-                Device.OpenUri(uri: new Uri(url));
+                Device.OpenUri(new Uri(url));
             }
             else
             {
@@ -321,10 +321,10 @@ namespace Rendator
             set
             {
                 // Ordinal equality skips the write and notification when the text is unchanged.
-                if (string.Equals(FormatedComment, value,comparisonType: StringComparison.Ordinal))
+                if (string.Equals(FormatedComment, value,StringComparison.Ordinal))
                     return;
                 EstimateEntity.Comment = value;
-                OnPropertyChanged(propertyName: "FormatedComment");
+                OnPropertyChanged("FormatedComment");
             }
         }
 
@@ -339,10 +339,10 @@ namespace Rendator
             get { return EstimateEntity.PO; }
             set
             {
-                if (string.Equals(FormatedPO, value, comparisonType: StringComparison.Ordinal))
+                if (string.Equals(FormatedPO, value, StringComparison.Ordinal))
                     return;
                 EstimateEntity.PO = value;
-                OnPropertyChanged(propertyName: nameof(FormatedPO));
+                OnPropertyChanged(nameof(FormatedPO));
             }
         }
 
@@ -351,11 +351,11 @@ namespace Rendator
             get { return this._editTextUi; }
             set
             {
-                if (object.Equals(objA: this._editTextUi, objB: value))
+                if (object.Equals(this._editTextUi, value))
                     return;
 
                 this._editTextUi = value;
-                OnPropertyChanged(propertyName: nameof(EditTextUI));
+                OnPropertyChanged(nameof(EditTextUI));
             }
         }
 
@@ -364,14 +364,14 @@ namespace Rendator
             get { return EstimateEntity.Status; }
             set
             {
-                if (string.Equals(EstimateStatus, value, comparisonType: StringComparison.Ordinal))
+                if (string.Equals(EstimateStatus, value, StringComparison.Ordinal))
                     return;
 
                 EstimateEntity.Status = value;
                 // Both colours derive from the status, so they are notified whenever it changes.
-                OnPropertyChanged(propertyName: "EstimateStatusColor");
-                OnPropertyChanged(propertyName: "StatusTextColor");
-                OnPropertyChanged(propertyName: nameof(EstimateStatus));
+                OnPropertyChanged("EstimateStatusColor");
+                OnPropertyChanged("StatusTextColor");
+                OnPropertyChanged(nameof(EstimateStatus));
             }
         }
 
@@ -395,7 +395,7 @@ namespace Rendator
                 if (EstimateStatusPriority == value)
                     return;
                 EstimateEntity.Priority = value;
-                OnPropertyChanged(propertyName: nameof(EstimateStatusPriority));
+                OnPropertyChanged(nameof(EstimateStatusPriority));
             }
         }
         #endregion
@@ -451,7 +451,7 @@ namespace Rendator
             EstimateEntity.InvoiceVariance = Convert.ToDecimal(EstimateEntity.InvoiceVariance) > 0 ? string.Format("{0}{1}", "+", EstimateEntity.InvoiceVariance) : EstimateEntity.InvoiceVariance;
             EstimateEntity.Comment = caseData.ApprovalComment;
             // The "#" prefix is added only when an RO number exists; otherwise the value is empty.
-            EstimateEntity.OrderNumber = !string.IsNullOrEmpty(caseData.ROnumber) ? string.Format(format: "#{0}", arg0: caseData.ROnumber) : string.Empty;
+            EstimateEntity.OrderNumber = !string.IsNullOrEmpty(caseData.ROnumber) ? string.Format("#{0}", caseData.ROnumber) : string.Empty;
 
             EstimateEntity.PDFName = caseData.ROUrl;
             EstimateEntity.InvoicePDFName = caseData.InvoiceUrl;
