@@ -23,8 +23,7 @@ namespace Rendator
 
 		public async void OnSubHeaderTapped(object sender, EventArgs args)
 		{
-			bool AssetManagerExists = await AwaitedPopToPage(typeof(AssetOverviewView));
-			if (!AssetManagerExists)
+			if (!await AwaitedPopToPage(typeof(AssetOverviewView)))
 				await AwaitedPush(new AssetOverviewView(viewModel.AssetDetails), sender as View);
 		}
 
