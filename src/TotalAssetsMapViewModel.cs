@@ -55,7 +55,7 @@ namespace Rendator
         }
 
         /// <summary>
-        /// Only a status filter supplies its own pin color. Every other filter, and no selection,
+        /// Only an asset filter supplies its own pin color. Every other filter, and no selection,
         /// uses grey.
         /// </summary>
         public Color GetFilterColor()

@@ -127,7 +127,7 @@ namespace Rendator
         #region  ~ service methods ~
 
        /// <summary>
-       /// Only a selected filter of type State supplies its own colour. No selection, or any other
+       /// Only a selected filter of type Asset supplies its own colour. No selection, or any other
        /// type, falls back to grey #666666.
        /// </summary>
        public Color GetFilterColor() {
